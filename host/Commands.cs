@@ -1,0 +1,86 @@
+// The host's commands: frames, tap, drag, web and screen, as a user types them.
+using System;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+	public static string Run(string line)
+	{
+		string[] w = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		switch (w[0])
+		{
+		case "frames":
+			EngineDriver.Step(w.Length > 1 ? int.Parse(w[1]) : 1);
+			return "ok";
+		case "tap":
+			if (w.Length < 2) return "usage: tap NAME";
+			return Tap(w[1]) ? "tapped " + w[1] : "no active object " + w[1] + " to tap";
+		case "drag":
+			if (w.Length < 3) return "usage: drag A B";
+			return Drag(w[1], w[2]) ? "dragged " + w[1] + " to " + w[2] : "no active object " + w[1] + " or " + w[2];
+		case "web":
+			if (w.Length < 2) return "usage: web LINK";
+			return WebViewObject.Current != null && WebViewObject.Current.Follow(line.Substring(4).Trim()) ? "followed " + w[1] : "no such link on the page";
+		case "screen":
+			return Screen();
+		default:
+			return "commands: frames N, tap NAME, drag A B, web LINK, screen, quit";
+		}
+	}
+
+	public static bool Tap(string name)
+	{
+		GameObject go = Find(name);
+		return go != null && UICamera.Tap(go);
+	}
+
+	public static bool Drag(string from, string to)
+	{
+		GameObject a = Find(from), b = Find(to);
+		if (a == null || b == null) return false;
+		UICamera.SetHit(a);
+		FingerGestures.SimulateDrag(ScreenPoint(a), ScreenPoint(b));
+		return true;
+	}
+
+	// The active object of that name, the last one made first (the newest screen is on top).
+	public static GameObject Find(string name)
+	{
+		GameObject found = null;
+		foreach (GameObject root in EngineDriver.RootObjects)
+			Walk(root.transform, t => { if (t.name == name) found = t.gameObject; });
+		return found;
+	}
+
+	static Vector2 ScreenPoint(GameObject go)
+	{
+		Camera cam = null;
+		foreach (Camera c in Camera.allCameras)
+			if ((c.cullingMask & (1 << go.layer)) != 0) { cam = c; break; }
+		if (cam == null) cam = Camera.main;
+		return cam == null ? Vector2.zero : (Vector2)cam.WorldToScreenPoint(go.transform.position);
+	}
+
+	static void Walk(Transform t, Action<Transform> visit)
+	{
+		if (!t.gameObject.activeInHierarchy) return;
+		visit(t);
+		for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), visit);
+	}
+
+	// The current scene and the active UI in hierarchy order: each label's text, each button and whether it is enabled.
+	public static string Screen()
+	{
+		var sb = new StringBuilder("scene: " + EngineDriver.CurrentScene);
+		foreach (GameObject root in EngineDriver.RootObjects)
+			Walk(root.transform, t => {
+				foreach (Component c in t.GetComponents<Component>())
+				{
+					if (c is UILabel label && label.enabled && !string.IsNullOrEmpty(label.text)) sb.Append("\n  label ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / "));
+					if (c is UIButton button) sb.Append("\n  button ").Append(t.name).Append(button.isEnabled ? "" : " (disabled)");
+				}
+			});
+		return sb.ToString();
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for NGUI 2.x's TweenRotation: tweens the local rotation between two sets of Euler angles.
+using UnityEngine;
+
+public class TweenRotation : UITweener
+{
+	public Vector3 from, to;
+
+	Transform mTrans;
+
+	public Transform cachedTransform => mTrans ?? (mTrans = transform);
+	public Quaternion rotation { get => cachedTransform.localRotation; set => cachedTransform.localRotation = value; }
+
+	protected override void OnUpdate(float factor, bool isFinished) { cachedTransform.localRotation = Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor); }
+
+	public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
+	{
+		TweenRotation comp = Begin<TweenRotation>(go, duration);
+		comp.from = comp.rotation.eulerAngles;
+		comp.to = rot.eulerAngles;
+		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
+		return comp;
+	}
+}
