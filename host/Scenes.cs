@@ -9,6 +9,7 @@ public static class Scenes
 	public static void Register()
 	{
 		EngineDriver.RegisterScene(First, () => Root("AppInit", "AppInit"));
+		EngineDriver.RegisterScene("Map", () => Root("SeqMap", "SeqMap"));
 	}
 
 	// A root object with the components named (by class name, as a saved scene holds them).

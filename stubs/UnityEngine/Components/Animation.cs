@@ -29,9 +29,7 @@ namespace UnityEngine
 		public float weight { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
 		public float length => clip.length;
-		public bool enabled { get { _anim.Sync(); return _on; } set { float c = _anim.Sync(); if (value && !_on) Start(c); else if (!value && _on) { _on = false; _endAt = c; } } }
 		public float time { get { _anim.Sync(); return _t; } set { _at = _anim.Sync(); _t = value; } }
-		public float normalizedTime { get => time / length; set => time = value * length; }
 		public float speed { get => _speed; set { _anim.Sync(); _speed = value; } }
 
 		// Once (the default) stops at the end and rewinds; Loop, PingPong and ClampForever never end.

@@ -57,7 +57,7 @@ namespace UnityEngine
 			{
 				if (System.Math.Abs(d[i]) < 1e-9f)
 				{
-					if (o[i] < min[i] || o[i] > max[i]) return false;
+					if (o[i] < min[i] - 1e-4f || o[i] > max[i] + 1e-4f) return false;	// parallel: inside the slab (flat boxes too)
 					continue;
 				}
 				float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];

@@ -1,0 +1,7 @@
+// How often a failed server call is tried again.
+public enum ErrorRetry
+{
+	Infinite,
+	Normal,
+	Never,
+}

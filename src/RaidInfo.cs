@@ -1,0 +1,6 @@
+// A raid boss in the user's list (RAID_BOSS_LIST).
+public class RaidInfo
+{
+	public int boss_id;
+	public BossParam boss_param;
+}

@@ -1,0 +1,4 @@
+// Device environment settings; DataManager only creates it, nothing reads it yet.
+public class daEnvironment
+{
+}

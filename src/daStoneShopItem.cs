@@ -1,0 +1,5 @@
+// The stone packs of the store reply ("itemlist").
+public class daStoneShopItem
+{
+	public StoneShopInfo[] itemlist;
+}

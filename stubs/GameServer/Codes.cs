@@ -1,0 +1,22 @@
+// Stand-in's copy of the numbers the client reads: src/DP_RESULT.cs ("res"), src/RES_TYPE.cs ("type"), src/RES_PROC.cs ("proc").
+namespace GameServer
+{
+	public static class Codes
+	{
+		// DP_RESULT
+		public const int OK = 0, ERR_UNKNOWN = 1, ERR_NOT_FOUND = 4, ERR_DATA_MISMATCH = 5;
+		public const int ERR_SESSION = 100, ERR_BATTLE_ALREADY_USED_DATA = 101, ERR_CARD_NOT_HAVE_CARDS = 102, ERR_SUPPORTER_NOT_ENOUGH_LV = 103;
+		public const int ERR_SUPPORTER_NOT_OPEN = 104, ERR_FRIEND_NON_EXIST_REQUEST_UID = 105, ERR_ITEM_FEVER_FINISHED = 106;
+		public const int ERR_USER_FULL_STAMINA = 107, ERR_USER_FULL_POWER = 108, ERR_PURCHASE_ALREADY_INSERTED = 109;
+
+		// RES_TYPE
+		public const int USER_DATA = 1, CARD_LIST = 2, ITEM_LIST = 3, FRIEND_LIST = 4, HELP_LIST = 5, FRIEND_OFFERED_LIST = 6;
+		public const int USER_PARAM = 7, PLACE_LIST = 8, EVENT_PLACE_LIST = 9, MAIN_QUEST_LIST = 10, CHARA_QUEST_LIST = 11;
+		public const int OTHER_QUEST_LIST = 12, RAID_BOSS_LIST = 13, GET_CARD_ID = 14, TMP_DATA = 15, PRESENT_LIST = 16;
+		public const int GAME_DATA = 17, STONE_CNT = 18, EVENT_USER_DATA = 19, RAID_USER_DATA = 20, USER_DECK = 21;
+		public const int MISSION_LIST = 22, ROULETTE_LIST = 23, PURCHASE_CHECK = 24, REPEAT_MISSION_LIST = 25;
+
+		// RES_PROC
+		public const int REPLACE = 0, OVERRIDE = 1, APPEND = 2, REMOVE = 3;
+	}
+}
