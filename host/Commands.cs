@@ -11,7 +11,12 @@ public static class Commands
 		switch (w[0])
 		{
 		case "frames":
-			EngineDriver.Step(w.Length > 1 ? int.Parse(w[1]) : 1);
+			// At least a millisecond a frame, so that the work the game hands to other threads goes on meanwhile.
+			for (int i = w.Length > 1 ? int.Parse(w[1]) : 1; i > 0; i--)
+			{
+				EngineDriver.Step(1);
+				System.Threading.Thread.Sleep(1);
+			}
 			return "ok";
 		case "tap":
 			if (w.Length < 2) return "usage: tap NAME";

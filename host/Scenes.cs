@@ -8,7 +8,7 @@ public static class Scenes
 
 	public static void Register()
 	{
-		EngineDriver.RegisterScene(First, () => Root("AppInit", "AppInit"));
+		EngineDriver.RegisterScene(First, () => new GameObject("AppInit").AddComponent<AppInit>());
 		EngineDriver.RegisterScene("Map", () => Root("SeqMap", "SeqMap"));
 	}
 

@@ -387,7 +387,7 @@ public class DataAccessor : MonoBehaviour
                             list.card.update();
                             list.isFriend = true;
                             removeList.Add(list);
-                            break;
+                            // Every received entry is added; a break here kept only the first.
                         }
                         DataManager.user.friendList = removeList.ToArray();
                         if (DataManager.user.player != null)
@@ -606,7 +606,7 @@ public class DataAccessor : MonoBehaviour
                         {
                             list.card.update();
                             creList.Add(list);
-                            break;
+                            // Every received entry is added; a break here kept only the first.
                         }
                         DataManager.battle.helperMaster = creList.ToArray();
                         if (helpNode.ContainsKey("validtime") == true)
@@ -1210,13 +1210,14 @@ public class DataAccessor : MonoBehaviour
     public void proceedTutorialWithName(Action<DP_RESULT> resultCallBack, int step, string userName, string heroName) {
         CheckInstance();
 
-        // Only the names are URI-escaped. The step is a number.
+        // Only the names are escaped, as data, so "&", "=" and "+" in a name stay in it (EscapeUriString let
+        // them through and broke the query). The step is a number.
         string api = "/tutorial?tid=" + step;
         if (userName != null) {
-            api = api + "&name=" + Uri.EscapeUriString(userName);
+            api = api + "&name=" + Uri.EscapeDataString(userName);
         }
         if (heroName != null) {
-            api = api + "&hero=" + Uri.EscapeUriString(heroName);
+            api = api + "&hero=" + Uri.EscapeDataString(heroName);
         }
 
         StartCoroutine(_provider.callAPI(api, data =>
@@ -2025,15 +2026,16 @@ public class DataAccessor : MonoBehaviour
         string api = "/user/rename";
         bool first = true;
         // The query starts with "?" for the first parameter that is present and uses "&" after it.
-        // With neither name, the bare path is called.
+        // With neither name, the bare path is called. Names are escaped as data (EscapeUriString let "&"
+        // and "=" through and broke the query).
         if (userName != null || heroName != null) {
             if (userName != null) {
-                api = api + "?name=" + Uri.EscapeUriString(userName);
+                api = api + "?name=" + Uri.EscapeDataString(userName);
                 first = false;
             }
             if (heroName != null) {
                 api = api + (first ? "?" : "&");
-                api = api + "hero=" + Uri.EscapeUriString(heroName);
+                api = api + "hero=" + Uri.EscapeDataString(heroName);
             }
         }
 
@@ -2656,9 +2658,10 @@ public class DataAccessor : MonoBehaviour
         {
             int now = DataManager.getServerTime();
             // The offered list is fetched again when the list or the count has expired, or when
-            // the count differs from the list length.
+            // the count differs from the list length. Without a count only the list's expiry counts
+            // (the count was read before its null check).
             needUpdate = (now > DataManager.user.OfferedListExpire
-                         || now > DataManager.user.offeredCount.validtime
+                         || (DataManager.user.offeredCount != null && now > DataManager.user.offeredCount.validtime)
                          || (DataManager.user.offeredCount != null
                              && DataManager.user.offeredCount.cnt != DataManager.user.offeredList.Length));
         }
@@ -2704,10 +2707,10 @@ public class DataAccessor : MonoBehaviour
                 Json.ToObject(info, result["friend"]);
                 info.card.update();
             }
-            else
+            else if (ret == DP_RESULT.OK)
             {
-                // A response without "friend" is reported as a missing uid, whatever the server's
-                // result was.
+                // An OK response without "friend" is reported as a missing uid; other results
+                // (a network error) pass through instead of showing as a missing uid.
                 ret = DP_RESULT.ERR_FRIEND_NON_EXIST_REQUEST_UID;
             }
             resultCallBack(ret, info);
@@ -2757,7 +2760,8 @@ public class DataAccessor : MonoBehaviour
                     var typeList = dispatchServerData(result);
                     if (_addCardArray == null || _addCardArray.Length == 0)
                     {
-                        DebugUtils.Assert(!typeList.Contains(RES_TYPE.CARD_LIST), "カードリストを取得したのにカードが積まれてません。");
+                        // typeList is null for a reply without "body" (was read without a check).
+                        DebugUtils.Assert(typeList == null || !typeList.Contains(RES_TYPE.CARD_LIST), "カードリストを取得したのにカードが積まれてません。");
                         SeqReward.ClearNewCardList();
                     }
                 }

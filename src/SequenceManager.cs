@@ -19,6 +19,7 @@ public class SequenceManager : MonoBehaviour
 	string _lastName;
 	bool _progress, _osProgress;
 	readonly Queue<ErrorWindow> _errors = new Queue<ErrorWindow>();
+	PanelCommonDialog _errorDialog;	// shows the first error window
 
 	public static void CreateInstance()
 	{
@@ -86,11 +87,12 @@ public class SequenceManager : MonoBehaviour
 		Inst._osProgress = show;
 	}
 
-	// Opens an error window; callback gets the answer when the dialog (or the host) calls CloseErrorWindow.
+	// Opens an error window, shown in a common dialog whose buttons answer it (or answered with CloseErrorWindow).
 	public static void SetErrorWindow(Action<bool> callback, string message, string okText, string cancelText = null)
 	{
 		Debug.LogWarning("[Error] " + message);
 		Inst._errors.Enqueue(new ErrorWindow { callback = callback, message = message, okText = okText, cancelText = cancelText });
+		Inst.ShowErrorDialog();
 	}
 
 	// The open error window, or null.
@@ -99,12 +101,31 @@ public class SequenceManager : MonoBehaviour
 		return Inst._errors.Count > 0 ? Inst._errors.Peek() : null;
 	}
 
-	// Answers the open error window (true: OK, false: cancel) and runs its callback.
+	// Answers the open error window (true: OK, false: cancel): closes its dialog, runs its callback, shows the next.
 	public static void CloseErrorWindow(bool isOK)
 	{
-		if (Inst._errors.Count == 0) return;
-		ErrorWindow w = Inst._errors.Dequeue();
+		SequenceManager sm = Inst;
+		if (sm._errors.Count == 0) return;
+		ErrorWindow w = sm._errors.Dequeue();
+		if (sm._errorDialog != null) sm._errorDialog.Dismiss(true);
+		sm._errorDialog = null;
 		if (w.callback != null) w.callback(isOK);
+		sm.ShowErrorDialog();
+	}
+
+	// The first waiting error window in a dialog on this (kept) object, where the dialog prefab can be had.
+	void ShowErrorDialog()
+	{
+		if (_errorDialog != null || _errors.Count == 0) return;
+		GameObject prefab = Resources.Load("2D/Prefab/Common/Panel_Common") as GameObject;
+		if (prefab == null) return;
+		ErrorWindow w = _errors.Peek();
+		GameObject obj = NGUITools.AddChild(gameObject, prefab);
+		obj.name = "Panel_Error";
+		_errorDialog = obj.GetComponent<PanelCommonDialog>();
+		_errorDialog.SetCommonDialog(CloseErrorWindow, PanelCommonDialog.TitleType.None, string.Empty, w.message, true, w.cancelText != null);
+		_errorDialog.SetOKButtonTxt(w.okText);
+		if (w.cancelText != null) _errorDialog.SetCancelButtonTxt(w.cancelText);
 	}
 
 	public static bool IsTutorial()

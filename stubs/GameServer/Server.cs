@@ -30,6 +30,12 @@ namespace GameServer
 			AddLogin();
 			AddMaster();
 			AddUser();
+			AddShop(dataDir);
+			AddFriend(dataDir);
+			AddPresent(dataDir);
+			AddProfile(dataDir);
+			AddAccount();
+			AddMisc(dataDir);
 		}
 
 		public void Add(string path, Handler h, bool open = false) { Handlers[path] = h; if (open) Open.Add(path); }
