@@ -8,8 +8,15 @@ public static class Scenes
 
 	public static void Register()
 	{
-		EngineDriver.RegisterScene(First, () => new GameObject("AppInit").AddComponent<AppInit>());
-		EngineDriver.RegisterScene("Map", () => Root("SeqMap", "SeqMap"));
+		EngineDriver.RegisterScene(First, () => Root("AppInit", "AppInit"));
+		EngineDriver.RegisterScene("Map", () => UIRoot("SeqMap"));
+		// sequences whose screens are not in the first commit
+		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", "SeqCompose"));
+		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", "SeqReward"));
+		EngineDriver.RegisterScene("Event", () => UIRoot("SeqEvent"));
+		foreach (string name in new[] { "Shop", "Present", "Friend", "Option" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		// until their sequences are built (issues 6, 8, 9)
+		foreach (string name in new[] { "Party", "Lottery", "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 	}
 
 	// A root object with the components named (by class name, as a saved scene holds them).
@@ -17,6 +24,19 @@ public static class Scenes
 	{
 		var go = new GameObject(name);
 		foreach (string c in components) go.AddComponent(c);
+		return go;
+	}
+
+	// NGUI's UI root with its camera and the dialogs' parent, holding the sequence's component.
+	static GameObject UIRoot(string sequence)
+	{
+		var go = Root("UI Root");
+		var cam = new GameObject("Camera");
+		cam.transform.parent = go.transform;
+		cam.AddComponent("Camera");
+		cam.AddComponent("UICamera");
+		new GameObject("Null_CommonDialog").transform.parent = go.transform;
+		go.AddComponent(sequence);
 		return go;
 	}
 }

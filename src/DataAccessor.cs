@@ -1436,9 +1436,10 @@ public class DataAccessor : MonoBehaviour
             {
                 dispatchServerData(result);
                 // The result of the entry parse replaces the API result, so a missing battleInfo
-                // turns an OK into ERR_BATTLE_ENTRY_FAILURE. The steps below still run in that
-                // case.
+                // turns an OK into ERR_BATTLE_ENTRY_FAILURE. Mended: the steps below no longer run
+                // then; they started the battle on the old enemy sets.
                 ret = processBattleEntry(result);
+                if (ret != DP_RESULT.OK) { resultCallBack(ret); return; }
 
                 // 受領可能なバトルの挑戦回数、連続回数を取得
                 QuestCurrent currentQuest = DataManager.quest.findCurrent(questID);
@@ -1489,9 +1490,10 @@ public class DataAccessor : MonoBehaviour
             if (ret == DP_RESULT.OK)
             {
                 dispatchServerData(result);
-                // Unlike questEntry, the parse result is not passed on, so raid entry reports the
-                // API result only.
-                processBattleEntry(result);
+                // Mended: the parse result is passed on as in questEntry; raid entry reported OK for a
+                // reply without a usable battleInfo and started the battle on the old enemy sets.
+                ret = processBattleEntry(result);
+                if (ret != DP_RESULT.OK) { resultCallBack(ret); return; }
 
                 DataManager.battle.drama = null;
                 if (result.ContainsKey("drama"))
@@ -1752,8 +1754,8 @@ public class DataAccessor : MonoBehaviour
             earning.recoverAP = int.Parse(result["recovery_val"].ToString());
         }
 
-        // AP given as a quest reward is taken off the money gain, so nowMoney shows only what the
-        // battle earned. This assumes AP is counted in player.money.
+        // AP given as a quest reward was taken off the money gain, as if AP were counted in
+        // player.money. Mended: AP is stamina, so nowMoney (below) is the money as it is.
         int ap = 0;
         if (result.ContainsKey ("quest_reward"))
         {
@@ -1776,14 +1778,15 @@ public class DataAccessor : MonoBehaviour
         int nowexp = DataManager.user.player.disp_exp;
         int nownx = DataManager.user.player.next_exp;
         // A next_exp of 0 is treated as 1 to avoid dividing by zero, and the ratios are capped at
-        // 1. Example: exp 150 with next 100 shows 1.0; exp 30 with next 0 shows 1.0.
+        // 1. Example: exp 150 with next 100 shows 1.0; exp 30 with next 0 shows 1.0. Mended:
+        // expToNext is 0 when next_exp is 0 (top level); it went negative.
         if (nownx == 0)
             nownx = 1;
         if (pn == 0)
             pn = 1;
         earning.nowExpRate = (float)nowexp / nownx;
         earning.prevExpRate = (float)pe / pn;
-        earning.expToNext = nownx - nowexp;
+        earning.expToNext = DataManager.user.player.next_exp == 0 ? 0 : nownx - nowexp;
         if (earning.nowExpRate > 1.0f)
             earning.nowExpRate = 1.0f;
         if (earning.prevExpRate > 1.0f)
@@ -1795,7 +1798,7 @@ public class DataAccessor : MonoBehaviour
         earning.nowCost = DataManager.user.player.costMax;
 
         earning.prevMoney = playerPrev.money;
-        earning.nowMoney = DataManager.user.player.money - ap; //探索によるおまけのAP分は除算する
+        earning.nowMoney = DataManager.user.player.money;
 
         int paramIndex = 0;
         // The party index is read at result time. The array size is main plus sub slots, and only

@@ -128,8 +128,8 @@ public class CharaResultInfo
         if(now.expRate > 1f){
             now.expRate = 1f;
         }
-        // Can be negative if exp exceeds next_exp.
-        expToNext       = cardNow.next_exp - cardNow.exp;
+        // Mended: the exp of this level (disp_exp, as the rate uses); the total exp made it negative.
+        expToNext       = cardNow.next_exp - cardNow.disp_exp;
         if(cardNow.skillid != null && cardNow.skillid.Length == 3){
             now.smeltSkillId = cardNow.skillid[2];
         }

@@ -41,7 +41,7 @@ public class PanelCommonDialog : MonoBehaviour
 		btn.name = name;
 		if (btn.GetComponents<Collider>().Length == 0) NGUITools.AddWidgetCollider(btn.gameObject);
 		UIEventListener.Get(btn.gameObject).onClick += onClick;
-		return btn.GetComponentInChildren<UILabel>();
+		return btn.GetComponentInChildren<UILabel>(true);
 	}
 
 	public void SetCommonDialog(Action<bool> callback, TitleType type, string title, string message, bool useOK, bool useCancel)

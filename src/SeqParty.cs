@@ -801,7 +801,7 @@ public class SeqParty : MonoBehaviour
         } else {
             int selectIdx = _partyManager.MainPartyIdx;
             // The main party index is stored locally before sending.
-            PlayerPrefs.SetInt("BattlePartyIdx", selectIdx);
+            PlayerPrefs.SetInt("BattlePartyIdx" + TalrorixPlugin.PlayerPref, selectIdx);
 
             SequenceManager.ShowProgressIcon(true);
             DataManager.accessor.setParties((res) => {

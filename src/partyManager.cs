@@ -270,9 +270,9 @@ public class PartyManager
 		"只显示★３",
 		"只显示★２",
 		"只显示★１",
+		Localization.instance.Get("ID_UI_FILTER_22"),	//サトリ除外
 		Localization.instance.Get("ID_UI_FILTER_20"),	//声优
 		Localization.instance.Get("ID_UI_FILTER_21"),	//绘师
-		Localization.instance.Get("ID_UI_FILTER_22"),	//サトリ除外
     };
 
 

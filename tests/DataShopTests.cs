@@ -1,11 +1,67 @@
 using Xunit;
+
+// Shop and stones through DataAccessor against the server stand-in.
 public class DataShopTests
 {
+	static DP_RESULT Call(System.Action<System.Action<DP_RESULT>> call) => GameRun.Wait(call);
+
 	[Fact]
-	public void Probe()
+	public void GoodsListIsCachedAndBuyingSpendsStones()
 	{
 		using var run = new GameRun();
 		run.Start();
-		Assert.NotNull(DataManager.user.player);
+		var acc = DataManager.accessor;
+		Assert.Equal(DP_RESULT.OK, Call(acc.checkShopItem));
+		Assert.Equal(2, DataManager.shop.list.Length);
+		// Within its validtime the list is answered at once: nothing is sent.
+		DP_RESULT cached = DP_RESULT.OK;
+		acc.checkShopItem(r => cached = r);
+		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, cached);
+
+		var p = DataManager.user.player;
+		int feathers = p.item[3], stones = p.soulStone;
+		Assert.Equal(DP_RESULT.OK, Call(cb => acc.purchaseShopItem(cb, 2, 2)));	// 2 x (3 feathers for 3 stones)
+		Assert.Equal(feathers + 6, DataManager.user.player.item[3]);
+		Assert.Equal(stones - 6, DataManager.user.player.soulStone);
+		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
+	}
+
+	[Fact]
+	public void StonePacksHistoryAndCount()
+	{
+		using var run = new GameRun();
+		run.Start();
+		var acc = DataManager.accessor;
+		var packs = GameRun.Wait<(DP_RESULT res, StoneShopInfo[] list)>(cb => acc.checkStoneItem((r, l) => cb((r, l))));
+		Assert.Equal(DP_RESULT.OK, packs.res);
+		Assert.Equal(new[] { "stone_5", "stone_60" }, System.Array.ConvertAll(packs.list, s => s.product_id));
+		Assert.Equal(DP_RESULT.OK, Call(acc.checkStoneList));
+		Assert.Equal(2, DataManager.shop.purchase.Length);
+		Assert.False(DataManager.user.purchaseHistory.verified);
+		run.Server.User.Stone += 7;
+		Assert.Equal(DP_RESULT.OK, Call(acc.GetSoulStone));
+		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
+	}
+
+	// The store stand-in answers unpaid: without the store's receipt no stone is bought; a paid one counts once.
+	[Fact]
+	public void StonePurchaseNeedsAPaidReceipt()
+	{
+		using var run = new GameRun();
+		run.Start();
+		var acc = DataManager.accessor;
+		int stones = DataManager.user.player.soulStone;
+		DP_RESULT Buy(string tid) => Call(cb => acc.stonePurchase(cb, true, tid, PurchasePlugin.GetReceipt(tid), PurchasePlugin.GetSignature(tid)));
+
+		Assert.NotEqual(DP_RESULT.OK, Buy("tx-unpaid"));
+		Assert.Equal(stones, DataManager.user.player.soulStone);
+		Assert.Equal(stones, run.Server.User.Stone);
+
+		PurchasePlugin.SetPurchaseForTest("tx-paid", "{\"productId\":\"stone_5\"}", "sig");
+		Assert.Equal(DP_RESULT.OK, Buy("tx-paid"));
+		Assert.Equal(stones + 5, DataManager.user.player.soulStone);
+		Assert.Equal(120, DataManager.user.purchaseHistory.month_total);
+		Assert.Equal(DP_RESULT.ERR_PURCHASE_ALREADY_INSERTED, Buy("tx-paid"));
+		Assert.Equal(stones + 5, run.Server.User.Stone);
 	}
 }

@@ -37,7 +37,7 @@ namespace GameServer
 		List<object> Give(List<object> gifts)
 		{
 			var cards = new List<object>();
-			var items = new List<object>();
+			var items = new List<string>();
 			bool money = false, stone = false;
 			foreach (Dictionary<string, object> g in gifts)
 			{
@@ -50,14 +50,17 @@ namespace GameServer
 					User.Items[key] = (User.Items.TryGetValue(key, out var n) ? UserState.Int(n) : 0) + val;
 					if (!items.Contains(key)) items.Add(key);
 				}
-				else if (kind >= 3 && kind <= 8) for (int i = 0; i < val; i++) cards.Add(NewCard(kind - 3, id));
+				else if (kind >= 3 && kind <= 8) for (int i = 0; i < val; i++) cards.Add(GiftCard(kind - 3, id));
 			}
 			var records = new List<object>();
 			if (money) records.Add(Record(Codes.USER_DATA, Codes.OVERRIDE, new Dictionary<string, object> { ["money"] = User.Player["money"] }));
 			if (stone) records.Add(Record(Codes.STONE_CNT, Codes.REPLACE, User.Stone));
-			if (items.Count > 0) records.Add(Record(Codes.ITEM_LIST, Codes.OVERRIDE, items.ConvertAll(k => (object)new Dictionary<string, object> { ["item_id"] = int.Parse((string)k), ["cnt"] = User.Items[(string)k] })));
-			if (cards.Count > 0) records.Add(Record(Codes.CARD_LIST, Codes.APPEND, cards));
-			if (cards.Count > 0) records.Add(Record(Codes.GET_CARD_ID, Codes.REPLACE, User.OwnedCards));
+			if (items.Count > 0) records.Add(Record(Codes.ITEM_LIST, Codes.OVERRIDE, items.ConvertAll(k => (object)new Dictionary<string, object> { ["item_id"] = int.Parse(k), ["cnt"] = User.Items[k] })));
+			if (cards.Count > 0)
+			{
+				records.Add(Record(Codes.CARD_LIST, Codes.APPEND, cards));
+				records.Add(Record(Codes.GET_CARD_ID, Codes.REPLACE, User.OwnedCards));
+			}
 			return records;
 		}
 
@@ -71,7 +74,7 @@ namespace GameServer
 		}
 
 		// A level-1 card of the user; a character also joins the ids the user has had.
-		Dictionary<string, object> NewCard(int type, int id)
+		Dictionary<string, object> GiftCard(int type, int id)
 		{
 			long idx = 0;
 			foreach (Dictionary<string, object> c in User.Cards) idx = Math.Max(idx, Convert.ToInt64(c["idx"]));
@@ -79,7 +82,7 @@ namespace GameServer
 			if (type == 0)
 			{
 				foreach (Dictionary<string, object> m in (List<object>)Master.Tables["charainfo"]["charainfo"])
-					if (UserState.Int(m["cid"]) == id) card["skillid"] = m["skillid"];
+					if (UserState.Int(m["cid"]) == id) { card["skillid"] = m["skillid"]; card["HP"] = m.GetValueOrDefault("hp", 0); card["ATK"] = m.GetValueOrDefault("atk", 0); }
 				if (!User.OwnedCards.Exists(x => UserState.Int(x) == id)) User.OwnedCards.Add(id);
 			}
 			User.Cards.Add(card);

@@ -30,6 +30,12 @@ namespace GameServer
 			AddLogin();
 			AddMaster();
 			AddUser();
+			AddQuest();
+			AddRaid();
+			AddMission();
+			AddCard();
+			AddGacha();
+			AddItem();
 			AddShop(dataDir);
 			AddFriend(dataDir);
 			AddPresent(dataDir);
@@ -72,7 +78,8 @@ namespace GameServer
 			if (ctx.Request.HasEntityBody)
 			{
 				using var rd = new StreamReader(ctx.Request.InputStream, Encoding.UTF8);
-				Request.ParsePairs(rd.ReadToEnd(), (k, v) => req.Form[k] = v);	// a WWWForm is urlencoded
+				// a WWWForm is urlencoded; a key sent again (a list: m0=1&m0=2) keeps each value, comma-joined
+				Request.ParsePairs(rd.ReadToEnd(), (k, v) => req.Form[k] = req.Form.TryGetValue(k, out var o) ? o + "," + v : v);
 			}
 			int status = 200;
 			byte[] body;

@@ -14,7 +14,6 @@ namespace GameServer
 		{
 			Data = data;
 			foreach (Dictionary<string, object> f in Friends) if (Int(f["lasttime"]) == 0) f["lasttime"] = Server.Now;
-			foreach (Dictionary<string, object> f in Helpers) if (Int(f["lasttime"]) == 0) f["lasttime"] = Server.Now;
 		}
 		public static UserState Load(string path) => new UserState((Dictionary<string, object>)Json.Parse(File.ReadAllText(path)));
 
@@ -36,7 +35,6 @@ namespace GameServer
 		public Dictionary<string, object> RepeatMissions => D("repeat_missions");	// mission id -> progress
 		public List<object> FinishedQuests => L("finished_quest");
 		public List<object> CoverList => L("cover_list");					// finished cover events
-		public List<object> Helpers => L("helpers");						// FriendInfo records of other players who lend a card
 		public List<object> Raids => L("raids");							// RaidInfo records plus the boss's "hp" left and "battle"
 		public Dictionary<string, object> RaidUser => D("raid_user");		// RAID_USER_DATA
 		public Dictionary<string, object> Battle;							// the battle entered and not yet reported: "qid" or "bid", "pt"
