@@ -8,33 +8,34 @@ public static class Scenes
 
 	public static void Register()
 	{
-		EngineDriver.RegisterScene(First, () => Root("AppInit", "AppInit"));
-		EngineDriver.RegisterScene("Map", () => UIRoot("SeqMap"));
+		EngineDriver.RegisterScene(First, () => Root("AppInit", typeof(AppInit)));
+		EngineDriver.RegisterScene("Map", () => UIRoot(typeof(SeqMap)));
 		// sequences whose screens are not in the first commit
-		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", "SeqCompose"));
-		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", "SeqReward"));
-		EngineDriver.RegisterScene("Event", () => UIRoot("SeqEvent"));
+		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", typeof(SeqCompose)));
+		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", typeof(SeqReward)));
+		EngineDriver.RegisterScene("Event", () => UIRoot(typeof(SeqEvent)));
 		foreach (string name in new[] { "Shop", "Present", "Friend", "Option" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		// until their sequences are built (issues 6, 8, 9)
-		foreach (string name in new[] { "Party", "Lottery", "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		foreach (string name in new[] { "Lottery", "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		PartyScene.Register();
 	}
 
-	// A root object with the components named (by class name, as a saved scene holds them).
-	static GameObject Root(string name, params string[] components)
+	// A root object with the project's components that the scene holds.
+	static GameObject Root(string name, params System.Type[] components)
 	{
 		var go = new GameObject(name);
-		foreach (string c in components) go.AddComponent(c);
+		foreach (System.Type c in components) go.AddComponent(c);
 		return go;
 	}
 
 	// NGUI's UI root with its camera and the dialogs' parent, holding the sequence's component.
-	static GameObject UIRoot(string sequence)
+	static GameObject UIRoot(System.Type sequence)
 	{
 		var go = Root("UI Root");
 		var cam = new GameObject("Camera");
 		cam.transform.parent = go.transform;
-		cam.AddComponent("Camera");
-		cam.AddComponent("UICamera");
+		cam.AddComponent<Camera>();
+		cam.AddComponent<UICamera>();
 		new GameObject("Null_CommonDialog").transform.parent = go.transform;
 		go.AddComponent(sequence);
 		return go;

@@ -232,6 +232,12 @@ public class PanelHome : MonoBehaviour {
 			if (item.type == BannerType.Mission) {
 				continue;
 			}
+			// Raid banner times always come from the raid info, not from the banner list
+			// entry, so they are taken before the visibility check below.
+			if( item.type == BannerType.RaidBoss ) {
+				item.start = DataManager.gameinfo.raid.event_start;
+				item.end = DataManager.gameinfo.raid.event_end;
+			}
 			// A start or end of 0 means that side is open. Otherwise the banner is shown only
 			// between start and end.
 			if( item.start > 0 && DataManager.getServerTime() < item.start ) {
@@ -256,10 +262,6 @@ public class PanelHome : MonoBehaviour {
 				if( DataManager.raid.listEnable ) {
 					item.name = "banner_MajinShurai_01";
 				}
-				// Raid banner times always come from the raid info, not from the banner list
-				// entry.
-				item.start = DataManager.gameinfo.raid.event_start;
-				item.end = DataManager.gameinfo.raid.event_end;
 			}
 
 			if( item.type == BannerType.SpecialQuest ) {
@@ -596,6 +598,7 @@ public class PanelHome : MonoBehaviour {
 						SequenceManager.SetErrorWindow(r => {}, 
 						                               Localization.instance.Get("ID_MSG_END_CHRONICLE"),
 						                               Localization.instance.Get("ID_UI_OK"), null);
+						_state = HomeState.Update;	// back to the map
 						return;
 					}
 
@@ -607,6 +610,7 @@ public class PanelHome : MonoBehaviour {
 							StrFormat.Replace(Localization.instance.Get("ID_MSG_NETWORK_ERROR_DESC3"),
 							                  new string[]{((int)ret).ToString()}),
 						                               Localization.instance.Get("ID_UI_OK"), null);
+						_state = HomeState.Update;
 						return;
 					}
 					
@@ -620,6 +624,7 @@ public class PanelHome : MonoBehaviour {
 										StrFormat.Replace(Localization.instance.Get("ID_MSG_NETWORK_ERROR_DESC3"),
 										                  new string[]{((int)res).ToString()}),
 								                               Localization.instance.Get("ID_UI_OK"), null);
+								_state = HomeState.Update;
 								return;
 							}
 							SequenceManager.ShowProgressIcon(false);

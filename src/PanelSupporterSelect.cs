@@ -453,7 +453,7 @@ public class PanelSupporterSelect : MonoBehaviour
 			&& _selectedBase._supporterCardIdx == cardInfo.idx )
 		{// 選択中
 			string text = "　";
-			_listItems[idx].SetSelectState( CardSelectState.SelectState.Selecting, text );
+			_listItems[idx].SetSelectState( CardSelectState.SelectState.Select, text );
 			selecting = true;
 		}
 		else if( _partyManager.IsExistSameCharaInSupporter( _curPartyIdx, charaId ) == true )

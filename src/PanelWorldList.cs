@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The list of worlds over the home map (the home's pull tab brings it in): a button for each world with released
-// areas, the shown world's off, "NEXT" on the world of the next main story. A tap opens that world.
+// areas, "NEXT" on the world of the next main story. A tap opens that world (the shown one: the list goes out).
 public class PanelWorldList : MonoBehaviour
 {
 	public enum SwipeState { In, Out }
@@ -35,13 +35,13 @@ public class PanelWorldList : MonoBehaviour
 		BringIn(worldId);
 	}
 
-	// Shows the list with the world shown now off.
+	// Shows the list, the shown world's name highlighted.
 	public void BringIn(int worldId)
 	{
 		gameObject.SetActive(true);
 		Swipe(SwipeState.In);
-		foreach (UIButton btn in _items.GetComponentsInChildren<UIButton>(true))
-			btn.isEnabled = btn.name != string.Format("World_{0:D2}", worldId);
+		string shown = string.Format("World_{0:D2}", worldId);
+		foreach (UILabel label in _items.GetComponentsInChildren<UILabel>(true)) label.color = label.name == shown ? Color.yellow : Color.white;
 	}
 
 	public void Swipe(SwipeState state)

@@ -390,9 +390,9 @@ public class SeqLottery
 						// エリアIDと場所IDを指定するならパラメータ付与
 						if (_execMode == ExecMode.AreaPlace) {
 							_lotteryURL += "?area="
-								+ SeqMap._currentAreaID
+								+ _areaID
 								+ "&place="
-								+ SeqMap._currentTownID
+								+ _placeID
 								;
 						}
 					}
@@ -454,11 +454,10 @@ public class SeqLottery
 		if (!SequenceManager.IsTutorial()) {
 			// バー選択画面の初期化
 			int worldID = 1;
-			// World 1 is the default for the general draw. With a real area ID, getAreaInfo is
-			// dereferenced without a null check.
+			// World 1 is the default for the general draw and for an unknown area.
 			if( _areaID != INVALID_AREAID ) {
 				daAreaInfo areaInfo = DataManager.map.getAreaInfo( _areaID );
-				worldID = areaInfo.worldId;
+				if( areaInfo != null ) worldID = areaInfo.worldId;
 			}
 			_panelSelectBar.Init( gameObject, worldID, _areaID, _placeID );
 			_panelSelectBar.Close();
@@ -985,8 +984,8 @@ public class SeqLottery
 				if( result == DP_RESULT.SUCCESS )
 				{
 					// A successful result with no new cards means an item exchange: it gets a
-					// notice and the web view is rebuilt. For a draw, this only logs an error and
-					// the state stays GachaCheck.
+					// notice and the web view is rebuilt. For a draw, this logs an error and goes
+					// back to the lottery screen.
 					if( SeqReward.GetCardListNum() > 0 ) {
 						Execute( isGacha );
 					} else {
@@ -1018,6 +1017,7 @@ public class SeqLottery
 							);
 						} else {
 							DebugUtils.LogError("가챠を引いたのに카드がなにも得られてません。");
+							InitLottery();
 						}
 					}
 				} else {
@@ -1163,7 +1163,8 @@ public class SeqLottery
 				      || itemType == "chara_rf"
 				      || itemType == "weapon_rf"
 				      || itemType == "weapon_ev"
-				      || itemType == "chara_lb" )
+				      || itemType == "chara_lb"
+				      || itemType == "weapon_sk" )
 				{
 					reward = WebRequestType.TokenCard;
 				} else {

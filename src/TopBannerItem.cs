@@ -1,11 +1,12 @@
 using UnityEngine;
 
 // A home banner with its own picture (prefab "2D/Prefab/Map/TopBanner_SimpleTex"): the blank banner until the
-// picture named by the banner is loaded; a tap sends SelectBanner(info) to the home.
+// picture named by the banner is loaded, with the picture's name; a tap sends SelectBanner(info) to the home.
 [RequireComponent(typeof(UIButton), typeof(BoxCollider))]
 public class TopBannerItem : MonoBehaviour
 {
 	public UITexture _texture;
+	public UILabel _name;
 
 	GameObject _target;
 	BannerInfo _info;
@@ -16,6 +17,7 @@ public class TopBannerItem : MonoBehaviour
 		_target = target;
 		_info = info;
 		_texture.mainTexture = dummyTex;
+		_name.text = info.name;
 		_loaded = string.IsNullOrEmpty(info.name);
 		if (!_loaded) AssetBundleManager.Get().LoadRequest(typeof(Texture2D), "Bundle/Banner", info.name);
 	}

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The card detail: from the party, the member's supporter (SupporterInfoController) and its detail window
+// (SupporterDetailController); from the supporter screen, the card's ability as a supporter (SupportAbilityController).
+public class PartyCardInfoTests
+{
+	[Fact]
+	public void TheDetailShowsTheSupporterAndItsAbility()
+	{
+		using var run = new GameRun();
+		PartyScreen.AddCard(run, 100, 6, 45);		// Ren, the Hero's supporter: another job, the same home
+		run.Server.User.Deck["supMainForm0"] = new List<object> { 100, -1, -1, -1 };
+		run.Start();
+		PartyScreen.Open();
+
+		PartyScreen.Tap("Info_1");
+		var info = Object.FindObjectOfType<SupporterInfoController>();
+		Assert.Equal("Ren", info._txtCharaName.text);
+		Assert.Equal("Lv. 45", info._txtLv.text);
+		Assert.Equal("未发动同职业加成", info._nonActiveAbiInfo.text);	// its job ability needs the Hero's job
+		PartyScreen.Tap("Btn_SupporterDetail");
+		var detail = Object.FindObjectOfType<SupporterDetailController>();
+		Assert.True(detail.IsWindowOpen());
+		Assert.Equal("Capital", detail._labelHome.text);
+		Assert.Equal("所属BONUS发动中", detail._labelHomeBonus.text);
+		float atk, hp;
+		PartyManager.GetSupParaUpRate(DataManager.user.player.GetCardInfoByIndex(100), true, out atk, out hp);
+		Assert.Equal("+" + (int)atk + "%", detail._labelAtk.text);
+		PartyScreen.Tap("Btn_SupporterDetail");		// a second tap closes it
+		Assert.False(detail.IsWindowOpen());
+		PartyScreen.Tap("Btn_Exit");
+		Assert.NotNull(Commands.Find("PartySlot_0"));
+
+		PartyScreen.Tap("Supporter_1");				// the supporter screen's member: its own ability as a supporter
+		PartyScreen.Tap("Info_1");
+		Assert.NotNull(Commands.Find("1_Ability_0002_T"));
+		Assert.Equal(DataManager.skill.get(2).name, Object.FindObjectOfType<SupportAbilityController>()._labelAbilityName.text);
+		PartyScreen.Tap("Btn_Exit");
+		EngineDriver.Step(30);
+		Assert.NotNull(Commands.Find("SupporterBase"));
+	}
+}
