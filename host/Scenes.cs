@@ -14,10 +14,12 @@ public static class Scenes
 		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", typeof(SeqCompose)));
 		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", typeof(SeqReward)));
 		EngineDriver.RegisterScene("Event", () => UIRoot(typeof(SeqEvent)));
-		foreach (string name in new[] { "Shop", "Present", "Friend", "Option" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		EngineDriver.RegisterScene("Option", () => UIRoot(typeof(SeqOption)));
 		// until their sequences are built (issues 6, 8, 9)
 		foreach (string name in new[] { "Lottery", "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		PartyScene.Register();
+		ItemScene.Register();
 	}
 
 	// A root object with the project's components that the scene holds.

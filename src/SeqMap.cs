@@ -209,6 +209,12 @@ public class SeqMap : MonoBehaviour
 		DataManager.accessor.questEntry(res => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) return;
+			if (res == DP_RESULT.ERR_DATA_MISMATCH && DataManager.user.player.staminaNow < DataManager.user.player.staminaMax)
+			{
+				// the server can't take the quest's AP: the recovery select, then the entry again
+				OpenRecoverSelect(PanelRecoverSelect.ItemUseType.Normal);
+				return;
+			}
 			if (res != DP_RESULT.OK)
 			{
 				SequenceManager.SetErrorWindow(ok => OnClickPartyCancel(),
@@ -258,6 +264,19 @@ public class SeqMap : MonoBehaviour
 	void RecoverSoulCancel()
 	{
 		OnClickPartyCancel();
+	}
+
+	// The recovery select (prefab "2D/Prefab/Map/Panel_RecoverSelect", made once): AP (Normal) or the soul (Raid).
+	void OpenRecoverSelect(PanelRecoverSelect.ItemUseType type)
+	{
+		PanelRecoverSelect panel = GetComponentInChildren<PanelRecoverSelect>(true);
+		if (panel == null)
+		{
+			panel = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Map/Panel_RecoverSelect") as GameObject).GetComponent<PanelRecoverSelect>();
+			panel.name = "Panel_RecoverSelect";
+		}
+		panel.Initialize(gameObject, type);
+		panel.BringIn();
 	}
 
 	void Recover(Action<Action<DP_RESULT>> call, DP_RESULT full, string fullMsg, bool enter)

@@ -1,0 +1,33 @@
+// A fighter behaviour (baseBehavior.mode): Base is slot 0, the AI modes fill the rows of
+// Constants._BehaviorModeArray, the ex modes are the scripted overrides (CharaBehavior.SetExBehaviorMode).
+public enum eBehaviorMode
+{
+	Base = 0,
+	Main,
+	Skill,
+	MoveToTarget,
+	MoveToEnemy,
+	MoveToPlayer,
+	MoveAlone,
+	MoveWrap,
+	MoveAvoid,
+	MoveWeak,
+	MoveGuard,
+	Wait,
+	AttackNear,
+	AttackLine,
+	AttackDragon,
+	SearchLine,
+	SaveField,
+	Heal,
+	Explosion,
+	JumpAttack,
+	JumpSkip,
+	Mutate,
+	ManaBreak,
+	ExAttack,
+	exAppearRight,
+	exResult,
+	exRunAway,
+	MAX,
+}
