@@ -27,7 +27,7 @@ public static class ItemScene
 		rs._tweenWindow.eventReceiver = sel;
 		rs._tweenWindow.callWhenFinished = "TweenEventReceiver";
 		window.gameObject.SetActive(false);
-		GameObject close = Blank(window, "Btn_Close");
+		GameObject close = Blank(window, "Btn_RecoverClose");
 		close.AddComponent<BoxCollider>();
 		close.AddComponent<UIButton>();
 		UIButtonMessage m = close.AddComponent<UIButtonMessage>();

@@ -17,9 +17,13 @@ public static class Scenes
 		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		EngineDriver.RegisterScene("Option", () => UIRoot(typeof(SeqOption)));
 		// until their sequences are built (issues 6, 8, 9)
-		foreach (string name in new[] { "Lottery", "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		foreach (string name in new[] { "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
+		HomeScene.Register();
 		PartyScene.Register();
+		LotteryScene.Register();
 		ItemScene.Register();
+		BattleScene.Register();
+		CasinoScene.Register();
 	}
 
 	// A root object with the project's components that the scene holds.

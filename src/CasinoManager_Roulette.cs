@@ -349,9 +349,14 @@ public class CasinoManager_Roulette : CasinoManager
 			else if(_valueUpRate != 0)
 			{
 				_rouletteUp[_hitRouletteIdx].SetActive(false);
-				// With a multiplier of 1, the hit slot's mark is hidden and at least one other
-				// non-limited slot shows a decoy mark. This loop ends only if such a slot exists.
-				while(true)
+				// With a multiplier of 1, the hit slot's mark is hidden and, if another non-limited
+				// slot exists, one of them shows a decoy mark.
+				bool hasDecoy = false;
+				for(int i = 0; i < _iconNum; i++)
+				{
+					hasDecoy |= _rouletteRewardList[i].limited == false && i != _hitRouletteIdx;
+				}
+				while(hasDecoy)
 				{
 					int rand = UnityEngine.Random.Range(0, 8);
 					if(_rouletteRewardList[rand].limited == false && rand != _hitRouletteIdx)

@@ -6,4 +6,5 @@ public class CasinoRewardData
 	public RewardData[] copper;
 	public int gold_time;
 	public int silver_time;
+	public int ticket_num;		// casino tickets (ItemCode.TICKET_03) an entry takes
 }

@@ -29,7 +29,7 @@ public class CasinoState : MonoBehaviour {
     /// 依存データの初期化
     /// </summary>
     public void Initialize() {
-        _tickeNumLabel.text = "0";
+        _tickeNumLabel.text = "0枚";
         _ticketNum = 0;
         _time = string.Empty;
         _isInfoOpen = false;

@@ -141,14 +141,14 @@ public class PanelItemList : MonoBehaviour {
                         else
                             effectInfo += Localization.instance.Get("ID_DESC_GUTS_01");
                         // Usable items go to the confirm-use dialog. Unusable ones get an info
-                        // dialog that shows the gauge as full (max/max).
+                        // dialog that shows the gauge as it is (now/max). Mended: it showed max/max.
                         if (item.IsUseable()) {
                             this.UseRecoverItem(item, effectInfo);
                         }
                         else {
                             if (itemCode == ItemCode.STAMINA_01 || itemCode == ItemCode.STAMINA_02 || itemCode == ItemCode.STAMINA_03) {
                                 int _paramAPMax = DataManager.user.player.staminaMax;
-                                effectInfo += StrFormat.Replace(Localization.instance.Get("ID_MSG_CUR_AP"), _paramAPMax.ToString(), _paramAPMax.ToString());
+                                effectInfo += StrFormat.Replace(Localization.instance.Get("ID_MSG_CUR_AP"), DataManager.user.player.staminaNow.ToString(), _paramAPMax.ToString());
                                 // DataManager.cover is read here without a null check. STAMINA_02
                                 // is only listed when cover exists, so this relies on that filter.
                                 if (itemCode == ItemCode.STAMINA_02 && DataManager.cover.feverMode == FeverType.None)
@@ -470,7 +470,7 @@ public class PanelItemList : MonoBehaviour {
             else {
                 string ret = Localization.instance.Get("ID_MSG_ONE_MORE_SELECT");
                 if (res == DP_RESULT.ERR_ITEM_FEVER_FINISHED) {
-                    ret = Localization.instance.Get("ID_MSG_ONE_MORE_SELECT");
+                    ret = Localization.instance.Get("ID_MSG_END_OF_FEVER_TIME"); // mended: was the default key
                 }
                 SequenceManager.SetErrorWindow((isOK) => {
                     DebugUtils.Assert(this != null, Localization.instance.Get("ID_DEBUG_LABMDA"));

@@ -13,6 +13,7 @@ public class SeqCasino : MonoBehaviour {
         kSceneLoadWait = 0,
 		kCasinoResourceLoadWait,
 		kCasinoEndWait,
+		kCasinoEnd,
 	};
 
 	/// <summary>
@@ -78,6 +79,7 @@ public class SeqCasino : MonoBehaviour {
         case CasinoSeq.kCasinoEndWait:
 			if(_casinoManager.isCasinoFinish() == true){
 				NextScene();
+				_casinoSeq = CasinoSeq.kCasinoEnd;
 			}
 			break;
 		}

@@ -4,8 +4,7 @@ using UnityEngine;
 // The home sequence ("Map"), on the scene's UI root: the world map (PanelHome with its map and world list), the main
 // menu, quick info and the status header; an area's places, each with its quest list (PanelQuestDigest). It acts on
 // the home's state, opens the party check for a chosen quest, enters the quest ("Battle") when the party is decided,
-// and answers the recovery panel. It makes the panels from their prefabs and joins what the saved prefabs join:
-// the references between panels, the parts of arrays, the buttons and their messages.
+// and answers the recovery panel.
 public class SeqMap : MonoBehaviour
 {
 	public enum MapType { World, Area }
@@ -24,10 +23,9 @@ public class SeqMap : MonoBehaviour
 	MapTextureManager _texManager;
 	PanelHome _home;
 	PanelMainMenu _menu;
-	PanelQuickInfo _quickInfo;
 	PanelQuestDigest _questDigest;
 	GameObject _area;		// the area's places
-	Component _partyCheck;	// PanelPartyCheck, called by name until it is in the build
+	PanelPartyCheck _partyCheck;
 	int _partyIdx;
 
 	void Start()
@@ -43,9 +41,9 @@ public class SeqMap : MonoBehaviour
 		SoundManager.GetBgmPlayer().Play("BGM_HOME");
 		_texManager = new MapTextureManager();
 		NGUITools.AddChild(gameObject).AddComponent<PanelUserInfo>().name = "Panel_UserInfo";
-		_menu = CreateMainMenu();
-		_quickInfo = CreateQuickInfo();
-		_questDigest = CreateQuestDigest();
+		_menu = Panel<PanelMainMenu>("Panel_MainMenu");
+		Panel<PanelQuickInfo>("Panel_QuickInfo");
+		_questDigest = Panel<PanelQuestDigest>("Panel_QuestDigest");
 
 		QuestDigest quest = DataManager.quest.findDigest(_selectedQuestId);
 		if (quest != null)
@@ -91,7 +89,7 @@ public class SeqMap : MonoBehaviour
 		CloseArea();
 		_currentMapType = MapType.World;
 		if (_home != null) _home.DestroyWorldMap();
-		_home = CreateHome();
+		_home = Panel<PanelHome>("Panel_Home");
 		_home.Initialize();
 		_menu.StandBy();
 	}
@@ -113,11 +111,11 @@ public class SeqMap : MonoBehaviour
 		_currentWorldID = area.worldId;
 		_area = NGUITools.AddChild(gameObject);
 		_area.name = "Panel_Area";
-		Label(Child(_area, 0), "Label_AreaName", area.name);
+		Line("Label_AreaName", area.name, 0);
 		int row = 1;
 		foreach (daPlaceInfo place in area.places)
-			if (place.enable) Button(Child(_area, row++), string.Format("Place_{0:D4}", place.placeId), place.name, gameObject, "SelectPlace");
-		Button(Child(_area, row), "Btn_Back", "Back", gameObject, "BackToWorld");
+			if (place.enable) Line(string.Format("Place_{0:D4}", place.placeId), place.name, row++, "SelectPlace");
+		Line("Btn_Back", "Back", row, "BackToWorld");
 		_menu.StandBy();
 		SequenceManager.FinishTransition();
 		if (placeId >= 0) OpenPlace(placeId);
@@ -180,22 +178,9 @@ public class SeqMap : MonoBehaviour
 	{
 		_selectedQuestId = quest.quest_id;
 		_questDigest.Dismiss();
-		GameObject go = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Map/Panel_PartyCheck") as GameObject);
-		go.name = "Panel_PartyCheck";
-		_partyCheck = go.GetComponent("PanelPartyCheck");
-		if (_partyCheck == null)
-		{
-			Debug.LogWarning("[Map] PanelPartyCheck is not in the build; quest " + quest.quest_id + " waits for OnClickPartyDecide");
-			Destroy(go);
-			return;
-		}
-		PartyCheck("Initialize", _texManager, gameObject, quest, null);
-		PartyCheck("BringIn");
-	}
-
-	void PartyCheck(string method, params object[] args)
-	{
-		if (_partyCheck != null) _partyCheck.GetType().GetMethod(method).Invoke(_partyCheck, args);
+		_partyCheck = Panel<PanelPartyCheck>("Panel_PartyCheck");
+		_partyCheck.Initialize(_texManager, gameObject, quest, null);
+		_partyCheck.BringIn();
 	}
 
 	// The party check's start: the quest entry with that party, then the battle.
@@ -230,7 +215,7 @@ public class SeqMap : MonoBehaviour
 	void OnClickPartyCancel()
 	{
 		_selectedQuestId = -1;
-		PartyCheck("Dismiss");
+		if (_partyCheck != null) _partyCheck.Dismiss();
 		_partyCheck = null;
 		_questDigest.BringIn();
 	}
@@ -289,155 +274,32 @@ public class SeqMap : MonoBehaviour
 				SequenceManager.SetErrorWindow(ok => OnClickPartyCancel(),
 					Localization.instance.Get(res == full ? fullMsg : "ID_MSG_CANT_AP_RECOVER_BY_ITEM"), Localization.instance.Get("ID_UI_OK"));
 			else if (enter) OnClickPartyDecide(_partyIdx);
-			else PartyCheck("BringIn");
+			else if (_partyCheck != null) _partyCheck.BringIn();
 		});
 	}
 
-	// ---- the panels, as their prefabs are made
-
-	PanelHome CreateHome()
+	// A panel made from its Map prefab under the UI root.
+	T Panel<T>(string prefab) where T : Component
 	{
-		GameObject go = Prefab("Panel_Home");
-		PanelHome home = go.GetComponent<PanelHome>();
-		PanelHomeMap map = home._panelMap;
-		map.name = "Panel_HomeMap";
-		map._panelHome = home;
-		map._mapTex = map.GetComponent<UITexture>();
-		map._nullAreaIcon = map.gameObject;
-		home._panelWorldList.name = "Panel_WorldList";
-		home._nullEventBanner.sorted = true;
-		home._nullEventBanner.columns = 1;
-		home._presentNumIcon.transform.parent = home._presentIcon.transform;
-		home._presentNum.transform.parent = home._presentNumIcon.transform;
-		home._presentAnim.transform.parent = home._presentIcon.transform;
-		Button(home._presentIcon.gameObject, "Btn_Present", null, go, "SelectPresent");
-		Button(Child(go, 1), "Btn_WorldList", "World", go, "SelectPullTab");
-		Button(Child(go, 2), "Btn_Information", "Info", go, "OnTapInformation");
-		go.SetActive(true);
-		return home;
+		GameObject go = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Map/" + prefab) as GameObject);
+		go.name = prefab;
+		return go.GetComponent<T>();
 	}
 
-	PanelMainMenu CreateMainMenu()
+	// A line of the area's list: a label, and a button when func is given (a tap sends func(line) here).
+	GameObject Line(string name, string text, int row, string func = null)
 	{
-		GameObject go = Prefab("Panel_MainMenu");
-		PanelMainMenu menu = go.GetComponent<PanelMainMenu>();
-		SpringPosition spring = go.GetComponent<SpringPosition>();
-		spring.eventReceiver = go;
-		spring.callWhenFinished = "DoneSpringPosition";
-		menu._menuButtons = new UIButton[(int)PanelMainMenu.MainMenuType.Max];
-		for (int i = 0; i < menu._menuButtons.Length; i++)
-		{
-			string type = ((PanelMainMenu.MainMenuType)i).ToString();
-			menu._menuButtons[i] = Button(Child(menu._nullItems, i), "Btn_" + type + "_" + i, type, go, "SelectMenu").GetComponent<UIButton>();
-		}
-		menu._lotteryNum.transform.parent = menu._lotteryCounter.transform;
-		menu._friendReqNum.transform.parent = menu._friendReqCounter.transform;
-		menu._lotteryCounter.transform.parent = menu._menuButtons[(int)PanelMainMenu.MainMenuType.Lottery].transform;
-		menu._friendReqCounter.transform.parent = menu._menuButtons[(int)PanelMainMenu.MainMenuType.Friend].transform;
-		menu._shopSaleIcon.transform.parent = menu._menuButtons[(int)PanelMainMenu.MainMenuType.Shop].transform;
-		Button(menu._pullTab.gameObject, "Btn_MenuTab", "Menu", go, "OnTapPullTab");
-		go.SetActive(true);
-		return menu;
-	}
-
-	PanelQuickInfo CreateQuickInfo()
-	{
-		GameObject go = Prefab("Panel_QuickInfo");
-		PanelQuickInfo qi = go.GetComponent<PanelQuickInfo>();
-		GameObject panel = qi._tweenPanel.gameObject;
-		panel.name = "Panel_Info";
-		qi._tweenPanel.eventReceiver = go;
-		qi._tweenPanel.callWhenFinished = "TweenEventReceiver";
-		qi._gameInfo.name = "Panel_GameInfo";
-		qi._panelMission = new PanelMissionBase[2];
-		for (int i = 0; i < qi._panelMission.Length; i++)
-		{
-			PanelMissionBase mission = NGUITools.AddChild(panel).AddComponent<PanelMissionBase>();
-			mission.name = i == 0 ? "Panel_MissionNormal" : "Panel_MissionEvent";
-			mission._missionType = (MissionType)i;
-			mission.gameObject.SetActive(false);
-			qi._panelMission[i] = mission;
-		}
-		PanelPlayerInfo pi = qi._playerInfo;
-		pi.name = "Panel_PlayerInfo";
-		pi.transform.parent = panel.transform;
-		pi._nullPanel = NGUITools.AddChild(pi.gameObject);
-		string[] nums = { "Num_Stone", "Num_Gold", "Num_Coin", "Num_Ring", "Num_Card", "Num_RestExp", "Info_RankUp" };
-		UILabel[] labels = new UILabel[nums.Length];
-		for (int i = 0; i < nums.Length; i++) labels[i] = Label(Child(pi._nullPanel, i), nums[i], string.Empty).GetComponent<UILabel>();
-		pi._itemNum = new UILabel[] { labels[0], labels[1], labels[2], labels[3] };
-		pi._ownCardNum = labels[4];
-		pi._restExpVal = labels[5];
-		pi._infoRankUp = labels[6];
-		qi._tabEventMission.transform.parent = panel.transform;
-		Button(qi._tabEventMission.gameObject, "Tab_MissionEvent", "Event", go, "OnTapTab");
-		Button(Child(panel, 1), "Tab_MissionNormal", "Missions", go, "OnTapTab");
-		Button(Child(panel, 2), "Tab_PlayerInfo", "Player", go, "OnTapTab");
-		Button(Child(panel, 3), "Btn_Close", "Close", go, "OnTapClose");
-		Button(qi._fadeBG, "Btn_FadeBG", null, go, "OnTapBG");
-		Button(qi._btnPresent.gameObject, "Btn_InfoPresent", null, go, "SelectPresent").SetActive(false);
-		qi._nullPresentNum.transform.parent = qi._btnPresent.transform;
-		qi._presentNum.transform.parent = qi._nullPresentNum.transform;
-		qi._presentAnim.transform.parent = qi._btnPresent.transform;
-		Button(qi._openPlayerData, "Btn_PlayerData", "Data");
-		Button(qi._openMissionData, "Btn_Missions", "Missions");
-		go.SetActive(true);
-		return qi;
-	}
-
-	PanelQuestDigest CreateQuestDigest()
-	{
-		GameObject go = Prefab("Panel_QuestDigest");
-		PanelQuestDigest qd = go.GetComponent<PanelQuestDigest>();
-		Transform panel = qd._nullPanel.transform;
-		qd._placeName.transform.parent = panel;
-		qd._dragPanel.transform.parent = panel;
-		qd._listGrid.transform.parent = qd._dragPanel.transform;
-		qd._listGrid.sorted = true;
-		Button(Child(qd._nullPanel, 1), "Btn_CloseQuests", "Close", go, "Close");
-		qd._nullPanel.SetActive(false);
-		go.SetActive(true);
-		return qd;
-	}
-
-	// An instance of a Map prefab under the UI root, inactive until its parts are joined.
-	GameObject Prefab(string name)
-	{
-		GameObject go = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Map/" + name) as GameObject);
-		go.name = name;
-		go.SetActive(false);
-		return go;
-	}
-
-	static GameObject Child(GameObject parent, int row)
-	{
-		GameObject go = NGUITools.AddChild(parent);
-		go.transform.localPosition = new Vector3(0f, -60f * row, 0f);
-		return go;
-	}
-
-	// Names go and gives it the caption text (null: none).
-	static GameObject Label(GameObject go, string name, string text)
-	{
-		go.name = name;
-		if (text == null) return go;
-		UILabel label = go.GetComponent<UILabel>();
-		if (label == null) label = go.AddComponent<UILabel>();
+		UILabel label = NGUITools.AddChild(_area).AddComponent<UILabel>();
+		label.name = name;
 		label.text = text;
-		return go;
-	}
-
-	// The same, as a button; with func a tap sends func(go) to target, as a saved UIButtonMessage does.
-	static GameObject Button(GameObject go, string name, string text, GameObject target = null, string func = null)
-	{
-		Label(go, name, text);
-		if (go.GetComponent<UIButton>() == null) go.AddComponent<UIButton>();
-		if (go.GetComponent<Collider>() == null) NGUITools.AddWidgetCollider(go);
-		if (func == null) return go;
-		UIButtonMessage msg = go.AddComponent<UIButtonMessage>();
-		msg.target = target;
+		label.transform.localPosition = new Vector3(0f, -60f * row, 0f);
+		if (func == null) return label.gameObject;
+		label.gameObject.AddComponent<UIButton>();
+		NGUITools.AddWidgetCollider(label.gameObject);
+		UIButtonMessage msg = label.gameObject.AddComponent<UIButtonMessage>();
+		msg.target = gameObject;
 		msg.functionName = func;
-		return go;
+		return label.gameObject;
 	}
 
 	// The number after the last '_' of an object's name.

@@ -1,11 +1,5 @@
 public class baseBehavior
 {
-    /// ビヘイビアサフィックス
-    public enum eBehaviorMode {
-        Base		= 0,	///< 基底クラス
-        Main		= 1,	///< メイン
-    };
-
 #region Member Variable
 
 	/// ビヘイビアモード
@@ -163,7 +157,7 @@ public class baseBehavior
 				}
 				if( _ctr > 2.0f ){
 					if( !_chara.isStatePlaying( eCharaState.Dead ) ){
-						_battleManager.deleteCharaBehavior( _chara );
+						_battleManager.deleteCharaBehavior( _chara, false );
 						return true;
 					}
 				}
@@ -179,7 +173,7 @@ public class baseBehavior
 				}
 				if( _ctr > 5.0f ){
 					if( !_chara.isStatePlaying( eCharaState.Dead ) ){
-						_battleManager.deleteCharaBehavior( _chara );
+						_battleManager.deleteCharaBehavior( _chara, false );
 						return true;
 					}
 				}
@@ -219,7 +213,7 @@ public class baseBehavior
 				}else if( !GroundManager.isInboundX( _charaTransform.position ) ){
 					// An out-of-bounds fighter keeps walking toward _moveTarget and only reports
 					// handled once it is back inside the field.
-					_chara.MoveTo( _chara._moveTarget );
+					_chara.MoveTo( _chara._moveTarget, false );
 					if( GroundManager.isInboundX( _charaTransform.position ) ){
 						return true;
 					}
@@ -331,7 +325,7 @@ public class baseBehavior
 			}
 
 			_AdjustMemberList.Clear();
-			_battleManager.GetMemberList( _AdjustMemberList, eCharaType.ALL, true, false, true	);
+			_battleManager.GetMemberList( _AdjustMemberList, eCharaType.ALL, true, false, true, false	);
 
 			float bodywide = _charaBattleParam.bodyRadius;
 			float dt = BattleManager.GetDeltaTime();

@@ -22,6 +22,13 @@ public class charaParameter
 	public int master_flag;				// 1: can not be a compose base, 2: can not be a material, 4: its weapon can not evolve
 	public string voice_artist;
 	public string illustrator;
+	// Battle stats (BattleParam): level-1 HP and attack, used where no card or enemy entry gives them.
+	public int hp;
+	public int atk;
+	public int gender;					// GENDER_TYPE: the body kind
+	public int weak;					// WEAK_FLAG mask
+	public int hpflag;					// 0: normal, 1: boss, 2: big boss (holds the boss line, isn't pushed)
+	public int[] pattern;				// boss pattern ids of the master "bossinfo"
 
 	public int GetRarityIndex() { return CardInfo.GetRarityIndex(rarity); }
 }

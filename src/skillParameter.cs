@@ -8,4 +8,6 @@ public class skillParameter
 	public float param0, param1, param2, param3, param4, param5, param6;
 	public int iParam0;
 	public long flag;
+	public int skilltype = -1;			// SKILL_TYPE of an active skill; -1: none
+	public int cost;					// mana the skill takes
 }

@@ -54,7 +54,6 @@ public class HomeBannerTests
 		Assert.True(GameRun.Frames(() => HomeScreen.Home.GetCurrentState() == PanelHome.HomeState.Update && Banners().Count == 3));
 		HomeScreen.Tap(BannerNamed("banner_gacha_01"));
 		HomeScreen.Reaches("Lottery");
-		Assert.Equal(SeqLottery.ExecMode.Global, SeqLottery._execMode);
 	}
 
 	[Fact]

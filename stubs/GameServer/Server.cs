@@ -42,6 +42,7 @@ namespace GameServer
 			AddProfile(dataDir);
 			AddAccount();
 			AddMisc(dataDir);
+			AddCasino();
 		}
 
 		public void Add(string path, Handler h, bool open = false) { Handlers[path] = h; if (open) Open.Add(path); }

@@ -1,0 +1,265 @@
+// The "Battle" scene and the battle screen's prefabs, as the saved scene and prefabs hold them: the groups that the
+// battle finds by name, the managers, the field camera (MainCamera) over the ground collider (tagged Ground), the UI
+// root with its camera and the InterfaceManager's panels, and the buttons sending what the scene's UIButtonMessages
+// send. The battle classes are added by name and wired by field name until they join the host's build.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+public static class BattleScene
+{
+	const int UILayer = 9;
+
+	// Whether the battle classes are in the game's build yet; until then the scene stays empty.
+	static bool Ready => Type.GetType("BattleManager, Game") != null;
+
+	public static void Register()
+	{
+		EngineDriver.RegisterScene("Battle", Build);
+		if (Ready) Prefabs();
+	}
+
+	static void Build()
+	{
+		if (!Ready) { new GameObject("SeqBattle"); return; }
+		foreach (string g in new[] { "Group_Chara", "Group_Enemy", "Group_Bullet", "Group_Other", "Group_Effect" }) new GameObject(g);
+
+		// the field: the ground under the 6x3 grid of 1.5 cells, one column more on each side
+		GameObject field = new GameObject("Field");
+		GameObject ground = Node(field.transform, "Ground");
+		ground.tag = "Ground";
+		BoxCollider box = ground.AddComponent<BoxCollider>();
+		box.center = new Vector3(4.5f, -0.05f, 2.25f);
+		box.size = new Vector3(12f, 0.1f, 4.5f);
+
+		// the UI: root, camera and the InterfaceManager's panels
+		GameObject uiRoot = new GameObject("UI Root");
+		uiRoot.SetActive(false);	// woken once wired
+		uiRoot.AddComponent<NGUIRootCustom>();
+		GameObject uiCamObj = Node(uiRoot.transform, "Camera");
+		Camera uiCam = uiCamObj.AddComponent<Camera>();
+		uiCam.orthographic = true;
+		uiCam.orthographicSize = 1f;
+		uiCam.depth = 1f;
+		uiCam.cullingMask = 1 << UILayer;
+		uiCamObj.transform.localPosition = new Vector3(0f, 0f, -10f);
+		uiCamObj.AddComponent<UICamera>();
+
+		GameObject im = Node(uiRoot.transform, "InterfaceManager");
+		GameObject gui = Node(im.transform, "PanelBattleGUI");
+		Component pg = gui.AddComponent("PanelBattleGUI");
+		Set(pg, "_guiCam", uiCam);
+		Nest(gui, "_battleGuiRoot", "_txtWaveInfo", "_nullBossWarning", "_pauseButton", "_autoButton", "_fastButton", "_rangeButton", "_skillButton");
+		Nest(gui, "_fastButton", "_fastSpriteBase", "_fastSpriteLabel");
+		Nest(gui, "_autoButton", "_autoSpriteBase", "_autoSpriteLabel");
+		Button(Obj(pg, "_pauseButton"), "Btn_Pause", gui, "OnPauseButton");
+		Button(Obj(pg, "_autoButton"), "Btn_Auto", gui, "OnAutoPlayButton");
+		Button(Obj(pg, "_fastButton"), "Btn_Fast", gui, "OnFastPlayButton");
+		Transform[] treasurePos = new Transform[4];
+		for (int i = 0; i < treasurePos.Length; i++) {
+			treasurePos[i] = Node(Obj(pg, "_nullTreasure").transform, "TreasurePos" + i).transform;
+			treasurePos[i].localPosition = new Vector3(-300f + 60f * i, 280f, 0f);
+		}
+		Set(pg, "_treasurePos", treasurePos);
+		Set(pg, "_panelResultWin", Prefab("2D/Prefab/Battle/Panel_ResultWin"));
+		Set(pg, "_panelResultLose", Prefab("2D/Prefab/Battle/Panel_ResultLose"));
+		Set(pg, "_panelResultCasino", Prefab("2D/Prefab/Battle/Panel_ResultCasino"));
+
+		GameObject info = Node(im.transform, "PanelCharaInfo");
+		Component pci = info.AddComponent("PanelCharaInfo");
+		Nest(info, "_nullContent", "_texFace", "_txtName", "_txtHP", "_txtSkill");
+		Obj(pci, "_flickCollider").name = "FlickCollider";
+		UITweener tween = (UITweener)Get(pci, "_tweener");
+		tween.enabled = false;
+		tween.duration = 0.2f;
+		info.SetActive(false);	// slid in with the first member
+		Button(Obj(pg, "_skillButton"), "Btn_Skill", info, "OnSkillButton");
+		Button(Obj(pg, "_rangeButton"), "Btn_Range", info, "OnRangeButton");
+
+		Node(im.transform, "PanelManaGage").AddComponent("PanelManaGage");
+		Node(im.transform, "CharaTexManager").AddComponent("CharaTexManager");
+		Component drag = Node(im.transform, "DragMarker").AddComponent("DragMarker");
+		Set(drag, "_ground", box);
+		Component imc = im.AddComponent("InterfaceManager");
+		Nest(im, "_tips", "_txtTips");
+		Nest(im, "_timeCounter", "_timeBase", "_txtTime");
+		SetLayer(uiRoot.transform, UILayer);
+
+		// the field camera, with the UI camera for its conversions
+		GameObject camObj = new GameObject("Main Camera");
+		camObj.SetActive(false);
+		camObj.tag = "MainCamera";
+		Camera cam = camObj.AddComponent<Camera>();
+		cam.cullingMask = ~(1 << UILayer);
+		camObj.transform.position = new Vector3(4.5f, 9f, -6f);
+		camObj.transform.LookAt(new Vector3(4.5f, 0f, 2.25f));
+		Set(camObj.AddComponent("CameraManager"), "m_GuiCamera", uiCam);
+
+		// the managers
+		GameObject managers = new GameObject("BattleManager");
+		managers.SetActive(false);
+		managers.AddComponent("BattleManager");
+		managers.AddComponent("PlayerManager");
+		Component em = managers.AddComponent("EnemyManager");
+		WarningSigns(em, field.transform);
+		Component gm = managers.AddComponent("GroundManager");
+		Set(gm, "_bgBaseColor", Color.white);
+		Set(gm, "_bgWarnColor", Color.red);
+		managers.AddComponent("BattleEffectManager");
+
+		camObj.SetActive(true);
+		managers.SetActive(true);
+		uiRoot.SetActive(true);
+	}
+
+	// The enemies' warning signs: one a row where the walkers come in, then one a cell for those falling, then one a
+	// cell for those dashing in.
+	static void WarningSigns(Component em, Transform parent)
+	{
+		FieldInfo f = em.GetType().GetField("_warningWork");
+		Array work = (Array)f.GetValue(em);
+		Type t = f.FieldType.GetElementType();
+		int depth = 3, width = 6;
+		for (int i = 0; i < work.Length; i++) {
+			GameObject sign = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Effect/Prefab/BtEffect_Warning"));
+			sign.name = "Warning" + i;
+			sign.transform.SetParent(parent, false);
+			int cell = i < depth ? -1 : (i - depth) % (depth * width);
+			sign.transform.position = cell < 0 ? new Vector3(-0.75f, 0f, (i + 0.5f) * 1.5f) : new Vector3((cell % width + 0.5f) * 1.5f, 0f, (cell / width + 0.5f) * 1.5f);
+			sign.SetActive(false);
+			object w = Activator.CreateInstance(t);
+			t.GetField("_obj").SetValue(w, sign);
+			work.SetValue(w, i);
+		}
+	}
+
+	static void Prefabs()
+	{
+		// the overhead gauge: the HP bars in the base, the gem in its frame, its widgets in depth order
+		GameObject gage = Prefab("2D/Prefab/Battle/StatusGage");
+		Component sg = gage.AddComponent("StatusGage");
+		Nest(gage, "_objGageBase", "_sprFrame", "_nullGageDamage", "_nullGageHP", "_nullJem", "_nullOtherIcon");
+		Nest(gage, "_nullGageHP", "_sprHP");
+		Nest(gage, "_nullJem", "_sprJemFrame", "_sprJem", "_nullNoSkill");
+		Nest(gage, "_nullOtherIcon", "_sprIconCase", "_sprIconCaseEffect", "_sprIcon");
+		string[] widgets = { "_sprFrame", "_sprHP", "_sprJemFrame", "_sprJem", "_sprGuest", "_sprIconCase", "_sprIconCaseEffect", "_sprIcon" };
+		Set(sg, "_widgetList", Widgets(sg, widgets));
+		// the floating damage numbers and status badges over it
+		foreach (string name in new[] { "TxtDamage", "TxtDamageSystemFont" }) {
+			Component txt = Prefab("2D/Prefab/Battle/" + name).AddComponent("TxtDamage");
+			Set(txt, "_dispTime", 1f);
+			Set(txt, "_wigetList", Widgets(txt, "_damageTxt", "_iconSprite", "_weakTxt", "_weakCase"));
+		}
+		foreach (string name in new[] { "StatusMessage", "StatusMessage_Invalid" }) {
+			Component msg = Prefab("2D/Prefab/Battle/" + name).AddComponent("StatusMessage");
+			Set(msg, "_wigetList", Widgets(msg, "_baseSprite", "_baseText", "_iconSprite"));
+		}
+
+		GameObject win = Prefab("2D/Prefab/Battle/Panel_ResultWin");
+		win.AddComponent("PanelResultWin");
+		Button(Child(win.transform, "Btn_ResultNext"), null, win, "OnTap");
+		Nest(win, "_nullFriend", "_txtFriend");
+		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendOffer"), null, win, "OnFriendOffer");
+		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendCancel"), null, win, "OnFriendCancel");
+
+		GameObject lose = Prefab("2D/Prefab/Battle/Panel_ResultLose");
+		lose.AddComponent("PanelResultLose");
+		Button(Find(lose.transform, "_btnContinue").gameObject, "Btn_Continue", lose, "OnContinue");
+		Button(Find(lose.transform, "_btnGiveUp").gameObject, "Btn_GiveUp", lose, "OnGiveUp");
+
+		GameObject casino = Prefab("2D/Prefab/Battle/Panel_ResultCasino");
+		casino.AddComponent("PanelResultCasino");
+		Button(Child(casino.transform, "Btn_ResultCasino"), null, casino, "OnTap");
+
+		GameObject bonus = Prefab("2D/Prefab/Battle/Panel_WaveBonus");
+		bonus.AddComponent("PanelWaveBonus");
+		Button(Child(bonus.transform, "Btn_WaveBonus"), null, bonus, "OnTap");
+
+		Prefab("2D/Prefab/Battle/Panel_WaveInfo").AddComponent("PanelWaveInfo");
+		GameObject pilica = Prefab("2D/Prefab/Battle/Panel_PilicaHelp");
+		pilica.AddComponent("PanelPilicaHelp");
+		Nest(pilica, "_pilica", "_txtMsg");
+	}
+
+	static GameObject Prefab(string path)
+	{
+		return Resources.Load(path) as GameObject;
+	}
+
+	// A new object under parent that fills the serialized fields of what is added to it, as a prefab's object does.
+	static GameObject Child(Transform parent, string name)
+	{
+		GameObject go = UnityEngine.Object.Instantiate(Resources.Load("Host/Blank") as GameObject) as GameObject;
+		go.name = name;
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	// A new object of the scene under parent.
+	static GameObject Node(Transform parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static object Get(Component c, string field)
+	{
+		return c.GetType().GetField(field).GetValue(c);
+	}
+
+	// Sets a field by name, dropping the object that stood in for it.
+	static void Set(Component c, string field, object value)
+	{
+		FieldInfo f = c.GetType().GetField(field);
+		object old = f.GetValue(c);
+		f.SetValue(c, value);
+		GameObject filled = old is GameObject g ? g : old is Component k ? k.gameObject : null;
+		if (filled != null && filled.name == field && filled.transform.parent == c.transform) UnityEngine.Object.DestroyImmediate(filled);
+	}
+
+	// The object of a field holding a GameObject or a component.
+	static GameObject Obj(Component c, string field)
+	{
+		object v = Get(c, field);
+		return v is GameObject go ? go : ((Component)v).gameObject;
+	}
+
+	static UIWidget[] Widgets(Component c, params string[] fields)
+	{
+		return Array.ConvertAll(fields, f => (UIWidget)Get(c, f));
+	}
+
+	// Moves the named children of root (found at any depth) under the one named parent.
+	static void Nest(GameObject root, string parent, params string[] children)
+	{
+		Transform p = Find(root.transform, parent);
+		foreach (string c in children) Find(root.transform, c).SetParent(p, false);
+	}
+
+	static Transform Find(Transform t, string name)
+	{
+		if (t.name == name) return t;
+		foreach (Transform c in t) { Transform f = Find(c, name); if (f != null) return f; }
+		return null;
+	}
+
+	// A button: named as a user taps it (null: kept), sending fn to target on a tap.
+	static void Button(GameObject go, string name, GameObject target, string fn)
+	{
+		if (name != null) go.name = name;
+		if (go.GetComponents<Collider>().Length == 0) go.AddComponent<BoxCollider>();
+		if (go.GetComponents<UIButton>().Length == 0) go.AddComponent<UIButton>();
+		UIButtonMessage m = go.AddComponent<UIButtonMessage>();
+		m.target = target;
+		m.functionName = fn;
+	}
+
+	// The UI's layer, but for the touch orders' markers on the field.
+	static void SetLayer(Transform t, int layer)
+	{
+		if (t.name == "DragMarker") return;
+		t.gameObject.layer = layer;
+		foreach (Transform c in t) SetLayer(c, layer);
+	}
+}

@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Drawing from the gacha page: the page's link, the confirm dialog, the draw on the server, the new card in the user's box,
+// then the reward screen. A draw that the stones or the card box can't take is refused with its message, and nothing changes.
+public class LotteryDrawTests
+{
+	[Fact]
+	public void DrawPutsTheCardInTheBoxAndShowsTheReward()
+	{
+		using var run = new GameRun();
+		run.Start();
+		LotteryScreen.Open();
+		int cards = run.Server.User.Cards.Count, stones = DataManager.user.player.soulStone;
+		LotteryScreen.Web("Stone gacha x1");
+		Assert.Equal("Stone gacha x1", LotteryScreen.Label("_message"));	// the link's text, in the confirm dialog
+		LotteryScreen.Tap("Btn_OK");
+		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Reward"));
+		Assert.Equal(cards + 1, run.Server.User.Cards.Count);
+		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
+		Assert.Equal(stones - 5, DataManager.user.player.soulStone);
+		Assert.Equal(1, SeqReward.GetCardListNum());
+		Assert.True(SeqReward._isLottery);
+	}
+
+	[Fact]
+	public void TooFewStonesOrAFullBoxIsRefused()
+	{
+		using var run = new GameRun();
+		run.Start();
+		LotteryScreen.Open();
+		int cards = run.Server.User.Cards.Count;
+		LotteryScreen.Web("Stone gacha x10");	// 50 stones; 10 held
+		LotteryScreen.Tap("Btn_OK");
+		Refused(run, cards);
+		Assert.Equal(10, run.Server.User.Stone);
+
+		run.Server.User.Player["cardMax"] = cards;	// the box is full on the server
+		LotteryScreen.Web("Point gacha x1");
+		LotteryScreen.Tap("Btn_OK");
+		Refused(run, cards);
+		Assert.Equal(100, DataManager.user.player.gachaPt);
+	}
+
+	// A full box with a crowded present box warns first: No goes back, Yes draws (and the server refuses).
+	[Fact]
+	public void AFullBoxWithManyPresentsWarnsFirst()
+	{
+		using var run = new GameRun();
+		for (int i = 0; i < 50; i++) run.Server.User.Presents.Add(new Dictionary<string, object> { ["idx"] = 100 + i, ["type"] = 0, ["id"] = 0, ["val"] = 10, ["text"] = "gift" });
+		int cards = run.Server.User.Cards.Count;
+		run.Server.User.Player["cardMax"] = cards;
+		run.Start();
+		LotteryScreen.Open();
+		LotteryScreen.Web("Stone gacha x1");
+		LotteryScreen.Tap("Btn_OK");
+		Assert.StartsWith("[ff0000]礼盒已满！", LotteryScreen.Label("_message"));
+		LotteryScreen.Tap("Btn_Cancel");
+		LotteryScreen.Page("/web/gacha");
+		Assert.Null(SequenceManager.GetErrorWindow());
+
+		LotteryScreen.Web("Stone gacha x1");
+		LotteryScreen.Tap("Btn_OK");
+		LotteryScreen.Tap("Btn_OK");
+		Refused(run, cards);
+	}
+
+	// The error window tells why; its OK brings the page back, and the box is as it was.
+	static void Refused(GameRun run, int cards)
+	{
+		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null));
+		Assert.StartsWith("ID_MSG_ERROR_UPDATE_SCENE", SequenceManager.GetErrorWindow().message);
+		LotteryScreen.Tap("Btn_OK");
+		LotteryScreen.Page("/web/gacha");
+		Assert.Equal(cards, run.Server.User.Cards.Count);
+		Assert.Equal(cards, DataManager.user.player.card.Length);
+		Assert.Equal("Lottery", EngineDriver.CurrentScene);
+	}
+}
