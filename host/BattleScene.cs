@@ -61,6 +61,11 @@ public static class BattleScene
 			treasurePos[i].localPosition = new Vector3(-300f + 60f * i, 280f, 0f);
 		}
 		Set(pg, "_treasurePos", treasurePos);
+		Place(pg, "_pauseButton", 420f, 280f);
+		Place(pg, "_autoButton", 420f, 200f);
+		Place(pg, "_fastButton", 420f, 120f);
+		Place(pg, "_rangeButton", 260f, -250f);
+		Place(pg, "_skillButton", 380f, -250f);
 		Set(pg, "_panelResultWin", Prefab("2D/Prefab/Battle/Panel_ResultWin"));
 		Set(pg, "_panelResultLose", Prefab("2D/Prefab/Battle/Panel_ResultLose"));
 		Set(pg, "_panelResultCasino", Prefab("2D/Prefab/Battle/Panel_ResultCasino"));
@@ -69,6 +74,8 @@ public static class BattleScene
 		Component pci = info.AddComponent("PanelCharaInfo");
 		Nest(info, "_nullContent", "_texFace", "_txtName", "_txtHP", "_txtSkill");
 		Obj(pci, "_flickCollider").name = "FlickCollider";
+		if (Get(pci, "_flickCollider") is BoxCollider flick) flick.size = new Vector3(300f, 150f, 1f);
+		info.transform.localPosition = new Vector3(-300f, -240f, 0f);
 		UITweener tween = (UITweener)Get(pci, "_tweener");
 		tween.enabled = false;
 		tween.duration = 0.2f;
@@ -76,7 +83,9 @@ public static class BattleScene
 		Button(Obj(pg, "_skillButton"), "Btn_Skill", info, "OnSkillButton");
 		Button(Obj(pg, "_rangeButton"), "Btn_Range", info, "OnRangeButton");
 
-		Node(im.transform, "PanelManaGage").AddComponent("PanelManaGage");
+		GameObject mana = Node(im.transform, "PanelManaGage");
+		mana.transform.localPosition = new Vector3(0f, -280f, 0f);
+		mana.AddComponent("PanelManaGage");
 		Node(im.transform, "CharaTexManager").AddComponent("CharaTexManager");
 		Component drag = Node(im.transform, "DragMarker").AddComponent("DragMarker");
 		Set(drag, "_ground", box);
@@ -223,6 +232,11 @@ public static class BattleScene
 	{
 		object v = Get(c, field);
 		return v is GameObject go ? go : ((Component)v).gameObject;
+	}
+
+	static void Place(Component c, string field, float x, float y)
+	{
+		Obj(c, field).transform.localPosition = new Vector3(x, y, 0f);
 	}
 
 	static UIWidget[] Widgets(Component c, params string[] fields)
