@@ -1,27 +1,22 @@
 // The "Battle" scene and the battle screen's prefabs, as the saved scene and prefabs hold them: the groups that the
 // battle finds by name, the managers, the field camera (MainCamera) over the ground collider (tagged Ground), the UI
 // root with its camera and the InterfaceManager's panels, and the buttons sending what the scene's UIButtonMessages
-// send. The battle classes are added by name and wired by field name until they join the host's build.
+// send.
 using System;
-using System.Reflection;
 using UnityEngine;
 
 public static class BattleScene
 {
 	const int UILayer = 9;
 
-	// Whether the battle classes are in the game's build yet; until then the scene stays empty.
-	static bool Ready => Type.GetType("BattleManager, Game") != null;
-
 	public static void Register()
 	{
 		EngineDriver.RegisterScene("Battle", Build);
-		if (Ready) Prefabs();
+		Prefabs();
 	}
 
 	static void Build()
 	{
-		if (!Ready) { new GameObject("SeqBattle"); return; }
 		foreach (string g in new[] { "Group_Chara", "Group_Enemy", "Group_Bullet", "Group_Other", "Group_Effect" }) new GameObject(g);
 
 		// the field: the ground under the 6x3 grid of 1.5 cells, one column more on each side
@@ -47,49 +42,49 @@ public static class BattleScene
 
 		GameObject im = Node(uiRoot.transform, "InterfaceManager");
 		GameObject gui = Node(im.transform, "PanelBattleGUI");
-		Component pg = gui.AddComponent("PanelBattleGUI");
-		Set(pg, "_guiCam", uiCam);
+		PanelBattleGUI pg = gui.AddComponent<PanelBattleGUI>();
+		pg._guiCam = Fill(pg, pg._guiCam, uiCam);
 		Nest(gui, "_battleGuiRoot", "_txtWaveInfo", "_nullBossWarning", "_pauseButton", "_autoButton", "_fastButton", "_rangeButton", "_skillButton");
 		Nest(gui, "_fastButton", "_fastSpriteBase", "_fastSpriteLabel");
 		Nest(gui, "_autoButton", "_autoSpriteBase", "_autoSpriteLabel");
-		Button(Obj(pg, "_pauseButton"), "Btn_Pause", gui, "OnPauseButton");
-		Button(Obj(pg, "_autoButton"), "Btn_Auto", gui, "OnAutoPlayButton");
-		Button(Obj(pg, "_fastButton"), "Btn_Fast", gui, "OnFastPlayButton");
+		Button(pg._pauseButton.gameObject, "Btn_Pause", gui, "OnPauseButton");
+		Button(pg._autoButton.gameObject, "Btn_Auto", gui, "OnAutoPlayButton");
+		Button(pg._fastButton.gameObject, "Btn_Fast", gui, "OnFastPlayButton");
 		Transform[] treasurePos = new Transform[4];
 		for (int i = 0; i < treasurePos.Length; i++) {
-			treasurePos[i] = Node(Obj(pg, "_nullTreasure").transform, "TreasurePos" + i).transform;
+			treasurePos[i] = Node(pg._nullTreasure.transform, "TreasurePos" + i).transform;
 			treasurePos[i].localPosition = new Vector3(-300f + 60f * i, 280f, 0f);
 		}
-		Set(pg, "_treasurePos", treasurePos);
-		Place(pg, "_pauseButton", 420f, 280f);
-		Place(pg, "_autoButton", 420f, 200f);
-		Place(pg, "_fastButton", 420f, 120f);
-		Place(pg, "_rangeButton", 260f, -250f);
-		Place(pg, "_skillButton", 380f, -250f);
-		Set(pg, "_panelResultWin", Prefab("2D/Prefab/Battle/Panel_ResultWin"));
-		Set(pg, "_panelResultLose", Prefab("2D/Prefab/Battle/Panel_ResultLose"));
-		Set(pg, "_panelResultCasino", Prefab("2D/Prefab/Battle/Panel_ResultCasino"));
+		pg._treasurePos = treasurePos;
+		Place(pg._pauseButton, 420f, 280f);
+		Place(pg._autoButton, 420f, 200f);
+		Place(pg._fastButton, 420f, 120f);
+		Place(pg._rangeButton, 260f, -250f);
+		Place(pg._skillButton, 380f, -250f);
+		pg._panelResultWin = Fill(pg, pg._panelResultWin, Prefab("2D/Prefab/Battle/Panel_ResultWin"));
+		pg._panelResultLose = Fill(pg, pg._panelResultLose, Prefab("2D/Prefab/Battle/Panel_ResultLose"));
+		pg._panelResultCasino = Fill(pg, pg._panelResultCasino, Prefab("2D/Prefab/Battle/Panel_ResultCasino"));
 
 		GameObject info = Node(im.transform, "PanelCharaInfo");
-		Component pci = info.AddComponent("PanelCharaInfo");
+		PanelCharaInfo pci = info.AddComponent<PanelCharaInfo>();
 		Nest(info, "_nullContent", "_texFace", "_txtName", "_txtHP", "_txtSkill");
-		Obj(pci, "_flickCollider").name = "FlickCollider";
-		if (Get(pci, "_flickCollider") is BoxCollider flick) flick.size = new Vector3(300f, 150f, 1f);
+		pci._flickCollider.name = "FlickCollider";
+		if (pci._flickCollider is BoxCollider flick) flick.size = new Vector3(300f, 150f, 1f);
 		info.transform.localPosition = new Vector3(-300f, -240f, 0f);
-		UITweener tween = (UITweener)Get(pci, "_tweener");
+		UITweener tween = pci._tweener;
 		tween.enabled = false;
 		tween.duration = 0.2f;
 		info.SetActive(false);	// slid in with the first member
-		Button(Obj(pg, "_skillButton"), "Btn_Skill", info, "OnSkillButton");
-		Button(Obj(pg, "_rangeButton"), "Btn_Range", info, "OnRangeButton");
+		Button(pg._skillButton.gameObject, "Btn_Skill", info, "OnSkillButton");
+		Button(pg._rangeButton.gameObject, "Btn_Range", info, "OnRangeButton");
 
 		GameObject mana = Node(im.transform, "PanelManaGage");
 		mana.transform.localPosition = new Vector3(0f, -280f, 0f);
-		mana.AddComponent("PanelManaGage");
-		Node(im.transform, "CharaTexManager").AddComponent("CharaTexManager");
-		Component drag = Node(im.transform, "DragMarker").AddComponent("DragMarker");
-		Set(drag, "_ground", box);
-		Component imc = im.AddComponent("InterfaceManager");
+		mana.AddComponent<PanelManaGage>();
+		Node(im.transform, "CharaTexManager").AddComponent<CharaTexManager>();
+		DragMarker drag = Node(im.transform, "DragMarker").AddComponent<DragMarker>();
+		drag._ground = Fill(drag, drag._ground, box);
+		im.AddComponent<InterfaceManager>();
 		Nest(im, "_tips", "_txtTips");
 		Nest(im, "_timeCounter", "_timeBase", "_txtTime");
 		SetLayer(uiRoot.transform, UILayer);
@@ -102,19 +97,19 @@ public static class BattleScene
 		cam.cullingMask = ~(1 << UILayer);
 		camObj.transform.position = new Vector3(4.5f, 9f, -6f);
 		camObj.transform.LookAt(new Vector3(4.5f, 0f, 2.25f));
-		Set(camObj.AddComponent("CameraManager"), "m_GuiCamera", uiCam);
+		CameraManager cm = camObj.AddComponent<CameraManager>();
+		cm.m_GuiCamera = Fill(cm, cm.m_GuiCamera, uiCam);
 
 		// the managers
 		GameObject managers = new GameObject("BattleManager");
 		managers.SetActive(false);
-		managers.AddComponent("BattleManager");
-		managers.AddComponent("PlayerManager");
-		Component em = managers.AddComponent("EnemyManager");
-		WarningSigns(em, field.transform);
-		Component gm = managers.AddComponent("GroundManager");
-		Set(gm, "_bgBaseColor", Color.white);
-		Set(gm, "_bgWarnColor", Color.red);
-		managers.AddComponent("BattleEffectManager");
+		managers.AddComponent<BattleManager>();
+		managers.AddComponent<PlayerManager>();
+		WarningSigns(managers.AddComponent<EnemyManager>(), field.transform);
+		GroundManager gm = managers.AddComponent<GroundManager>();
+		gm._bgBaseColor = Color.white;
+		gm._bgWarnColor = Color.red;
+		managers.AddComponent<BattleEffectManager>();
 
 		camObj.SetActive(true);
 		managers.SetActive(true);
@@ -123,11 +118,9 @@ public static class BattleScene
 
 	// The enemies' warning signs: one a row where the walkers come in, then one a cell for those falling, then one a
 	// cell for those dashing in.
-	static void WarningSigns(Component em, Transform parent)
+	static void WarningSigns(EnemyManager em, Transform parent)
 	{
-		FieldInfo f = em.GetType().GetField("_warningWork");
-		Array work = (Array)f.GetValue(em);
-		Type t = f.FieldType.GetElementType();
+		EnemyManager.sWarningWork[] work = em._warningWork;
 		int depth = 3, width = 6;
 		for (int i = 0; i < work.Length; i++) {
 			GameObject sign = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Effect/Prefab/BtEffect_Warning"));
@@ -136,9 +129,7 @@ public static class BattleScene
 			int cell = i < depth ? -1 : (i - depth) % (depth * width);
 			sign.transform.position = cell < 0 ? new Vector3(-0.75f, 0f, (i + 0.5f) * 1.5f) : new Vector3((cell % width + 0.5f) * 1.5f, 0f, (cell / width + 0.5f) * 1.5f);
 			sign.SetActive(false);
-			object w = Activator.CreateInstance(t);
-			t.GetField("_obj").SetValue(w, sign);
-			work.SetValue(w, i);
+			work[i] = new EnemyManager.sWarningWork { _obj = sign };
 		}
 	}
 
@@ -146,47 +137,46 @@ public static class BattleScene
 	{
 		// the overhead gauge: the HP bars in the base, the gem in its frame, its widgets in depth order
 		GameObject gage = Prefab("2D/Prefab/Battle/StatusGage");
-		Component sg = gage.AddComponent("StatusGage");
+		StatusGage sg = gage.AddComponent<StatusGage>();
 		Nest(gage, "_objGageBase", "_sprFrame", "_nullGageDamage", "_nullGageHP", "_nullJem", "_nullOtherIcon");
 		Nest(gage, "_nullGageHP", "_sprHP");
 		Nest(gage, "_nullJem", "_sprJemFrame", "_sprJem", "_nullNoSkill");
 		Nest(gage, "_nullOtherIcon", "_sprIconCase", "_sprIconCaseEffect", "_sprIcon");
-		string[] widgets = { "_sprFrame", "_sprHP", "_sprJemFrame", "_sprJem", "_sprGuest", "_sprIconCase", "_sprIconCaseEffect", "_sprIcon" };
-		Set(sg, "_widgetList", Widgets(sg, widgets));
+		sg._widgetList = new UIWidget[] { sg._sprFrame, sg._sprHP, sg._sprJemFrame, sg._sprJem, sg._sprGuest, sg._sprIconCase, sg._sprIconCaseEffect, sg._sprIcon };
 		// the floating damage numbers and status badges over it
 		foreach (string name in new[] { "TxtDamage", "TxtDamageSystemFont" }) {
-			Component txt = Prefab("2D/Prefab/Battle/" + name).AddComponent("TxtDamage");
-			Set(txt, "_dispTime", 1f);
-			Set(txt, "_wigetList", Widgets(txt, "_damageTxt", "_iconSprite", "_weakTxt", "_weakCase"));
+			TxtDamage txt = Prefab("2D/Prefab/Battle/" + name).AddComponent<TxtDamage>();
+			txt._dispTime = 1f;
+			txt._wigetList = new UIWidget[] { txt._damageTxt, txt._iconSprite, txt._weakTxt, txt._weakCase };
 		}
 		foreach (string name in new[] { "StatusMessage", "StatusMessage_Invalid" }) {
-			Component msg = Prefab("2D/Prefab/Battle/" + name).AddComponent("StatusMessage");
-			Set(msg, "_wigetList", Widgets(msg, "_baseSprite", "_baseText", "_iconSprite"));
+			StatusMessage msg = Prefab("2D/Prefab/Battle/" + name).AddComponent<StatusMessage>();
+			msg._wigetList = new UIWidget[] { msg._baseSprite, msg._baseText, msg._iconSprite };
 		}
 
 		GameObject win = Prefab("2D/Prefab/Battle/Panel_ResultWin");
-		win.AddComponent("PanelResultWin");
+		win.AddComponent<PanelResultWin>();
 		Button(Child(win.transform, "Btn_ResultNext"), null, win, "OnTap");
 		Nest(win, "_nullFriend", "_txtFriend");
 		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendOffer"), null, win, "OnFriendOffer");
 		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendCancel"), null, win, "OnFriendCancel");
 
 		GameObject lose = Prefab("2D/Prefab/Battle/Panel_ResultLose");
-		lose.AddComponent("PanelResultLose");
+		lose.AddComponent<PanelResultLose>();
 		Button(Find(lose.transform, "_btnContinue").gameObject, "Btn_Continue", lose, "OnContinue");
 		Button(Find(lose.transform, "_btnGiveUp").gameObject, "Btn_GiveUp", lose, "OnGiveUp");
 
 		GameObject casino = Prefab("2D/Prefab/Battle/Panel_ResultCasino");
-		casino.AddComponent("PanelResultCasino");
+		casino.AddComponent<PanelResultCasino>();
 		Button(Child(casino.transform, "Btn_ResultCasino"), null, casino, "OnTap");
 
 		GameObject bonus = Prefab("2D/Prefab/Battle/Panel_WaveBonus");
-		bonus.AddComponent("PanelWaveBonus");
+		bonus.AddComponent<PanelWaveBonus>();
 		Button(Child(bonus.transform, "Btn_WaveBonus"), null, bonus, "OnTap");
 
-		Prefab("2D/Prefab/Battle/Panel_WaveInfo").AddComponent("PanelWaveInfo");
+		Prefab("2D/Prefab/Battle/Panel_WaveInfo").AddComponent<PanelWaveInfo>();
 		GameObject pilica = Prefab("2D/Prefab/Battle/Panel_PilicaHelp");
-		pilica.AddComponent("PanelPilicaHelp");
+		pilica.AddComponent<PanelPilicaHelp>();
 		Nest(pilica, "_pilica", "_txtMsg");
 	}
 
@@ -212,36 +202,17 @@ public static class BattleScene
 		return go;
 	}
 
-	static object Get(Component c, string field)
+	// The value for a serialized field, dropping the object that stood in for it (the field's filler child).
+	static T Fill<T>(Component owner, T filler, T value) where T : UnityEngine.Object
 	{
-		return c.GetType().GetField(field).GetValue(c);
+		GameObject filled = filler is GameObject g ? g : filler is Component k ? k.gameObject : null;
+		if (filled != null && filled.transform.parent == owner.transform && value != filler) UnityEngine.Object.DestroyImmediate(filled);
+		return value;
 	}
 
-	// Sets a field by name, dropping the object that stood in for it.
-	static void Set(Component c, string field, object value)
+	static void Place(Component c, float x, float y)
 	{
-		FieldInfo f = c.GetType().GetField(field);
-		object old = f.GetValue(c);
-		f.SetValue(c, value);
-		GameObject filled = old is GameObject g ? g : old is Component k ? k.gameObject : null;
-		if (filled != null && filled.name == field && filled.transform.parent == c.transform) UnityEngine.Object.DestroyImmediate(filled);
-	}
-
-	// The object of a field holding a GameObject or a component.
-	static GameObject Obj(Component c, string field)
-	{
-		object v = Get(c, field);
-		return v is GameObject go ? go : ((Component)v).gameObject;
-	}
-
-	static void Place(Component c, string field, float x, float y)
-	{
-		Obj(c, field).transform.localPosition = new Vector3(x, y, 0f);
-	}
-
-	static UIWidget[] Widgets(Component c, params string[] fields)
-	{
-		return Array.ConvertAll(fields, f => (UIWidget)Get(c, f));
+		c.transform.localPosition = new Vector3(x, y, 0f);
 	}
 
 	// Moves the named children of root (found at any depth) under the one named parent.

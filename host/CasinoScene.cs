@@ -30,8 +30,7 @@ public static class CasinoScene
 		cam.AddComponent<UICamera>();
 		GameObject go = Child(root.transform, "CasinoManager");
 		go.SetActive(false);	// woken once wired
-		Component mgr = go.AddComponent("CasinoManager_Roulette");
-		if (mgr == null) return;	// not in the build yet
+		CasinoManager_Roulette mgr = go.AddComponent<CasinoManager_Roulette>();
 		// the parts of the arrays: one object each, named after the field and the index (the flick strips by side)
 		foreach (FieldInfo f in mgr.GetType().GetFields())
 		{
@@ -53,8 +52,8 @@ public static class CasinoScene
 		}
 		foreach (string name in Hidden)
 			if (Field(mgr, name) is GameObject hidden) hidden.SetActive(false);
-		Button(((Component)Field(mgr, "_buttonSkip")).gameObject, "Btn_Skip", go, "OnClickSkip");
-		var fader = (TweenAlpha)Field(mgr, "_pageFader");
+		Button(mgr._buttonSkip.gameObject, "Btn_Skip", go, "OnClickSkip");
+		var fader = mgr._pageFader;
 		fader.enabled = false;
 		fader.duration = 0.3f;
 		fader.eventReceiver = go;

@@ -16,8 +16,6 @@ public static class Scenes
 		EngineDriver.RegisterScene("Event", () => UIRoot(typeof(SeqEvent)));
 		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		EngineDriver.RegisterScene("Option", () => UIRoot(typeof(SeqOption)));
-		// until their sequences are built (issues 6, 8, 9)
-		foreach (string name in new[] { "Battle" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		HomeScene.Register();
 		PartyScene.Register();
 		LotteryScene.Register();

@@ -13,6 +13,7 @@ public class AssetBundleManager : MonoBehaviour
 		public Type type;
 		public string bundle, name;
 		public int frame;		// the frame of the request
+		public bool isStatic;	// kept across scenes until ReleaseStaticWithIgnoreList
 		public UnityEngine.Object obj;	// null while loading
 	}
 
@@ -31,11 +32,19 @@ public class AssetBundleManager : MonoBehaviour
 	}
 
 	// Asks for the asset name of the bundle; a request for one already asked for is ignored. All load in one go here,
-	// so the priority changes nothing.
-	public void LoadRequest(Type type, string bundle, string name, ePriority priority = ePriority.Normal)
+	// so the priority changes nothing. A non-static asset is left to its owner's ReleaseObject; loadNow loads it at once.
+	public void LoadRequest(Type type, string bundle, string name, ePriority priority = ePriority.Normal, bool isStatic = true, bool loadNow = false)
 	{
 		if (Find(type, name, null) != null) return;
-		_entries.Add(new Entry { type = type, bundle = bundle, name = name, frame = Time.frameCount });
+		Entry e = new Entry { type = type, bundle = bundle, name = name, frame = Time.frameCount, isStatic = isStatic };
+		if (loadNow) e.obj = Resources.Load(bundle + "/" + name, type);
+		_entries.Add(e);
+	}
+
+	// Forgets every static asset except those whose "bundle/name" is in ignore.
+	public void ReleaseStaticWithIgnoreList(List<string> ignore)
+	{
+		_entries.RemoveAll(e => e.isStatic && !ignore.Contains(e.bundle + "/" + e.name));
 	}
 
 	// The loaded asset, or null while it loads or when it was not asked for (in that bundle, when one is named).

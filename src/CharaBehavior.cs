@@ -3493,7 +3493,7 @@ public class CharaBehavior : MonoBehaviour {
 	}
 	
 	// HP回復
-	public void Heal(int healValue, long attackFlag, bool isSpecial, CharaBehavior healer ) {
+	public void Heal(int healValue, long attackFlag, bool isSpecial = false, CharaBehavior healer = null ) {	// mended: CharaStatus's regeneration heals omitted isSpecial and healer
 		if( IsAlive() == false ) {
 			return;
 		}

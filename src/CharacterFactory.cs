@@ -113,7 +113,7 @@ public static class CharacterFactory
 
 	// A fighter at ground cell (x, z): CharaBehavior with the body, weapons, motion events, material and collider.
 	public static GameObject CreateCharacterByParam(eCharaType type, BattleParam param, string name, int x, int z) {
-		GameObject go = new GameObject(name);
+		GameObject go = new GameObject(name.Replace(" #", "_"));	// "Chara_0", "Enemy_3": one word, for a finger's pick by name
 		Transform root = go.transform;
 		root.position = GroundManager.GetPos(x, z);
 		Transform scope = new GameObject("Scope").transform;

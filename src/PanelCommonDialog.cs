@@ -65,6 +65,9 @@ public class PanelCommonDialog : MonoBehaviour
 
 	public void SetCancelButtonTxt(string text) { _txtCancel.text = text; }
 
+	// multiLine false keeps the label on one line (the pause dialog's give-up button).
+	public void SetCancelButtonTxt(string text, bool multiLine) { _txtCancel.text = text; _txtCancel.multiLine = multiLine; }
+
 	// Closes with a short shrink; then destroys the dialog, or hides it for another SetCommonDialog.
 	public void Dismiss(bool destroy = false)
 	{

@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+// A quest's battle from the game's start: map, quest, party check, "Battle"; the fighters fight it out on auto at
+// fast speed, the win goes to the server (battleResult) and the game changes to the scene the code picks.
+public class BattleRunTests
+{
+	[Fact]
+	public void AQuestsBattleRunsToItsResultAndGoesOn()
+	{
+		using var run = new GameRun();
+		HomeScreen.Start(run);
+		int money = run.Server.User.Money;
+		HomeScreen.Tap("AreaIcon_0001");
+		HomeScreen.Tap("Place_0001");
+		HomeScreen.Tap("00_QuestIcon_0000");
+		HomeScreen.Tap("Btn_PartyStart");
+		HomeScreen.Reaches("Battle");
+
+		// the fighters are on the field once the countdown is over
+		Assert.True(GameRun.Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle));
+		Assert.NotNull(Commands.Find("Chara_0"));
+		Assert.False(DataManager.battle.autoBattle);
+		HomeScreen.Tap("Btn_Auto");
+		Assert.True(DataManager.battle.autoBattle);
+		HomeScreen.Tap("Btn_Fast");
+		Assert.NotEqual(1f, Time.timeScale);
+
+		// the win is reported: the server adds the battle's gold (and the quest's reward), the result panel shows it
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 6000), "no result");
+		Assert.Equal("WIN", HomeScreen.Label("_txtTitle"));
+		Assert.Null(run.Server.User.Battle);
+		int gold = int.Parse(HomeScreen.Label("_txtGold").Substring("GOLD +".Length));
+		Assert.True(gold > 0 && run.Server.User.Money >= money + gold);
+
+		// the first quest's story goes on in its ending drama
+		HomeScreen.Tap("Btn_ResultNext");
+		HomeScreen.Reaches("Event");
+		Assert.Equal(1f, Time.timeScale);
+	}
+}
