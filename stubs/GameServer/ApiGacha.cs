@@ -37,10 +37,16 @@ namespace GameServer
 			var g = Gachas[id - 1];
 			if (BoxFull(num) || Have(g.pay) < g.cost * num) return Reply(ERR_SHORT);
 			Spend(g.pay, g.cost * num);
-			var pool = ((List<object>)Master.Tables["charainfo"]["charainfo"]).FindAll(c => Num((Dictionary<string, object>)c, "home") > 0 && Num((Dictionary<string, object>)c, "src_cid") == 0);
 			var cids = new List<int>();
-			for (int i = 0; i < num; i++) cids.Add(Num((Dictionary<string, object>)pool[_rng.Next(pool.Count)], "cid"));
+			for (int i = 0; i < num; i++) cids.Add(DrawChara());
 			return CardsDrawn(cids);
+		}
+
+		// One of the master's own characters (a home town; no awakened form) at random.
+		int DrawChara()
+		{
+			var pool = ((List<object>)Master.Tables["charainfo"]["charainfo"]).FindAll(c => Num((Dictionary<string, object>)c, "home") > 0 && Num((Dictionary<string, object>)c, "src_cid") == 0);
+			return Num((Dictionary<string, object>)pool[_rng.Next(pool.Count)], "cid");
 		}
 
 		// The level-1 characters, with "present_card_list" (cid, type, is_new: not had before) for the reward screen.

@@ -9,7 +9,7 @@ namespace GameServer
 		void AddProfile(string dir)
 		{
 			Social ??= LoadData(dir, "social.json");
-			Add("/tutorial", r => SetPlayer(r, ("tid", "tutorial", true), ("name", "name", false), ("hero", "heroName", false)));
+			Add("/tutorial", r => TutorialDraw(r) ?? SetPlayer(r, ("tid", "tutorial", true), ("name", "name", false), ("hero", "heroName", false)));
 			Add("/dev/debug_user/skip_tutorial", r => SetPlayer(r, ("step", "tutorial", true)));
 			Add("/user/set_flag", r => SetPlayer(r, ("flag", "clientFlag", true)));
 			Add("/user/set_option", r => SetPlayer(r, ("flag", "optionFlag", true)));
@@ -30,6 +30,17 @@ namespace GameServer
 				User.Player[m.key] = changed[m.key] = m.number ? int.Parse(v) : v;
 			}
 			return Reply(Codes.OK, Record(Codes.USER_DATA, Codes.OVERRIDE, changed));
+		}
+
+		// The tutorial's free draw: its gacha asks for the step it is at (the Lottery step, 1) and gets one card of the
+		// stone gacha's pool, and the step goes on to the fortune teller's comment. Other steps only set the step.
+		object TutorialDraw(Request req)
+		{
+			if (QueryInt(req, "tid") != 1 || Num(User.Player, "tutorial") != 1 || req.Get("name") != null) return null;
+			var reply = CardsDrawn(new List<int> { DrawChara() });
+			User.Player["tutorial"] = 2;
+			((List<object>)((Dictionary<string, object>)reply)["body"]).Add(Record(Codes.USER_DATA, Codes.OVERRIDE, new Dictionary<string, object> { ["tutorial"] = 2 }));
+			return reply;
 		}
 
 		// ?birth_year=&birth_month=: the monthly purchase limit of the user's age (shop.json "age_limits").
