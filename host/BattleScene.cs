@@ -174,6 +174,13 @@ public static class BattleScene
 		bonus.AddComponent<PanelWaveBonus>();
 		Button(Child(bonus.transform, "Btn_WaveBonus"), null, bonus, "OnTap");
 
+		// the member picker: its background closes it, each member's button picks that member
+		GameObject pick = Prefab("2D/Prefab/Battle/Panel_pauseSelectPanel");
+		Button(Child(pick.transform, "BG"), null, pick, "selectPlayerChara_BackPanel");
+		GameObject member = Prefab("2D/Prefab/Battle/Panel_pauseSelect");
+		Button(member, "Btn_SelectChara", member, "Select");
+		member.AddComponent<PanelBattleGUI_SelectChara>();
+
 		Prefab("2D/Prefab/Battle/Panel_WaveInfo").AddComponent<PanelWaveInfo>();
 		GameObject pilica = Prefab("2D/Prefab/Battle/Panel_PilicaHelp");
 		pilica.AddComponent<PanelPilicaHelp>();

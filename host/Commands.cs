@@ -37,7 +37,9 @@ public static class Commands
 	public static bool Tap(string name)
 	{
 		GameObject go = Find(name);
-		return go != null && UICamera.Tap(go);
+		if (go == null || !UICamera.Tap(go)) return false;
+		FingerGestures.SimulateTap(ScreenPoint(go));	// the same touch, as the field's finger events see it
+		return true;
 	}
 
 	public static bool Drag(string from, string to)
@@ -64,7 +66,23 @@ public static class Commands
 		foreach (Camera c in Camera.allCameras)
 			if ((c.cullingMask & (1 << go.layer)) != 0) { cam = c; break; }
 		if (cam == null) cam = Camera.main;
-		return cam == null ? Vector2.zero : (Vector2)cam.WorldToScreenPoint(go.transform.position);
+		return cam == null ? Vector2.zero : (Vector2)cam.WorldToScreenPoint(Aim(go));
+	}
+
+	// Where a finger touches the object: the centre of its first enabled collider (a fighter's body stands off
+	// its root), else its position.
+	static Vector3 Aim(GameObject go)
+	{
+		Collider c = Body(go.transform);
+		return c == null ? go.transform.position : c.transform.TransformPoint(c is SphereCollider s ? s.center : c is BoxCollider b ? b.center : Vector3.zero);
+	}
+
+	// (GetComponents: a prefab's placeholder object would add what GetComponentsInChildren asks of it)
+	static Collider Body(Transform t)
+	{
+		foreach (Collider c in t.GetComponents<Collider>()) if (c.enabled) return c;
+		foreach (Transform k in t) { Collider c = Body(k); if (c != null) return c; }
+		return null;
 	}
 
 	static void Walk(Transform t, Action<Transform> visit)

@@ -158,8 +158,15 @@ public static class CharacterFactory
 	}
 
 	// A bomb to throw (a skill's model).
+	// A bomb model; BombThrowCtrl animates and tints its "BombBody" node, made when the model lacks it.
 	public static GameObject createBombModel(int type) {
-		return instantiate(CHARA_BUNDLE, string.Format("bomb_{0:D2}", type));
+		GameObject go = instantiate(CHARA_BUNDLE, string.Format("bomb_{0:D2}", type));
+		if (go.transform.FindChild("BombBody") == null) {
+			GameObject body = new GameObject("BombBody");
+			body.transform.parent = go.transform;
+			body.AddComponent<MeshRenderer>();
+		}
+		return go;
 	}
 
 	public static Transform getMainWeaponNode(eCharaType type, Transform node) { return getNodeFromName(MAIN_WEAPON_NODE + "$", node); }

@@ -704,7 +704,8 @@ public class PanelBattleGUI : MonoBehaviour {
 		}
 		_interfaceManager._dragMarker.ResetDoubleTap ();
 		// Set before the unpause so that PauseGame(false) keeps the last input flag off.
-		_bSelectPlayerChara = true;
+		// mended: nothing turned that flag (the portrait's flick) back on, so it stayed off after a pick; dropped
+		//_bSelectPlayerChara = true;
 
 		PauseGame( false );
 

@@ -946,6 +946,7 @@ public class PlayerManager : MonoBehaviour {
 			_battleManager.deleteCharaBehavior( cb, true );	// mended: forceDelete was missing; every player is removed, so forced
 		} );
 		_idx = 0;
+		_skillChain.Clear( );	// mended: the old chain's indices matched the new members for up to 15 s
 		GenerateParty( true );
 	}
 

@@ -2,9 +2,9 @@ using System;
 using UnityEngine;
 
 // The home sequence ("Map"), on the scene's UI root: the world map (PanelHome with its map and world list), the main
-// menu, quick info and the status header; an area's places, each with its quest list (PanelQuestDigest). It acts on
-// the home's state, opens the party check for a chosen quest, enters the quest ("Battle") when the party is decided,
-// and answers the recovery panel.
+// menu, quick info and the status header; an area's places, each with its quest list (PanelQuestDigest), whose time
+// attacks open the casino town (PanelTown). It acts on the home's state, opens the party check for a chosen quest,
+// enters the quest ("Battle") when the party is decided, and answers the recovery panel.
 public class SeqMap : MonoBehaviour
 {
 	public enum MapType { World, Area }
@@ -24,6 +24,7 @@ public class SeqMap : MonoBehaviour
 	PanelHome _home;
 	PanelMainMenu _menu;
 	PanelQuestDigest _questDigest;
+	PanelTown _town;		// the casino town of a place's time attacks
 	GameObject _area;		// the area's places
 	PanelPartyCheck _partyCheck;
 	int _partyIdx;
@@ -130,6 +131,7 @@ public class SeqMap : MonoBehaviour
 		}
 		_area = null;
 		_questDigest.Dismiss();
+		CloseTown();
 	}
 
 	void BackToWorld()
@@ -149,6 +151,7 @@ public class SeqMap : MonoBehaviour
 	{
 		daPlaceInfo place = DataManager.map.getAreaInfo(_currentAreaID).getPlace(placeId);
 		if (place == null) return;
+		CloseTown();
 		_currentTownID = placeId;
 		_questDigest.InitDigest(_texManager, place);
 		QuestDigest[] quests = place.getQuests();
@@ -168,16 +171,34 @@ public class SeqMap : MonoBehaviour
 		_questDigest.BringIn();
 	}
 
-	// A quest icon was tapped (its name ends with the quest's index in the place's list).
+	// A quest icon was tapped (its name ends with the quest's index in the place's list); a time attack's opens the casino.
 	void SelectQuest(GameObject item)
 	{
-		OpenPartyCheck(DataManager.map.getAreaInfo(_currentAreaID).getPlace(_currentTownID).getQuests()[IdOf(item)]);
+		QuestDigest[] quests = DataManager.map.getAreaInfo(_currentAreaID).getPlace(_currentTownID).getQuests();
+		if (quests[IdOf(item)].is_casino) OpenTown(quests);
+		else OpenPartyCheck(quests[IdOf(item)]);
+	}
+
+	// The casino town (PanelTown) with the place's time attacks; a row's quest comes back to OpenPartyCheck.
+	void OpenTown(QuestDigest[] quests)
+	{
+		_questDigest.Dismiss();
+		if (_town == null) _town = Panel<PanelTown>("Panel_Town");
+		_town.gameObject.SetActive(true);
+		_town.Initialize(_texManager, gameObject, quests);
+	}
+
+	void CloseTown()
+	{
+		if (_town != null) Destroy(_town.gameObject);
+		_town = null;
 	}
 
 	void OpenPartyCheck(QuestDigest quest)
 	{
 		_selectedQuestId = quest.quest_id;
 		_questDigest.Dismiss();
+		if (_town != null) _town.gameObject.SetActive(false);
 		_partyCheck = Panel<PanelPartyCheck>("Panel_PartyCheck");
 		_partyCheck.Initialize(_texManager, gameObject, quest, null);
 		_partyCheck.BringIn();
@@ -211,13 +232,14 @@ public class SeqMap : MonoBehaviour
 		}, quest.type, quest.quest_id, helper == null ? 0 : helper.uid, partyIdx);
 	}
 
-	// Back from the party check (or the recovery panel) to the place's quests.
+	// Back from the party check (or the recovery panel) to the place's quests (or casino town).
 	void OnClickPartyCancel()
 	{
 		_selectedQuestId = -1;
 		if (_partyCheck != null) _partyCheck.Dismiss();
 		_partyCheck = null;
-		_questDigest.BringIn();
+		if (_town != null) _town.gameObject.SetActive(true);
+		else _questDigest.BringIn();
 	}
 
 	// The recovery panel's answers: AP for the quest entry (then it is entered again), the soul for a raid (then the

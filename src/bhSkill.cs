@@ -13,6 +13,7 @@ public class bhSkill : baseBehavior
 	bhSkillUtil	_util;
 	SKILL_TYPE	_skillType;
 	bool		_bAttack, _bAttackReq, _bEndReq, _bEvent;
+	bool		_running;	// own flag: Terminate/Interrupted clear _onProcess before finishTask runs
 	float		_charge, _start, _lastX;
 	float		_nextAuto = -1.0f;
 
@@ -49,7 +50,7 @@ public class bhSkill : baseBehavior
 		_bAttack = _bAttackReq = _bEndReq = _bEvent = false;
 		_start = now;
 		_lastX = _charaTransform.position.x;
-		_onProcess = true;
+		_onProcess = _running = true;
 		_chara.isSkillAction = true;
 		_chara._isLastNormalAttack = false;
 		_charge = _charaBattleParam.SPChargeTime;
@@ -216,8 +217,8 @@ public class bhSkill : baseBehavior
 			_util.finish_task();
 			_util = null;
 		}
-		if( _onProcess ) {
-			_onProcess = false;
+		if( _running ) {
+			_onProcess = _running = false;
 			_chara.isSkillAction = false;
 			_chara.isSkillAccumulate = false;
 			if( _chara.IsAlive() ) { _chara.ResetActionTime( 1.0f ); }

@@ -9,16 +9,9 @@ public class BattleRunTests
 	public void AQuestsBattleRunsToItsResultAndGoesOn()
 	{
 		using var run = new GameRun();
-		HomeScreen.Start(run);
 		int money = run.Server.User.Money;
-		HomeScreen.Tap("AreaIcon_0001");
-		HomeScreen.Tap("Place_0001");
-		HomeScreen.Tap("00_QuestIcon_0000");
-		HomeScreen.Tap("Btn_PartyStart");
-		HomeScreen.Reaches("Battle");
-
+		BattleScreen.Enter(run);
 		// the fighters are on the field once the countdown is over
-		Assert.True(GameRun.Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle));
 		Assert.NotNull(Commands.Find("Chara_0"));
 		Assert.False(DataManager.battle.autoBattle);
 		HomeScreen.Tap("Btn_Auto");
@@ -29,6 +22,8 @@ public class BattleRunTests
 		// the win is reported: the server adds the battle's gold (and the quest's reward), the result panel shows it
 		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 6000), "no result");
 		Assert.Equal("WIN", HomeScreen.Label("_txtTitle"));
+		Assert.Equal(2, DataManager.battle.waveMax);	// both waves beaten, one by one
+		Assert.Equal(2, DataManager.battle._BattleWave.Value);
 		Assert.Null(run.Server.User.Battle);
 		int gold = int.Parse(HomeScreen.Label("_txtGold").Substring("GOLD +".Length));
 		Assert.True(gold > 0 && run.Server.User.Money >= money + gold);

@@ -9,8 +9,7 @@ public class CasinoHeaderTests
 	{
 		using var run = new GameRun();
 		run.Server.User.AddItem((int)ItemCode.TICKET_03, 3);
-		run.Start();
-		CasinoScreen.Open();
+		CasinoScreen.Open(run);
 		CasinoScreen.Has("label _tickeNumLabel: 3枚");
 
 		Assert.Equal("tapped Btn_Info", Commands.Run("tap Btn_Info"));
@@ -31,8 +30,7 @@ public class CasinoHeaderTests
 	public void NoTicketsShowAsACount()
 	{
 		using var run = new GameRun();
-		run.Start();
-		CasinoScreen.Open();
+		CasinoScreen.Open(run);
 		CasinoScreen.Has("label _tickeNumLabel: 0枚");
 	}
 }

@@ -13,10 +13,10 @@ public class CasinoListTests
 		CasinoScreen.Digest(run, 5)["entry_limited"] = new Dictionary<string, object> { ["category"] = 0, ["param"] = new Dictionary<string, object> { ["border"] = 99, ["compare"] = 2 } };
 		var cur = (Dictionary<string, object>)((List<object>)run.Server.User.Quests["other"])[0];
 		cur["time_record"] = 4307;
-		run.Start();
-		CasinoScreen.Open();
+		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);
+		CasinoScreen.Open(run);
 
-		Assert.Null(Commands.Find("Casino_1"));		// only the time attacks get a row
+		Assert.Null(Commands.Find("Casino_2"));		// only the time attacks get a row
 		CasinoScreen.Has("label _QuestName: Trial of Speed");
 		CasinoScreen.Has("label _QuestLv: 2");
 		CasinoScreen.Has("label _TicketNum: ×1");
@@ -35,6 +35,7 @@ public class CasinoListTests
 		Commands.Run("tap Btn_PartyStart");
 		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Battle"));
 		Assert.Equal(5, DataManager.quest.lastPlayedQuest.quest_id);
+		Assert.Equal(0, run.Server.User.Item((int)ItemCode.TICKET_03));	// the entry took the quest's ticket
 	}
 
 	// A quest without a best time shows none; a job limit of three jobs shows the two jobs left out, marked "not allowed".
@@ -44,12 +45,27 @@ public class CasinoListTests
 		using var run = new GameRun();
 		CasinoScreen.Digest(run, 5)["entry_limited"] = new Dictionary<string, object> { ["category"] = 1,
 			["param"] = new Dictionary<string, object> { ["enable_jobs"] = new List<object> { 0, 2, 4 }, ["compare"] = 1 } };
-		run.Start();
-		CasinoScreen.Open();
+		CasinoScreen.Open(run);
 		CasinoScreen.Has("label _timeBest: --.--");
 		Assert.Null(Commands.Find("_costRegulation"));
 		Assert.Equal("com_JobIconBig_01", Commands.Find("_jobCat2First").GetComponent<UISprite>().spriteName);
 		Assert.Equal("com_JobIconBig_03", Commands.Find("_jobCat2Second").GetComponent<UISprite>().spriteName);
 		Assert.Equal("com_Logo_Fuka_01", Commands.Find("_limitedCompare").GetComponent<UISprite>().spriteName);
+	}
+
+	// Without a casino ticket the server refuses the entry (the stamina is kept); the error leads back to the casino town.
+	[Fact]
+	public void AnEntryWithoutATicketIsRefused()
+	{
+		using var run = new GameRun();
+		CasinoScreen.Open(run);
+		HomeScreen.Tap("Casino_5");
+		HomeScreen.Tap("Btn_PartyStart");
+		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null), "no error shown");
+		Assert.Null(run.Server.User.Battle);
+		Assert.Equal(20, GameServer.UserState.Int(run.Server.User.Player["staminaNow"]));
+		HomeScreen.Tap("Btn_OK");
+		Assert.True(GameRun.Frames(() => Commands.Find("Casino_5") != null && Commands.Find("Btn_PartyStart") == null));
+		Assert.Equal("Map", EngineDriver.CurrentScene);
 	}
 }

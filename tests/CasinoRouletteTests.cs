@@ -1,35 +1,35 @@
 using UnityEngine;
 using Xunit;
 
-// The roulette after a won time attack (SeqCasino, CasinoManager_Roulette on "Roulette"): it stops on the slot that the
-// server chose, shows that reward and goes on to the scene that the battle chose. The battle is not in the build yet:
-// the test wins the time attack through DataAccessor.battleResult and starts the casino as BattleManager.NextScene does.
+// The roulette after a won time attack (SeqCasino, CasinoManager_Roulette on "Roulette"): from the casino town the time
+// attack is entered and won on auto; the battle goes to "CasinoRoot", whose wheel stops on the slot that the server chose,
+// shows that reward and goes on to the scene that the battle chose.
 public class CasinoRouletteTests
 {
-	static void WinTimeAttack(int playTime, string nextScene)
+	// The time attack from the game's start to the roulette's flick strips; the tier reached.
+	static RewardData[] WinTimeAttack(GameRun run)
 	{
-		var acc = DataManager.accessor;
-		Assert.Equal(DP_RESULT.OK, GameRun.Wait<DP_RESULT>(cb => acc.questEntry(cb, QuestType.Other, 5, 0)));
-		Assert.Equal(DP_RESULT.OK, GameRun.Wait<DP_RESULT>(cb => acc.battleResult((r, e) => cb(r), BattleResult.WIN, "", playTime)));
-		// BattleManager.cs:455-511
-		QuestDigest digestQuest = DataManager.quest.findDigest(DataManager.casino.getResultQuestID());
-		SeqCasino.NextSceneName = nextScene;
-		SeqCasino.CasinoScene = "Roulette";
-		SeqCasino.CurrentQuest = digestQuest;
-		SeqCasino.HitRewardIdx = DataManager.casino.getResultHitIndex();
-		SeqCasino.RouletteType = DataManager.casino.getResultRouletteType();
-		SeqCasino.RoulettePayOut = DataManager.casino.getCasinoPayOut();
-		SeqCasino.ValueUpRate = DataManager.casino.getValueUpRate();
-		int type = DataManager.casino.getResultRouletteType();
-		int[] payOut = DataManager.casino.getCasinoPayOut();
-		RewardData[] slots = type == 1 ? digestQuest.casino_reward.gold : type == 2 ? digestQuest.casino_reward.silver : digestQuest.casino_reward.copper;
-		for (int i = 0; i < slots.Length; i++) slots[i].pay_out = i < payOut.Length ? payOut[i] : 0;
-		QuestCurrent.PayOut cur = DataManager.quest.findCurrent(digestQuest.quest_id).casino_pay_out;
-		if (cur != null) { if (type == 1) cur.gold = payOut; else if (type == 2) cur.silver = payOut; else cur.copper = payOut; }
-		SequenceManager.ChangeSequence("CasinoRoot", TransitionType.FadeWait);
+		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);
+		CasinoScreen.Open(run);
+		HomeScreen.Tap("Casino_5");
+		HomeScreen.Tap("Btn_PartyStart");
+		HomeScreen.Reaches("Battle");
+		Assert.True(GameRun.Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle));
+		HomeScreen.Tap("Btn_Auto");
+		HomeScreen.Tap("Btn_Fast");
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 6000), "no result");
+		HomeScreen.Tap("Btn_ResultNext");
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultCasino") != null), "no time-attack result");	// PanelResultCasino
+		HomeScreen.Tap("Btn_ResultCasino");
+		Assert.True(GameRun.Frames(() => Commands.Find("SlideBottom") != null), "no roulette");
+		Assert.Equal("CasinoRoot", EngineDriver.CurrentScene);
+		CasinoRewardData cr = DataManager.quest.findDigest(5).casino_reward;
+		int time = DataManager.quest.findCurrent(5).time_record, tier = DataManager.casino.getResultRouletteType();
+		Assert.Equal(time <= cr.gold_time ? 1 : time <= cr.silver_time ? 2 : 3, tier);	// the server's tier for the play time
+		return tier == 1 ? cr.gold : tier == 2 ? cr.silver : cr.copper;
 	}
 
-	// The reward popup's item: the server's slot (of the tier reached) as PanelGetItem names it.
+	// The reward popup's item: the server's slot (of the tier reached) as PanelGetItem names it; then the battle's scene.
 	static void RewardShows(RewardData[] tier)
 	{
 		int hit = DataManager.casino.getResultHitIndex();
@@ -48,27 +48,21 @@ public class CasinoRouletteTests
 	public void AFlickSpinsTheWheelToTheServersSlotAndTheRewardShows()
 	{
 		using var run = new GameRun();
-		run.Start();
-		WinTimeAttack(2500, "Map");
-		Assert.Equal(1, DataManager.casino.getResultRouletteType());	// within gold_time
-		Assert.True(GameRun.Frames(() => Commands.Find("SlideBottom") != null), "the flick strips are not shown");
+		RewardData[] tier = WinTimeAttack(run);
 		Transform wheel = Commands.Find("_RouletteRoot").transform;
 		Assert.Equal("dragged SlideBottom to SlideLeft", Commands.Run("drag SlideBottom SlideLeft"));
 		Commands.Run("frames 3");
 		Assert.NotEqual(0f, wheel.localEulerAngles.z);		// turning long before the 5 s that start it alone
 		Assert.Null(Commands.Find("SlideBottom"));
-		RewardShows(DataManager.quest.findDigest(5).casino_reward.gold);
+		RewardShows(tier);
 	}
 
 	[Fact]
 	public void SkipStopsTheWheelOnTheServersSlot()
 	{
 		using var run = new GameRun();
-		run.Start();
-		WinTimeAttack(4500, "Map");
-		Assert.Equal(2, DataManager.casino.getResultRouletteType());	// within silver_time
-		Assert.True(GameRun.Frames(() => Commands.Find("SlideBottom") != null));
+		RewardData[] tier = WinTimeAttack(run);
 		Assert.Equal("tapped Btn_Skip", Commands.Run("tap Btn_Skip"));
-		RewardShows(DataManager.quest.findDigest(5).casino_reward.silver);
+		RewardShows(tier);
 	}
 }

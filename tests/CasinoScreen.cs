@@ -2,18 +2,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The casino town (PanelTown) on the home map, as a casino place would open it: nothing in the build opens it yet.
+// The casino town (PanelTown) as a user opens it: the map, the area, the place and its time attack's icon.
 public static class CasinoScreen
 {
-	public static PanelTown Open()
+	public static void Open(GameRun run)
 	{
-		GameObject seq = Object.FindObjectOfType<SeqMap>().gameObject;
-		GameObject go = NGUITools.AddChild(seq, Resources.Load("2D/Prefab/Map/Panel_Town") as GameObject);
-		go.name = "Panel_Town";
-		PanelTown town = go.GetComponent<PanelTown>();
-		town.Initialize(new MapTextureManager(), seq, new[] { DataManager.quest.findDigest(1), DataManager.quest.findDigest(5) });
-		Commands.Run("frames 2");
-		return town;
+		HomeScreen.Start(run);
+		HomeScreen.Tap("AreaIcon_0001");
+		HomeScreen.Tap("Place_0002");
+		HomeScreen.Tap("05_QuestIcon_0001");	// the time attack of the Forest's quests (2, 5)
+		Assert.True(GameRun.Frames(() => Commands.Find("Casino_5") != null), "no casino town");
 	}
 
 	// The master record of quest id.

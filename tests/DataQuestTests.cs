@@ -95,6 +95,7 @@ public class DataQuestTests
 	public void AWonTimeAttackSpinsTheRoulette()
 	{
 		using var run = new GameRun();
+		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);	// the time attack's entry ticket
 		run.Start();
 		var acc = DataManager.accessor;
 		int presents = DataManager.user.player.presentCnt;

@@ -32,8 +32,8 @@ public class LotteryBarTests
 
 		WebViewer viewer = Commands.Find("WebViewObject").GetComponent<WebViewer>();
 		string html = WebViewObject.Current.Html;
-		LotteryScreen.Tap("Btn_Reload");
-		Assert.False(viewer._finishLoad);
+		Assert.Equal("tapped Btn_Reload", Commands.Run("tap Btn_Reload"));
+		Assert.False(viewer._finishLoad);	// before a frame lets the new page arrive
 		LotteryScreen.Page("/web/gacha");
 		Assert.NotSame(html, WebViewObject.Current.Html);
 

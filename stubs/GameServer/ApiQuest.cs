@@ -10,6 +10,7 @@ namespace GameServer
 		const int HelperValid = 600;		// seconds the helper list stays current
 		const int StaminaSeconds = 300;		// seconds a point of stamina takes to refill
 		const int ApId = 100;				// the reward id that stands for stamina (ITEMLIST.AP)
+		const int CasinoTicket = 9;			// the item a time attack's entry takes (casino_reward ticket_num of them)
 		readonly Random _rng = new Random();
 
 		void AddQuest()
@@ -82,7 +83,8 @@ namespace GameServer
 			return drops.Count > 0 ? WithKey(Reply(Codes.OK), "treasure", drops[0]) : Reply(Codes.OK);
 		}
 
-		// ?type=&qid=&fid=helper&pt=party[&oc=1]: an open quest with a party pays its stamina; the battle is built from battles.json.
+		// ?type=&qid=&fid=helper&pt=party[&oc=1]: an open quest with a party pays its stamina (a time attack its casino tickets too);
+		// the battle is built from battles.json.
 		object QuestEntry(Request req)
 		{
 			int qid = QueryInt(req, "qid"), pt = QueryInt(req, "pt");
@@ -93,11 +95,16 @@ namespace GameServer
 			if (party.Count == 0) return Reply(Codes.ERR_CARD_NOT_HAVE_CARDS);
 			if (!KnownHelper(QueryInt(req, "fid"))) return Reply(Codes.ERR_FRIEND_NON_EXIST_REQUEST_UID);
 			int stamina = UserState.Int(p["staminaNow"]) - UserState.Int(b["stamina"]);
-			if (stamina < 0) return Reply(ERR_SHORT);
+			var digest = Digest(qid);
+			int tickets = digest != null && digest.TryGetValue("is_casino", out var casino) && (bool)casino ? Num((Dictionary<string, object>)digest["casino_reward"], "ticket_num") : 0;
+			if (stamina < 0 || User.Item(CasinoTicket) < tickets) return Reply(ERR_SHORT);
 			p["staminaNow"] = stamina;
 			p["stmRefillTime"] = Now + (UserState.Int(p["staminaMax"]) - stamina) * StaminaSeconds;
+			if (tickets > 0) User.AddItem(CasinoTicket, -tickets);
 			User.Battle = new Dictionary<string, object> { ["qid"] = qid, ["pt"] = pt };
-			var r = req.Get("oc") == "1" ? Reply(Codes.OK, Record(Codes.USER_DATA, Codes.OVERRIDE, p), OfferedCount()) : Reply(Codes.OK, Record(Codes.USER_DATA, Codes.OVERRIDE, p));
+			var records = new List<object>(PlayerRecords());
+			if (req.Get("oc") == "1") records.Add(OfferedCount());
+			var r = Reply(Codes.OK, records.ToArray());
 			r["battleInfo"] = BattleInfo(b, qid, party);
 			r["stmRefillTime"] = p["stmRefillTime"];
 			if (b.TryGetValue("drama", out var d)) r["drama"] = d;
