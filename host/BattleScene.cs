@@ -4,6 +4,7 @@
 // send.
 using System;
 using UnityEngine;
+using static SceneKit;
 
 public static class BattleScene
 {
@@ -47,9 +48,9 @@ public static class BattleScene
 		Nest(gui, "_battleGuiRoot", "_txtWaveInfo", "_nullBossWarning", "_pauseButton", "_autoButton", "_fastButton", "_rangeButton", "_skillButton");
 		Nest(gui, "_fastButton", "_fastSpriteBase", "_fastSpriteLabel");
 		Nest(gui, "_autoButton", "_autoSpriteBase", "_autoSpriteLabel");
-		Button(pg._pauseButton.gameObject, "Btn_Pause", gui, "OnPauseButton");
-		Button(pg._autoButton.gameObject, "Btn_Auto", gui, "OnAutoPlayButton");
-		Button(pg._fastButton.gameObject, "Btn_Fast", gui, "OnFastPlayButton");
+		ScreenButton(pg._pauseButton.gameObject, "Btn_Pause", gui, "OnPauseButton");
+		ScreenButton(pg._autoButton.gameObject, "Btn_Auto", gui, "OnAutoPlayButton");
+		ScreenButton(pg._fastButton.gameObject, "Btn_Fast", gui, "OnFastPlayButton");
 		Transform[] treasurePos = new Transform[4];
 		for (int i = 0; i < treasurePos.Length; i++) {
 			treasurePos[i] = Node(pg._nullTreasure.transform, "TreasurePos" + i).transform;
@@ -71,12 +72,10 @@ public static class BattleScene
 		pci._flickCollider.name = "FlickCollider";
 		if (pci._flickCollider is BoxCollider flick) flick.size = new Vector3(300f, 150f, 1f);
 		info.transform.localPosition = new Vector3(-300f, -240f, 0f);
-		UITweener tween = pci._tweener;
-		tween.enabled = false;
-		tween.duration = 0.2f;
+		Tween(pci._tweener, null, null);
 		info.SetActive(false);	// slid in with the first member
-		Button(pg._skillButton.gameObject, "Btn_Skill", info, "OnSkillButton");
-		Button(pg._rangeButton.gameObject, "Btn_Range", info, "OnRangeButton");
+		ScreenButton(pg._skillButton.gameObject, "Btn_Skill", info, "OnSkillButton");
+		ScreenButton(pg._rangeButton.gameObject, "Btn_Range", info, "OnRangeButton");
 
 		GameObject mana = Node(im.transform, "PanelManaGage");
 		mana.transform.localPosition = new Vector3(0f, -280f, 0f);
@@ -156,49 +155,35 @@ public static class BattleScene
 
 		GameObject win = Prefab("2D/Prefab/Battle/Panel_ResultWin");
 		win.AddComponent<PanelResultWin>();
-		Button(Child(win.transform, "Btn_ResultNext"), null, win, "OnTap");
+		ScreenButton(Child(win.transform, "Btn_ResultNext"), null, win, "OnTap");
 		Nest(win, "_nullFriend", "_txtFriend");
-		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendOffer"), null, win, "OnFriendOffer");
-		Button(Child(Find(win.transform, "_nullFriend"), "Btn_FriendCancel"), null, win, "OnFriendCancel");
+		ScreenButton(Child(Find(win.transform, "_nullFriend"), "Btn_FriendOffer"), null, win, "OnFriendOffer");
+		ScreenButton(Child(Find(win.transform, "_nullFriend"), "Btn_FriendCancel"), null, win, "OnFriendCancel");
 
 		GameObject lose = Prefab("2D/Prefab/Battle/Panel_ResultLose");
 		lose.AddComponent<PanelResultLose>();
-		Button(Find(lose.transform, "_btnContinue").gameObject, "Btn_Continue", lose, "OnContinue");
-		Button(Find(lose.transform, "_btnGiveUp").gameObject, "Btn_GiveUp", lose, "OnGiveUp");
+		ScreenButton(Find(lose.transform, "_btnContinue").gameObject, "Btn_Continue", lose, "OnContinue");
+		ScreenButton(Find(lose.transform, "_btnGiveUp").gameObject, "Btn_GiveUp", lose, "OnGiveUp");
 
 		GameObject casino = Prefab("2D/Prefab/Battle/Panel_ResultCasino");
 		casino.AddComponent<PanelResultCasino>();
-		Button(Child(casino.transform, "Btn_ResultCasino"), null, casino, "OnTap");
+		ScreenButton(Child(casino.transform, "Btn_ResultCasino"), null, casino, "OnTap");
 
 		GameObject bonus = Prefab("2D/Prefab/Battle/Panel_WaveBonus");
 		bonus.AddComponent<PanelWaveBonus>();
-		Button(Child(bonus.transform, "Btn_WaveBonus"), null, bonus, "OnTap");
+		ScreenButton(Child(bonus.transform, "Btn_WaveBonus"), null, bonus, "OnTap");
 
 		// the member picker: its background closes it, each member's button picks that member
 		GameObject pick = Prefab("2D/Prefab/Battle/Panel_pauseSelectPanel");
-		Button(Child(pick.transform, "BG"), null, pick, "selectPlayerChara_BackPanel");
+		ScreenButton(Child(pick.transform, "BG"), null, pick, "selectPlayerChara_BackPanel");
 		GameObject member = Prefab("2D/Prefab/Battle/Panel_pauseSelect");
-		Button(member, "Btn_SelectChara", member, "Select");
+		ScreenButton(member, "Btn_SelectChara", member, "Select");
 		member.AddComponent<PanelBattleGUI_SelectChara>();
 
 		Prefab("2D/Prefab/Battle/Panel_WaveInfo").AddComponent<PanelWaveInfo>();
 		GameObject pilica = Prefab("2D/Prefab/Battle/Panel_PilicaHelp");
 		pilica.AddComponent<PanelPilicaHelp>();
 		Nest(pilica, "_pilica", "_txtMsg");
-	}
-
-	static GameObject Prefab(string path)
-	{
-		return Resources.Load(path) as GameObject;
-	}
-
-	// A new object under parent that fills the serialized fields of what is added to it, as a prefab's object does.
-	static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = UnityEngine.Object.Instantiate(Resources.Load("Host/Blank") as GameObject) as GameObject;
-		go.name = name;
-		go.transform.SetParent(parent, false);
-		return go;
 	}
 
 	// A new object of the scene under parent.
@@ -220,31 +205,6 @@ public static class BattleScene
 	static void Place(Component c, float x, float y)
 	{
 		c.transform.localPosition = new Vector3(x, y, 0f);
-	}
-
-	// Moves the named children of root (found at any depth) under the one named parent.
-	static void Nest(GameObject root, string parent, params string[] children)
-	{
-		Transform p = Find(root.transform, parent);
-		foreach (string c in children) Find(root.transform, c).SetParent(p, false);
-	}
-
-	static Transform Find(Transform t, string name)
-	{
-		if (t.name == name) return t;
-		foreach (Transform c in t) { Transform f = Find(c, name); if (f != null) return f; }
-		return null;
-	}
-
-	// A button: named as a user taps it (null: kept), sending fn to target on a tap.
-	static void Button(GameObject go, string name, GameObject target, string fn)
-	{
-		if (name != null) go.name = name;
-		if (go.GetComponents<Collider>().Length == 0) go.AddComponent<BoxCollider>();
-		if (go.GetComponents<UIButton>().Length == 0) go.AddComponent<UIButton>();
-		UIButtonMessage m = go.AddComponent<UIButtonMessage>();
-		m.target = target;
-		m.functionName = fn;
 	}
 
 	// The UI's layer, but for the touch orders' markers on the field.

@@ -3,6 +3,7 @@
 // with its header CasinoState) and its quest rows (CasinoListItem), their buttons and tweens sending their messages.
 using System.Reflection;
 using UnityEngine;
+using static SceneKit;
 
 public static class CasinoScene
 {
@@ -53,26 +54,20 @@ public static class CasinoScene
 		foreach (string name in Hidden)
 			if (Field(mgr, name) is GameObject hidden) hidden.SetActive(false);
 		Button(mgr._buttonSkip.gameObject, "Btn_Skip", go, "OnClickSkip");
-		var fader = mgr._pageFader;
-		fader.enabled = false;
-		fader.duration = 0.3f;
-		fader.eventReceiver = go;
-		fader.callWhenFinished = "endFade";
+		Tween(mgr._pageFader, go, "endFade", 0.3f);
 		go.SetActive(true);
 	}
 
 	static void Town()
 	{
-		GameObject town = Resources.Load("2D/Prefab/Map/Panel_Town") as GameObject;
+		GameObject town = Prefab("2D/Prefab/Map/Panel_Town");
 		PanelTown pt = town.AddComponent<PanelTown>();
-		GameObject old = pt._casinoState.gameObject;
-		CasinoState state = pt._casinoState = Child(town.transform, "_casinoState").AddComponent<CasinoState>();
-		Object.DestroyImmediate(old);
+		CasinoState state = pt._casinoState = Replace(pt._casinoState);
 		Button(state._btnInfo, "Btn_Info", state.gameObject, "OnTapInfo");
 		pt._listGrid.arrangement = UIGrid.Arrangement.Vertical;
 		pt._listGrid.cellHeight = 100f;
 
-		GameObject row = Resources.Load("2D/Prefab/Map/CasinoListItem") as GameObject;
+		GameObject row = Prefab("2D/Prefab/Map/CasinoListItem");
 		CasinoListItem item = row.AddComponent<CasinoListItem>();
 		Button(row, null, row, "Execute");
 		Button(item._missionIcon, "Btn_MissionIcon", row, "SelectMissionIcon");
@@ -83,51 +78,12 @@ public static class CasinoScene
 		Nest(row, "_jobCategory1", "_jobCat1First");
 		Nest(row, "_jobCategory2", "_jobCat2First", "_jobCat2Second");
 		Nest(row, "_nullMissionNo", "_txtMissionNo");
-		item._missionEffectTween.enabled = false;
-		item._missionEffectTween.duration = 0.2f;
-		item._missionEffectTween.eventReceiver = row;
-		item._missionEffectTween.callWhenFinished = "EffectTweenEnd";
-		foreach (UITweener t in new UITweener[] { item._tweenStage, item._tweenStageAttension, item._tweenDifficulty, item._tweenDifficultyAttension })
-		{
-			t.enabled = false;
-			t.duration = 0.2f;
-		}
+		Tween(item._missionEffectTween, row, "EffectTweenEnd");
+		foreach (UITweener t in new UITweener[] { item._tweenStage, item._tweenStageAttension, item._tweenDifficulty, item._tweenDifficultyAttension }) Tween(t, null, null);
 	}
 
 	static object Field(Component c, string name)
 	{
 		return c.GetType().GetField(name).GetValue(c);
-	}
-
-	// A new object under parent that fills the serialized fields of what is added to it, as a prefab's object does.
-	static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = Object.Instantiate(Resources.Load("Host/Blank") as GameObject) as GameObject;
-		go.name = name;
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	static void Nest(GameObject root, string parent, params string[] children)
-	{
-		Transform p = Find(root.transform, parent);
-		foreach (string c in children) Find(root.transform, c).SetParent(p, false);
-	}
-
-	static Transform Find(Transform t, string name)
-	{
-		if (t.name == name) return t;
-		foreach (Transform c in t) { Transform f = Find(c, name); if (f != null) return f; }
-		return null;
-	}
-
-	// A button: named as a user taps it (null: kept), sending fn to target on a tap.
-	static void Button(GameObject go, string name, GameObject target, string fn)
-	{
-		if (name != null) go.name = name;
-		if (go.GetComponents<Collider>().Length == 0) go.AddComponent<BoxCollider>();
-		UIButtonMessage m = go.AddComponent<UIButtonMessage>();
-		m.target = target;
-		m.functionName = fn;
 	}
 }

@@ -2,6 +2,7 @@
 // quick info with its mission lists and player data, and a place's quest list; their parts nested where the code
 // shows and hides them together, nested panels wired, and the buttons, spring and tween sending their messages.
 using UnityEngine;
+using static SceneKit;
 
 public static class HomeScene
 {
@@ -15,7 +16,7 @@ public static class HomeScene
 
 	static void Home()
 	{
-		GameObject go = Prefab("Panel_Home");
+		GameObject go = Prefab("2D/Prefab/Map/Panel_Home");
 		PanelHome home = go.AddComponent<PanelHome>();
 		PanelHomeMap map = home._panelMap;
 		map.name = "Panel_HomeMap";
@@ -34,7 +35,7 @@ public static class HomeScene
 
 	static void MainMenu()
 	{
-		GameObject go = Prefab("Panel_MainMenu");
+		GameObject go = Prefab("2D/Prefab/Map/Panel_MainMenu");
 		PanelMainMenu menu = go.AddComponent<PanelMainMenu>();
 		SpringPosition spring = go.AddComponent<SpringPosition>();
 		spring.eventReceiver = go;
@@ -55,14 +56,11 @@ public static class HomeScene
 
 	static void QuickInfo()
 	{
-		GameObject go = Prefab("Panel_QuickInfo");
+		GameObject go = Prefab("2D/Prefab/Map/Panel_QuickInfo");
 		PanelQuickInfo qi = go.AddComponent<PanelQuickInfo>();
 		GameObject panel = qi._tweenPanel.gameObject;
 		panel.name = "Panel_Info";
-		qi._tweenPanel.enabled = false;
-		qi._tweenPanel.duration = 0.2f;
-		qi._tweenPanel.eventReceiver = go;
-		qi._tweenPanel.callWhenFinished = "TweenEventReceiver";
+		Tween(qi._tweenPanel, go, "TweenEventReceiver");
 		qi._gameInfo.name = "Panel_GameInfo";
 		qi._panelMission = new PanelMissionBase[2];
 		for (int i = 0; i < qi._panelMission.Length; i++)
@@ -98,18 +96,13 @@ public static class HomeScene
 
 	static void QuestDigest()
 	{
-		GameObject go = Prefab("Panel_QuestDigest");
+		GameObject go = Prefab("2D/Prefab/Map/Panel_QuestDigest");
 		PanelQuestDigest qd = go.AddComponent<PanelQuestDigest>();
 		Nest(qd._nullPanel, qd._placeName, qd._dragPanel);
 		Nest(qd._dragPanel, qd._listGrid);
 		qd._listGrid.sorted = true;
 		Button(Child(qd._nullPanel, 1), "Btn_CloseQuests", "Close", go, "Close");
 		qd._nullPanel.SetActive(false);
-	}
-
-	static GameObject Prefab(string name)
-	{
-		return Resources.Load("2D/Prefab/Map/" + name) as GameObject;
 	}
 
 	// A new object under parent, in a column of rows.
@@ -138,13 +131,6 @@ public static class HomeScene
 	// The same, as a button; with fn a tap sends fn(go) to target, as a saved UIButtonMessage does.
 	static GameObject Button(GameObject go, string name, string text, GameObject target = null, string fn = null)
 	{
-		Label(go, name, text);
-		if (go.GetComponents<UIButton>().Length == 0) go.AddComponent<UIButton>();
-		if (go.GetComponents<Collider>().Length == 0) go.AddComponent<BoxCollider>();
-		if (fn == null) return go;
-		UIButtonMessage m = go.AddComponent<UIButtonMessage>();
-		m.target = target;
-		m.functionName = fn;
-		return go;
+		return ScreenButton(Label(go, name, text), name, target, fn);
 	}
 }

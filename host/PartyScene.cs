@@ -2,6 +2,7 @@
 // children nested where the code shows and hides them together, nested panels wired with their own children,
 // and the buttons and tweens sending the messages that the scene's UIButtonMessages and tween receivers send.
 using UnityEngine;
+using static SceneKit;
 
 public static class PartyScene
 {
@@ -121,69 +122,6 @@ public static class PartyScene
 		Button(pc._startButton, "Btn_PartyStart", check, "OnClickDecide");
 		Button(pc._backButton, "Btn_PartyCancel", check, "OnClickCancel");
 		Button(pc._partyButton, "Btn_PartyEdit", check, "OnClickParty");
-	}
-
-	// The blank prefab of path (made on first load), shaped here.
-	static GameObject Prefab(string path)
-	{
-		return Resources.Load(path) as GameObject;
-	}
-
-	// A new object under parent that fills the serialized fields of what is added to it, as a prefab's object does.
-	static GameObject Child(Transform parent, string name)
-	{
-		GameObject go = Object.Instantiate(Resources.Load("Host/Blank") as GameObject) as GameObject;
-		go.name = name;
-		go.transform.SetParent(parent, false);
-		return go;
-	}
-
-	// The component in place of a nested panel whose own fields are empty: a new one, wired with its children.
-	static T Replace<T>(T old) where T : Component
-	{
-		T c = Child(old.transform.parent, old.name).AddComponent<T>();
-		Object.DestroyImmediate(old.gameObject);
-		return c;
-	}
-
-	static UILabel Label(Transform parent, string name)
-	{
-		return Child(parent, name).AddComponent<UILabel>();
-	}
-
-	// Moves the named children of root (found at any depth) under the one named parent.
-	static void Nest(GameObject root, string parent, params string[] children)
-	{
-		Transform p = Find(root.transform, parent);
-		foreach (string c in children) Find(root.transform, c).SetParent(p, false);
-	}
-
-	static Transform Find(Transform t, string name)
-	{
-		if (t.name == name) return t;
-		foreach (Transform c in t) { Transform f = Find(c, name); if (f != null) return f; }
-		return null;
-	}
-
-	// A button: named as a user taps it (null: kept), sending fn to target on a tap (null: nothing more).
-	static void Button(Component c, string name, GameObject target, string fn) { Button(c.gameObject, name, target, fn); }
-	static void Button(GameObject go, string name, GameObject target, string fn)
-	{
-		if (name != null) go.name = name;
-		if (go.GetComponents<Collider>().Length == 0) go.AddComponent<BoxCollider>();
-		if (fn == null) return;
-		UIButtonMessage m = go.AddComponent<UIButtonMessage>();
-		m.target = target;
-		m.functionName = fn;
-	}
-
-	// A tween that waits to be played and tells target when it ends.
-	static void Tween(UITweener tween, GameObject target, string fn)
-	{
-		tween.enabled = false;
-		tween.duration = 0.2f;
-		tween.eventReceiver = target;
-		tween.callWhenFinished = fn;
 	}
 
 	// A list of 100-wide cards from the left of a 700-wide window, where the cards can be tapped.

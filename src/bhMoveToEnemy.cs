@@ -14,8 +14,18 @@ public class bhMoveToEnemy : bhCommon
 		return _chara.GetNearEnemy( t, 0.6f ) != null;
 	}
 
+	// An idle player warrior or shield with no order takes the nearest opponent within its job range
+	// (Constants.WARRIOR_RADIUS, widened on auto), so an enemy that stops just out of every reach is still fought.
+	private CharaBehavior Seek() {
+		JOB_TYPE job = _charaBattleParam.jobType;
+		if( _chara._type != eCharaType.PLAYER || ( job != JOB_TYPE.WARRIOR && job != JOB_TYPE.SHIELD ) || _chara._isMoveReq || _chara.GetNearEnemy() != null ) { return null; }
+		CharaBehavior t = NearestOpponent();
+		if( t == null || ( t._transform.position - _charaTransform.position ).magnitude > Constants.WARRIOR_RADIUS ) { return null; }
+		return _chara._enemyTarget = t;
+	}
+
 	public override bool CheckEntry() {
-		CharaBehavior t = _chara._enemyTarget;
+		CharaBehavior t = _chara._enemyTarget ?? Seek();
 		if( t == null ) { return false; }
 		if( !t.IsAlive() ) { _chara._enemyTarget = null; return false; }
 		return !InReach( t );

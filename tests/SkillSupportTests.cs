@@ -1,0 +1,73 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Heals, supports, shields and additions work on the caster's own side (the one it names: itself, all, the weakest);
+// curses set their status on the opposing side.
+public class SkillSupportTests
+{
+	static float Atk(eCharaType t) => SkillBattle.Foes(t).Max(c => c._charaStatus.GetSupportAttack());
+
+	[Fact]
+	public void HealsAndSupportsWorkOnTheOwnSide()
+	{
+		using var run = new GameRun();
+		using var b = new SkillBattle(run);
+		CharaBehavior pl = SkillBattle.Player(1), weak = SkillBattle.Player(2);
+		foreach (var (t, p, all) in new (SKILL_TYPE, float[], bool)[] {
+			(SKILL_TYPE.HEAL_ALL, new float[] { 0, 1 }, true),
+			(SKILL_TYPE.HEAL_WEAK, new float[] { 0, 1 }, false),
+			(SKILL_TYPE.HEAL_POWER, new float[] { 0, 1, 1.5f, 10 }, true),
+			(SKILL_TYPE.REGENERATION_ALL, new float[] { 0, 1, 1, 3 }, true),
+			(SKILL_TYPE.LOCKED_HEAL, new float[] { 0, 1, 1, 2 }, true),	// the others, each second for 2 s
+			(SKILL_TYPE.SHOOT_HEAL, new float[] { 0, 1, 1, 0, (int)TARGET_TYPE.HP_LOW }, false) }) {	// its hit heals the lowest HP
+			foreach (CharaBehavior c in SkillBattle.Foes(eCharaType.PLAYER)) c._param.hp = 500000;
+			weak._param.hp = 400000;
+			SkillBattle.Enemy(0).transform.position = pl.transform.position + new Vector3(-3f, 0, 0);
+			int eh = SkillBattle.Hp(eCharaType.ENEMY);
+			Assert.True(b.Fire(pl, t, 10000, p), t + " did not run");
+			SkillBattle.Step(() => false, 90);
+			b.NoFault();
+			Assert.True(weak._param.hp > 400000, t + " did not heal the weakest");
+			Assert.True(all == SkillBattle.Foes(eCharaType.PLAYER).Where(c => c != weak && c != pl).All(c => c._param.hp > 500000), t + " healed " + string.Join(",", SkillBattle.Foes(eCharaType.PLAYER).Select(c => c._param.hp)));
+			Assert.True(SkillBattle.Hp(eCharaType.ENEMY) <= eh, t + " healed an enemy");
+		}
+		// supports raise the attack of the side they name (never the enemies'), the shield gives a guard, steel guard is set
+		float other = SkillBattle.Player(0)._charaStatus.GetSupportAttack();
+		Assert.True(b.Fire(pl, SKILL_TYPE.SUPPORT_OWN, 10000, 0, 3, 1, 10));
+		Assert.True(pl._charaStatus.GetSupportAttack() >= 3 * other && SkillBattle.Player(0)._charaStatus.GetSupportAttack() == other);
+		Assert.True(b.Fire(pl, SKILL_TYPE.SUPPORT_ALL, 10000, 0, 1.5f, 1, 10));
+		Assert.True(SkillBattle.Foes(eCharaType.PLAYER).All(c => c._charaStatus.GetSupportAttack() > 1f) && Atk(eCharaType.ENEMY) == 1f);
+		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_SUPPORT, 10000, 0, 1.5f, 1, 2));
+		Assert.True(b.Fire(pl, SKILL_TYPE.ADDITION_ALL, 10000, 0, 1.5f, 1, 10));
+		Assert.True(b.Fire(pl, SKILL_TYPE.DAMAGED_SUPPORT, 10000, 0, 1.5f, 0, 10));
+		pl._param.normalAtk = 100;
+		Assert.True(b.Fire(pl, SKILL_TYPE.SHIELD_OWN, 10000, 0, 0.5f, 3));
+		Assert.True(pl._charaStatus.GetSupportGuard() > 0);
+		bool guard = false;
+		SkillBattle.OnFrame = () => guard |= pl._charaStatus.isSteelGuard();
+		Assert.True(b.Fire(pl, SKILL_TYPE.STEEL_GUARD, 10000, 0, 1, 2, 3));
+		Assert.True(guard && Atk(eCharaType.ENEMY) == 1f);
+	}
+
+	[Fact]
+	public void CursesSetTheirStatusOnTheEnemies()
+	{
+		using var run = new GameRun();
+		using var b = new SkillBattle(run);
+		CharaBehavior pl = SkillBattle.Player(1);
+		b.Flag = (long)ATTACK_FLAG.POISON;
+		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_CURSE, 10000, 0, 1, 0, 2));
+		Assert.True(SkillBattle.Foes(eCharaType.ENEMY).All(c => c._charaStatus.isPoison()) || SkillBattle.Foes(eCharaType.ENEMY).Any(c => c._charaStatus.isPoison()));
+		Assert.DoesNotContain(SkillBattle.Foes(eCharaType.PLAYER), c => c._charaStatus.isPoison());
+		b.Flag = (long)ATTACK_FLAG.BLIND;
+		Assert.True(b.Fire(pl, SKILL_TYPE.TARGET_CURSE, 10000, 0, (int)TARGET_TYPE.GROUP_ALL, 1, 0, 5));
+		SkillBattle.Step(() => false, 10);
+		Assert.Contains(SkillBattle.Foes(eCharaType.ENEMY), c => c._charaStatus.isBlind());
+		b.Flag = (long)ATTACK_FLAG.SLOW;
+		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_TARGET_CURSE, 10000, 0, (int)TARGET_TYPE.GROUP_ALL, 1, 2, 5));
+		Assert.Contains(SkillBattle.Foes(eCharaType.ENEMY), c => c._charaStatus.isSlow());
+		Assert.DoesNotContain(SkillBattle.Foes(eCharaType.PLAYER), c => c._charaStatus.isSlow() || c._charaStatus.isBlind());
+		b.NoFault();
+	}
+}
