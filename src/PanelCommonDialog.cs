@@ -73,14 +73,20 @@ public class PanelCommonDialog : MonoBehaviour
 	{
 		_closing = true;
 		_destroy |= destroy;
-		if (!gameObject.activeInHierarchy)
+		Shrink(gameObject, _destroy);
+	}
+
+	// The close of this dialog and the web one: a short shrink, then go is destroyed or hidden (at once when not shown).
+	internal static void Shrink(GameObject go, bool destroy)
+	{
+		if (!go.activeInHierarchy)
 		{
-			if (_destroy) Destroy(gameObject);
+			if (destroy) Destroy(go);
 			return;
 		}
-		TweenScale.Begin(gameObject, TweenTime, Vector3.one * 0.01f).onFinished = t => {
-			if (_destroy) Destroy(gameObject);
-			else gameObject.SetActive(false);
+		TweenScale.Begin(go, TweenTime, Vector3.one * 0.01f).onFinished = t => {
+			if (destroy) Destroy(go);
+			else go.SetActive(false);
 		};
 	}
 

@@ -45,15 +45,7 @@ public class PanelWebDialog : MonoBehaviour
 		_closing = true;
 		_destroy |= destroy;
 		if (_webView != null) _webView.SetVisibility(false);
-		if (!gameObject.activeInHierarchy)
-		{
-			if (_destroy) Destroy(gameObject);
-			return;
-		}
-		TweenScale.Begin(gameObject, TweenTime, Vector3.one * 0.01f).onFinished = t => {
-			if (_destroy) Destroy(gameObject);
-			else gameObject.SetActive(false);
-		};
+		PanelCommonDialog.Shrink(gameObject, _destroy);
 	}
 
 	void OnClickClose(GameObject go)

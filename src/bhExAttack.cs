@@ -64,38 +64,9 @@ public class bhExAttack : bhCommon
 		// A skill that never reports its end is cut off after _TimeLimit.
 		if( _bEndReq || Now - _start > _TimeLimit ) { return NextSkill(); }
 		if( !motionEnd ) { return false; }
-		switch( _util.SkillType ) {
-		// A lasting skill loops its motion; a loop without an action event counts as one beat.
-		case SKILL_TYPE.LOCKED_SUPPORT:
-		case SKILL_TYPE.LOCKED_CURSE:
-		case SKILL_TYPE.LOCKED_HEAL:
-		case SKILL_TYPE.LOCKED_MAGNET:
-		case SKILL_TYPE.LOCKED_TARGET_CURSE:
-			if( !_bEvent ) { _bAttackReq = true; }
-			_bEvent = false;
-			_chara.SetState( eCharaState.Skill );
-			return false;
-		case SKILL_TYPE.ATTACK_THROW:
-			return false;	// it replays the skill motion itself
-		// These end by their own flag and keep acting after the motion, out of the skill state (as bhSkill).
-		case SKILL_TYPE.ATTACK_HIGHJUMP:
-		case SKILL_TYPE.STEEL_GUARD:
-		case SKILL_TYPE.ARMOR_BREAK:
-		case SKILL_TYPE.SHOOT_REPEAT:
-		case SKILL_TYPE.PCOMMAND:
-			if( _chara.GetState() == eCharaState.Skill ) {
-				_chara.isSkillAction = false;
-				_chara.SetState( eCharaState.Wait );
-			}
-			return false;
-		// Repeats end with their last hit.
-		case SKILL_TYPE.ATTACK_REPEAT:
-		case SKILL_TYPE.SHOOT_RANDOM:
-		case SKILL_TYPE.KNUCKLE_RUSH:
-			if( !_chara._isLastNormalAttack ) { return false; }
-			break;
-		}
-		return NextSkill();
+		// The end of the motion by bhSkill's rules; the next skill once this one is over.
+		float x = 0.0f;
+		return bhSkill.AfterMotion( _chara, _util.SkillType, false, ref _bAttackReq, ref _bEvent, ref x ) && NextSkill();
 	}
 
 	// Ends the running skill and starts the next one; true when the pattern is over.

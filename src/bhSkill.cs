@@ -93,8 +93,14 @@ public class bhSkill : baseBehavior
 		}
 		if( _bEndReq ) { return true; }
 		if( !motionEnd ) { return false; }
+		return AfterMotion( _chara, _skillType, true, ref _bAttackReq, ref _bEvent, ref _lastX );
+	}
+
+	// After the skill motion of type t (also for a boss's extra attacks): true when the skill is over.
+	// own: a fighter's own skill, whose repeats and dash wait out of the skill state (a boss's repeats wait in it, its dash ends).
+	internal static bool AfterMotion( CharaBehavior c, SKILL_TYPE t, bool own, ref bool r, ref bool ev, ref float lastX ) {
 		bool done;
-		switch( _skillType ) {
+		switch( t ) {
 		// Lasting skills loop their motion until their time is up; each loop without an action event
 		// counts as one beat.
 		case SKILL_TYPE.LOCKED_SUPPORT:
@@ -102,9 +108,9 @@ public class bhSkill : baseBehavior
 		case SKILL_TYPE.LOCKED_HEAL:
 		case SKILL_TYPE.LOCKED_MAGNET:
 		case SKILL_TYPE.LOCKED_TARGET_CURSE:
-			if( !_bEvent ) { _bAttackReq = true; }
-			_bEvent = false;
-			_chara.SetState( eCharaState.Skill );
+			if( !ev ) { r = true; }
+			ev = false;
+			c.SetState( eCharaState.Skill );
 			return false;
 		// Skills that end by their own flag, or keep acting after the motion.
 		case SKILL_TYPE.ATTACK_HIGHJUMP:
@@ -120,13 +126,15 @@ public class bhSkill : baseBehavior
 		case SKILL_TYPE.ATTACK_REPEAT:
 		case SKILL_TYPE.SHOOT_RANDOM:
 		case SKILL_TYPE.KNUCKLE_RUSH:
-			done = _chara._isLastNormalAttack;
+			if( !own ) { return c._isLastNormalAttack; }
+			done = c._isLastNormalAttack;
 			break;
 		// The dash eases toward its goal; it ends once it has stopped moving.
 		case SKILL_TYPE.ATTACK_DASH: {
-			float x = _charaTransform.position.x;
-			done = Mathf.Abs( x - _lastX ) < 0.01f;
-			_lastX = x;
+			if( !own ) { return true; }
+			float x = c._transform.position.x;
+			done = Mathf.Abs( x - lastX ) < 0.01f;
+			lastX = x;
 			break;
 		}
 		default:
@@ -134,9 +142,9 @@ public class bhSkill : baseBehavior
 			break;
 		}
 		// What goes on after the motion does so out of the skill state (a jump waits until it is left).
-		if( !done && _chara.GetState() == eCharaState.Skill ) {
-			_chara.isSkillAction = false;
-			_chara.SetState( eCharaState.Wait );
+		if( !done && c.GetState() == eCharaState.Skill ) {
+			c.isSkillAction = false;
+			c.SetState( eCharaState.Wait );
 		}
 		return done;
 	}

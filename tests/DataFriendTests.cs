@@ -38,9 +38,7 @@ public class DataFriendTests
 		var acc = DataManager.accessor;
 		run.Server.User.Friends.Add(((List<object>)run.Server.Social["players"])[0]);	// 2002 becomes a friend on the server
 		// The list from the login is still valid: answered at once, nothing is sent.
-		DP_RESULT cached = DP_RESULT.OK;
-		acc.getFriendList(r => cached = r);
-		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, cached);
+		GameRun.Cached(acc.getFriendList);
 		Assert.Equal(new[] { 2001 }, Uids(DataManager.user.friendList));
 		DataManager.user.FriendListExpire = 0;
 		Assert.Equal(DP_RESULT.OK, Call(acc.getFriendList));
@@ -60,9 +58,7 @@ public class DataFriendTests
 		using var run = new GameRun();
 		run.Start();
 		Assert.Equal(DP_RESULT.OK, Call(DataManager.accessor.getFriendOfferedList));
-		DP_RESULT again = DP_RESULT.OK;
-		DataManager.accessor.getFriendOfferedList(r => again = r);
-		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, again);
+		GameRun.Cached(DataManager.accessor.getFriendOfferedList);
 	}
 
 	[Fact]

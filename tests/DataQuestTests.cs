@@ -54,9 +54,7 @@ public class DataQuestTests
 		using var run = new GameRun();
 		run.Start();
 		Assert.Equal(DP_RESULT.OK, Call(DataManager.accessor.getHelperList));
-		DP_RESULT cached = DP_RESULT.OK;
-		DataManager.accessor.getHelperList(r => cached = r);
-		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, cached);
+		GameRun.Cached(DataManager.accessor.getHelperList);
 	}
 
 	// An entry whose reply has no enemy sets fails and starts no battle (both entries mended).

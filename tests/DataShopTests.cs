@@ -14,9 +14,7 @@ public class DataShopTests
 		Assert.Equal(DP_RESULT.OK, Call(acc.checkShopItem));
 		Assert.Equal(2, DataManager.shop.list.Length);
 		// Within its validtime the list is answered at once: nothing is sent.
-		DP_RESULT cached = DP_RESULT.OK;
-		acc.checkShopItem(r => cached = r);
-		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, cached);
+		GameRun.Cached(acc.checkShopItem);
 
 		var p = DataManager.user.player;
 		int feathers = p.item[3], stones = p.soulStone;

@@ -56,6 +56,14 @@ public sealed class GameRun : IDisposable
 		return res;
 	}
 
+	// Asserts that a DataAccessor call is answered at once from its cache: nothing is sent.
+	public static void Cached(Action<Action<DP_RESULT>> call)
+	{
+		DP_RESULT res = DP_RESULT.OK;
+		call(r => res = r);
+		Assert.Equal(DP_RESULT.ERR_API_NOT_MODIFIED, res);
+	}
+
 	public void Dispose()
 	{
 		EngineDriver.Reset();
