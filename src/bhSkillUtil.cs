@@ -933,7 +933,7 @@ public class bhSkillUtil
 				// minimum of one. For example, (3.2 + 1) / 4.2 gives 1.
 				int iSkTime = (int)( (ad_time + 1.0f) / 4.2f );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, ad_time, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing (true as CharaStatus's own curse), and the interval was ad_time, not the 4.2 s the count assumes
 			}
 		}
 		if( Constants.GetAttackFlag( chara_skill_flag, ATTACK_FLAG.CRACKUP ) ) {
@@ -946,7 +946,7 @@ public class bhSkillUtil
 			else {
 				int iSkTime = (int)( (ad_time + 1.0f) / 4.2f );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, ad_time, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing (true as CharaStatus's own curse), and the interval was ad_time, not the 4.2 s the count assumes
 			}
 		}
 		if( Constants.GetAttackFlag( chara_skill_flag, ATTACK_FLAG.SLOW ) ) {
@@ -3254,7 +3254,7 @@ public class bhSkillUtil
 						CharaBehavior tgt = null;
 						// _nHomingIndex advances on every homing command, so repeated uses walk
 						// through the target list in order. Once the list runs out, the command
-						// forces a finish, and it returns to the start position when _bSavePos is
+						// forces a finish, and it returns to the save position when _bSavePos is
 						// set.
 						if( paramwork._listCharaList != null && paramwork._listCharaList.Count > 0 && paramwork._listCharaList.Count > paramwork._nHomingIndex ) {
 							tgt = paramwork._listCharaList[ paramwork._nHomingIndex++ ];
@@ -3264,7 +3264,7 @@ public class bhSkillUtil
 							paramwork._bForceFinish = true;
 							if( paramwork._bSavePos ) { // 対象がいない場合にセーブ位置に戻る処理がある場合
 								bExecPart = true;
-								paramwork._endPos = paramwork._startPos;
+								paramwork._endPos = paramwork._savePos;	// mended: this went to _startPos
 							}
 						}
 						else {

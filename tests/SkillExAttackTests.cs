@@ -31,7 +31,8 @@ public class SkillExAttackTests
 		b.NoFault();
 	}
 
-	// A boss command (PCOMMAND) moves the boss as its digit-coded params say: 10|10|00 a move of 1.0 s, 22|15|00 x by 1.5.
+	// A boss command (PCOMMAND) moves the boss as its digit-coded params say: 10|10|00 a move of 1.0 s, 22|15|00 x by 1.5,
+	// 01|00|00 saves the position, and 31|00|00 (homing) with no target list goes back to the saved one.
 	[Fact]
 	public void BossCommandsMoveTheBoss()
 	{
@@ -40,7 +41,10 @@ public class SkillExAttackTests
 		CharaBehavior en = SkillBattle.Enemy(0);
 		en.transform.position = GroundManager.GetPos(1, 1);
 		float x = en.transform.position.x;
-		Assert.True(b.Fire(en, SKILL_TYPE.PCOMMAND, 10000, 101000, 221500));
+		Assert.True(b.Fire(en, SKILL_TYPE.PCOMMAND, 10000, 101000, 221500, 10000));
 		Assert.Equal(x + 1.5f, en.transform.position.x, 1);
+		Assert.True(b.Fire(en, SKILL_TYPE.PCOMMAND, 10000, 221500));
+		Assert.True(b.Fire(en, SKILL_TYPE.PCOMMAND, 10000, 310000));
+		Assert.Equal(x, en.transform.position.x, 0.1);
 	}
 }

@@ -56,10 +56,17 @@ public class SkillSupportTests
 		using var run = new GameRun();
 		using var b = new SkillBattle(run);
 		CharaBehavior pl = SkillBattle.Player(1);
-		b.Flag = (long)ATTACK_FLAG.POISON;
+		CharaStatus es = SkillBattle.Enemy(0)._charaStatus;
+		float t0 = -1, t1 = 0;	// the battle time when poison and crackup were first and last seen
+		SkillBattle.OnFrame = () => { if (es.isPoison() && es.isCrackup()) { t1 = SkillBattle.Bm.GetBattleTime(); if (t0 < 0) t0 = t1; } };
+		b.Flag = (long)ATTACK_FLAG.POISON | (long)ATTACK_FLAG.CRACKUP;
 		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_CURSE, 10000, 0, 1, 0, 2));
 		Assert.True(SkillBattle.Foes(eCharaType.ENEMY).All(c => c._charaStatus.isPoison()) || SkillBattle.Foes(eCharaType.ENEMY).Any(c => c._charaStatus.isPoison()));
 		Assert.DoesNotContain(SkillBattle.Foes(eCharaType.PLAYER), c => c._charaStatus.isPoison());
+		// the animation (0.5 s) + 1 s makes at least one tick of 4.2 s, not one of the animation's length
+		SkillBattle.Step(() => !es.isPoison() && !es.isCrackup(), 400);
+		Assert.InRange(t1 - t0, 4f, 4.3f);
+		SkillBattle.OnFrame = null;
 		b.Flag = (long)ATTACK_FLAG.BLIND;
 		Assert.True(b.Fire(pl, SKILL_TYPE.TARGET_CURSE, 10000, 0, (int)TARGET_TYPE.GROUP_ALL, 1, 0, 5));
 		SkillBattle.Step(() => false, 10);
