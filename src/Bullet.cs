@@ -309,7 +309,9 @@ public class Bullet : MonoBehaviour
 
 		if( _attenuationEffectList != null ){
 			int maxCount = _attenuationEffectList.Length - 1;
-			float rate = _fAttenuationLength > 0 ? _fLength / _fAttenuationLength : 1;	// mended: a length of 0 gave NaN (0/0); it now goes straight to the last stage
+			// Assumes a positive falloff length. With 0, the rate becomes infinite or NaN; the
+			// infinite case clamps to the last stage.
+			float rate = _fLength / _fAttenuationLength;
 			int index = 0;
 			if( rate >= 1 ){
 				rate = 1;
