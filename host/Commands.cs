@@ -26,7 +26,8 @@ public static class Commands
 			return Drag(w[1], w[2]) ? "dragged " + w[1] + " to " + w[2] : "no active object " + w[1] + " or " + w[2];
 		case "web":
 			if (w.Length < 2) return "usage: web LINK";
-			return WebViewObject.Current != null && WebViewObject.Current.Follow(line.Substring(4).Trim()) ? "followed " + w[1] : "no such link on the page";
+			string link = line.Substring(4).Trim();
+			return WebViewObject.Current != null && WebViewObject.Current.Follow(link) ? "followed " + link : "no such link on the page";
 		case "screen":
 			return Screen();
 		default:
@@ -104,6 +105,12 @@ public static class Commands
 					if (c is UIButton button) sb.Append("\n  button ").Append(t.name).Append(button.isEnabled ? "" : " (disabled)");
 				}
 			});
+		WebViewObject page = WebViewObject.Current;
+		if (page != null && page.GetVisibility())
+		{
+			sb.Append("\n  page ").Append(page.Url);
+			foreach (var link in page.Links) sb.Append("\n    link ").Append(link.text);
+		}
 		return sb.ToString();
 	}
 }
