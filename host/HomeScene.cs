@@ -1,6 +1,7 @@
 // The prefabs of the home ("Map") panels as they are saved: the home with its map and present icon, the main menu,
-// quick info with its mission lists and player data, and a place's quest list; their parts nested where the code
-// shows and hides them together, nested panels wired, and the buttons, spring and tween sending their messages.
+// quick info with its mission lists and player data, a place's quest list, the raid town with its boss rows; their parts
+// nested where the code shows and hides them together, nested panels wired, and the buttons, spring and tween sending
+// their messages.
 using UnityEngine;
 using static SceneKit;
 
@@ -8,6 +9,7 @@ public static class HomeScene
 {
 	public static void Register()
 	{
+		RaidTown();
 		Home();
 		MainMenu();
 		QuickInfo();
@@ -31,6 +33,14 @@ public static class HomeScene
 		Button(home._presentIcon.gameObject, "Btn_Present", null, go, "SelectPresent");
 		Button(Child(go, 1), "Btn_WorldList", "World", go, "SelectPullTab");
 		Button(Child(go, 2), "Btn_Information", "Info", go, "OnTapInformation");
+	}
+
+	static void RaidTown()
+	{
+		GameObject go = Prefab("2D/Prefab/Map/Panel_RaidTown");
+		go.AddComponent<PanelRaidTown>();
+		Button(Child(go, 1), "Btn_RaidBack", "Back", go, "OnTapBack");
+		Button(Prefab("2D/Prefab/Map/RaidListItem"), null, string.Empty);
 	}
 
 	static void MainMenu()

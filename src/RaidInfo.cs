@@ -3,4 +3,5 @@ public class RaidInfo
 {
 	public int boss_id;
 	public BossParam boss_param;
+	public int hp;				// HP left; 0: defeated, its reward not yet taken
 }

@@ -3,8 +3,9 @@ using UnityEngine;
 
 // The home sequence ("Map"), on the scene's UI root: the world map (PanelHome with its map and world list), the main
 // menu, quick info and the status header; an area's places, each with its quest list (PanelQuestDigest), whose time
-// attacks open the casino town (PanelTown). It acts on the home's state, opens the party check for a chosen quest,
-// enters the quest ("Battle") when the party is decided, and answers the recovery panel.
+// attacks open the casino town (PanelTown); the raid banner's raid town (PanelRaidTown). It acts on the home's state,
+// opens the party check for a chosen quest, enters the quest ("Battle") when the party is decided, and answers the
+// recovery panel.
 public class SeqMap : MonoBehaviour
 {
 	public enum MapType { World, Area }
@@ -25,6 +26,7 @@ public class SeqMap : MonoBehaviour
 	PanelMainMenu _menu;
 	PanelQuestDigest _questDigest;
 	PanelTown _town;		// the casino town of a place's time attacks
+	PanelRaidTown _raidTown;
 	GameObject _area;		// the area's places
 	PanelPartyCheck _partyCheck;
 	int _partyIdx;
@@ -53,6 +55,7 @@ public class SeqMap : MonoBehaviour
 			ShowArea(quest.area_id, quest.place_id);
 			OpenPartyCheck(quest);
 		}
+		else if (_currentTownID == _raidBossTownID) OpenRaidTown();
 		else if (_currentMapType == MapType.Area) ShowArea(_currentAreaID, _currentTownID);
 		else ShowWorld();
 	}
@@ -66,13 +69,9 @@ public class SeqMap : MonoBehaviour
 			ShowArea(_home.GetSelectedArea(), -1);
 			break;
 		case PanelHome.HomeState.SelectBanner:
-			// a quest banner names its area and place; the raid town has no screen in this build
+			// a quest banner names its area and place, the raid banner the raid town
 			if (_currentAreaID >= 0) ShowArea(_currentAreaID, _currentTownID);
-			else
-			{
-				Debug.LogWarning("[Map] no screen for town " + _currentTownID);
-				ShowWorld();
-			}
+			else OpenRaidTown();
 			break;
 		case PanelHome.HomeState.SelectPresent:
 			_home.Dismiss();
@@ -192,6 +191,20 @@ public class SeqMap : MonoBehaviour
 	{
 		if (_town != null) Destroy(_town.gameObject);
 		_town = null;
+		if (_raidTown != null) Destroy(_raidTown.gameObject);
+		_raidTown = null;
+	}
+
+	// The raid town with the user's raid bosses, in place of the world map; its back button returns to the world.
+	void OpenRaidTown()
+	{
+		if (_home != null) _home.DestroyWorldMap();
+		_home = null;
+		CloseArea();
+		_raidTown = Panel<PanelRaidTown>("Panel_RaidTown");
+		_raidTown.Initialize(_texManager, gameObject);
+		_menu.StandBy();
+		SequenceManager.FinishTransition();
 	}
 
 	void OpenPartyCheck(QuestDigest quest)
@@ -270,7 +283,7 @@ public class SeqMap : MonoBehaviour
 
 	void RecoverSoulCancel()
 	{
-		OnClickPartyCancel();
+		_raidTown.OnClickPartyCancel();
 	}
 
 	// The recovery select (prefab "2D/Prefab/Map/Panel_RecoverSelect", made once): AP (Normal) or the soul (Raid).
@@ -293,7 +306,7 @@ public class SeqMap : MonoBehaviour
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) return;
 			if (res != DP_RESULT.OK)
-				SequenceManager.SetErrorWindow(ok => OnClickPartyCancel(),
+				SequenceManager.SetErrorWindow(ok => { if (enter) OnClickPartyCancel(); else RecoverSoulCancel(); },
 					Localization.instance.Get(res == full ? fullMsg : "ID_MSG_CANT_AP_RECOVER_BY_ITEM"), Localization.instance.Get("ID_UI_OK"));
 			else if (enter) OnClickPartyDecide(_partyIdx);
 			else if (_partyCheck != null) _partyCheck.BringIn();

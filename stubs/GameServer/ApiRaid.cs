@@ -23,11 +23,10 @@ namespace GameServer
 		// The bosses (RAID_BOSS_LIST with proc), the user's raid totals, and the raid flag with the count of bosses left.
 		object[] RaidRecords(int proc, List<object> bosses) => new object[]
 		{
-			Record(Codes.RAID_BOSS_LIST, proc, bosses), Record(Codes.RAID_USER_DATA, Codes.REPLACE, User.RaidUser),
-			Record(Codes.TMP_DATA, Codes.OVERRIDE, new Dictionary<string, object> { ["raid_flag"] = User.Raids.Count > 0, ["raid_cnt"] = User.Raids.Count }),
+			Record(Codes.RAID_BOSS_LIST, proc, bosses), Record(Codes.RAID_USER_DATA, Codes.REPLACE, User.RaidUser), TmpData(Codes.OVERRIDE),
 		};
 
-		// ?bid=&use=soul&fid=helper&pt=party: a boss still alive, fought with soul (power) from the gauge; its hp is what is left.
+		// ?bid=&use=soul&fid=helper&pt=party: a boss still alive, fought with soul (power) from the gauge; its hp is what is left (hpCrnt of hpMax).
 		object RaidEntry(Request req)
 		{
 			int bid = QueryInt(req, "bid"), use = QueryInt(req, "use"), pt = QueryInt(req, "pt");
@@ -42,7 +41,7 @@ namespace GameServer
 			var b = (Dictionary<string, object>)Json.Parse(Json.Write(RaidBattle(boss)));
 			int eneid = UserState.Int(((Dictionary<string, object>)boss["boss_param"])["boss_eneid"]);
 			foreach (Dictionary<string, object> wave in b.TryGetValue("eneset", out var waves) ? (List<object>)waves : new List<object>())
-				foreach (Dictionary<string, object> e in (List<object>)wave["enemy"]) if (UserState.Int(e["eneid"]) == eneid) e["hp"] = boss["hp"];
+				foreach (Dictionary<string, object> e in (List<object>)wave["enemy"]) if (UserState.Int(e["eneid"]) == eneid) { e["hpMax"] = e["hp"]; e["hpCrnt"] = boss["hp"]; }
 			User.Battle = new Dictionary<string, object> { ["bid"] = bid, ["pt"] = pt };
 			return WithKey(Reply(Codes.OK, Record(Codes.USER_DATA, Codes.OVERRIDE, p)), "battleInfo", BattleInfo(b, bid, party));
 		}

@@ -36,10 +36,10 @@ namespace GameServer
 			return r;
 		}
 
-		// TMP_DATA: the present count and the raid flags.
+		// TMP_DATA: the present count, and the raid flag with the count of the user's bosses (alive, or defeated and not yet rewarded).
 		Dictionary<string, object> TmpData(int proc) => Record(Codes.TMP_DATA, proc, new Dictionary<string, object>
 		{
-			["present_cnt"] = User.Presents.Count, ["raid_flag"] = false, ["raid_cnt"] = 0,
+			["present_cnt"] = User.Presents.Count, ["raid_flag"] = User.Raids.Count > 0, ["raid_cnt"] = User.Raids.Count,
 		});
 
 		// /user/book: finished quests, finished cover events and every card the user has had.
