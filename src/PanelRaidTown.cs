@@ -19,11 +19,10 @@ public class PanelRaidTown : MonoBehaviour
 	{
 		_texManager = texManager;
 		_sequence = sequence;
-		_message.text = string.Empty;
 		Call(DataManager.accessor.updateRaidInfo);
 	}
 
-	// A server call, then the list again.
+	// A server call, then the list and the last defeat record again.
 	void Call(System.Action<System.Action<DP_RESULT>> call)
 	{
 		SequenceManager.ShowProgressIcon(true);
@@ -48,6 +47,8 @@ public class PanelRaidTown : MonoBehaviour
 			UIEventListener.Get(row).onClick = go => SelectBoss(b);
 		}
 		_listGrid.Reposition();
+		RaidRecord record = DataManager.raid.record;
+		_message.text = record == null ? string.Empty : record.title + "\n" + record.result;
 	}
 
 	void SelectBoss(RaidInfo boss)
@@ -56,10 +57,7 @@ public class PanelRaidTown : MonoBehaviour
 		DataManager.raid.execCurrent = boss;
 		if (boss.hp <= 0)
 		{
-			Call(cb => DataManager.accessor.setRaidRecord(res => {
-				if (res == DP_RESULT.OK) _message.text = DataManager.raid.record.title + "\n" + DataManager.raid.record.result;
-				cb(res);
-			}, boss.boss_id));
+			Call(cb => DataManager.accessor.setRaidRecord(cb, boss.boss_id));
 			return;
 		}
 		if (DataManager.user.player.powerNow < Soul)
@@ -89,7 +87,6 @@ public class PanelRaidTown : MonoBehaviour
 				return;
 			}
 			DataManager.raid.usingSoul = Soul;
-			DataManager.raid.useSuperSoul = false;
 			SequenceManager.ChangeSequence("Battle");
 		}, DataManager.raid.execCurrent.boss_id, Soul, helper == null ? 0 : helper.uid, partyIdx);
 	}

@@ -39,6 +39,7 @@ public class SeqMap : MonoBehaviour
 			_startedWith = DataManager.accessor;
 			_currentWorldID = PlayerPrefs.GetInt("WorldId" + TalrorixPlugin.PlayerPref, 1);
 			_currentMapType = MapType.World;
+			_currentTownID = -1;
 			_selectedQuestId = -1;
 		}
 		SoundManager.GetBgmPlayer().Play("BGM_HOME");
