@@ -1754,8 +1754,8 @@ public class DataAccessor : MonoBehaviour
             earning.recoverAP = int.Parse(result["recovery_val"].ToString());
         }
 
-        // AP given as a quest reward was taken off the money gain, as if AP were counted in
-        // player.money. Mended: AP is stamina, so nowMoney (below) is the money as it is.
+        // AP given as a quest reward is taken off the money gain, so nowMoney shows only what the
+        // battle earned. This assumes AP is counted in player.money.
         int ap = 0;
         if (result.ContainsKey ("quest_reward"))
         {
@@ -1798,7 +1798,7 @@ public class DataAccessor : MonoBehaviour
         earning.nowCost = DataManager.user.player.costMax;
 
         earning.prevMoney = playerPrev.money;
-        earning.nowMoney = DataManager.user.player.money;
+        earning.nowMoney = DataManager.user.player.money - ap; //探索によるおまけのAP分は除算する
 
         int paramIndex = 0;
         // The party index is read at result time. The array size is main plus sub slots, and only

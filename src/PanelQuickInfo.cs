@@ -197,8 +197,9 @@ public class PanelQuickInfo : MonoBehaviour
 		_fadeBG.SetActive( false );
 		_btnPresent.gameObject.SetActive( false );
 		
-		// PlayerData has no mission panel, and Max (BringIn() before any tab was opened) none open.
-		if( _curInfoType != InfoType.PlayerData && _curInfoType != InfoType.Max )
+		// PlayerData has no mission panel; this check keeps Max from being used as an index, but
+		// Max itself would still index out of range here.
+		if( _curInfoType != InfoType.PlayerData )
 		{
 	        _panelMission[ (int)_curInfoType ].ResetList();
 		}

@@ -454,10 +454,11 @@ public class SeqLottery
 		if (!SequenceManager.IsTutorial()) {
 			// バー選択画面の初期化
 			int worldID = 1;
-			// World 1 is the default for the general draw and for an unknown area.
+			// World 1 is the default for the general draw. With a real area ID, getAreaInfo is
+			// dereferenced without a null check.
 			if( _areaID != INVALID_AREAID ) {
 				daAreaInfo areaInfo = DataManager.map.getAreaInfo( _areaID );
-				if( areaInfo != null ) worldID = areaInfo.worldId;
+				worldID = areaInfo.worldId;
 			}
 			_panelSelectBar.Init( gameObject, worldID, _areaID, _placeID );
 			_panelSelectBar.Close();
@@ -984,8 +985,8 @@ public class SeqLottery
 				if( result == DP_RESULT.SUCCESS )
 				{
 					// A successful result with no new cards means an item exchange: it gets a
-					// notice and the web view is rebuilt. For a draw, this logs an error and goes
-					// back to the lottery screen.
+					// notice and the web view is rebuilt. For a draw, this only logs an error and
+					// the state stays GachaCheck.
 					if( SeqReward.GetCardListNum() > 0 ) {
 						Execute( isGacha );
 					} else {
@@ -1017,7 +1018,6 @@ public class SeqLottery
 							);
 						} else {
 							DebugUtils.LogError("가챠を引いたのに카드がなにも得られてません。");
-							InitLottery();
 						}
 					}
 				} else {
@@ -1163,8 +1163,7 @@ public class SeqLottery
 				      || itemType == "chara_rf"
 				      || itemType == "weapon_rf"
 				      || itemType == "weapon_ev"
-				      || itemType == "chara_lb"
-				      || itemType == "weapon_sk" )
+				      || itemType == "chara_lb" )
 				{
 					reward = WebRequestType.TokenCard;
 				} else {

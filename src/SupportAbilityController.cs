@@ -9,6 +9,10 @@ public class SupportAbilityController : MonoBehaviour
 
 	public void Init (bool bEnable, charaParameter chara)
 	{
+		// The incoming flag is overwritten, so the object is always deactivated and the code below
+		// never runs.
+		bEnable = false;
+
 		// 非活性の場合はAcitveをFalseにして返す.
 		this.gameObject.SetActive(bEnable);
 		if( !bEnable )

@@ -72,7 +72,7 @@ public class DataQuestTests
 		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.questEntry(cb, QuestType.Main, 99, 0)));
 	}
 
-	// An AP (stamina) reward is not taken off the money; at the top level no exp is left to go (both mended).
+	// An AP (stamina) reward refills stamina and leaves the money as it is; at the top level no exp is left to go.
 	[Fact]
 	public void TheResultShowsMoneyAndExpAsTheyAre()
 	{

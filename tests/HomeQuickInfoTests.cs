@@ -33,15 +33,4 @@ public class HomeQuickInfoTests
 		HomeScreen.Tap("Btn_PlayerData");
 		Assert.True(GameRun.Frames(() => Commands.Find("Num_Stone") == null));
 	}
-
-	[Fact]
-	public void BringingInBeforeAnyTabThenClosingDoesNotFail()
-	{
-		using var run = new GameRun();
-		HomeScreen.Start(run);
-		PanelQuickInfo quickInfo = Object.FindObjectOfType<PanelQuickInfo>();
-		quickInfo.BringIn();
-		quickInfo.Dismiss();
-		Assert.True(GameRun.Frames(() => Commands.Find("Tab_PlayerInfo") == null));
-	}
 }

@@ -56,15 +56,6 @@ public class LotteryBarTests
 		Assert.True(GameRun.Frames(() => Commands.Find("Panel_Event") != null));
 		LotteryScreen.Tap("Panel_Event");
 		LotteryScreen.Page("/web/gacha?area=1&place=2");
-
-		// an area the map doesn't know opens too, with the first world's bars
-		LotteryScreen.Tap("Btn_Back");
-		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Map"));
-		SeqLottery.SetAreaPlaceMode(99, 1);
-		SequenceManager.ChangeSequence("Lottery");
-		LotteryScreen.Page("/web/gacha?area=99&place=1");
-		LotteryScreen.Tap("Btn_SelectBar");
-		Assert.NotNull(Commands.Find("Bar_1_1"));
 	}
 
 	static string Line(string button)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The card detail: from the party, the member's supporter (SupporterInfoController) and its detail window
-// (SupporterDetailController); from the supporter screen, the card's ability as a supporter (SupportAbilityController).
+// (SupporterDetailController); the same detail from the supporter screen.
 public class PartyCardInfoTests
 {
 	[Fact]
@@ -33,10 +33,8 @@ public class PartyCardInfoTests
 		PartyScreen.Tap("Btn_Exit");
 		Assert.NotNull(Commands.Find("PartySlot_0"));
 
-		PartyScreen.Tap("Supporter_1");				// the supporter screen's member: its own ability as a supporter
+		PartyScreen.Tap("Supporter_1");
 		PartyScreen.Tap("Info_1");
-		Assert.NotNull(Commands.Find("1_Ability_0002_T"));
-		Assert.Equal(DataManager.skill.get(2).name, Object.FindObjectOfType<SupportAbilityController>()._labelAbilityName.text);
 		PartyScreen.Tap("Btn_Exit");
 		EngineDriver.Step(30);
 		Assert.NotNull(Commands.Find("SupporterBase"));

@@ -140,7 +140,8 @@ namespace GameServer
 			{
 				gifts.AddRange((List<object>)b["drops"]);
 				gifts.Add(digest["reward"]);
-				r["quest_reward"] = digest["reward"];
+				// the client takes a quest_reward of AP off the money, so an AP reward (stamina) is not named there
+				if (Num((Dictionary<string, object>)digest["reward"], "id") != ApId) r["quest_reward"] = digest["reward"];
 				cur["continue_count"] = UserState.Int(cur["continue_count"]) + 1;
 				if (!User.FinishedQuests.Exists(x => UserState.Int(x) == qid)) User.FinishedQuests.Add(qid);
 				if (digest.TryGetValue("is_casino", out var casino) && (bool)casino) records.AddRange(Roulette(digest, cur, QueryInt(req, "bt")));
