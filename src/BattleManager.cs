@@ -1702,7 +1702,7 @@ public class BattleManager : MonoBehaviour
 
 
 	//-------------------------------------------------------------
-	public List<CharaBehavior> GetMemberList(eCharaType type, bool onlyActive = true, bool onlyVisible = false, bool onlyAlive = true, bool onlyInGround = false)	// mended: callers omitted the trailing flags (1 and 4 arguments); defaults = the usual active-alive list
+	public List<CharaBehavior> GetMemberList(eCharaType type, bool onlyActive = true, bool onlyVisible = false, bool onlyAlive = true, bool onlyInGround = false)	// the defaults give the usual active, alive list
 	{
 		List<CharaBehavior> hitList = new List<CharaBehavior>(10);
 		List<CharaBehavior> targetList = GetAllCharaList (type);

@@ -155,7 +155,7 @@ public class BitBullet : Bullet
     {
         // State 2 is the throw; thrown bits are removed once they lie more than a square beyond
         // either ground edge.
-        if (BitBulletState >= 2)	// mended: was == 2; the controller moves on to 3 after 2 s, so thrown bits flew on for ever
+        if (BitBulletState >= 2)	// the throw and after (the controller moves on to 3 after 2 s)
         {
             int gx = GroundManager.GetGroundX(_myTransform.position.x);
             if (gx <= -2 || gx >= GroundManager.groundWidth + 2)

@@ -156,7 +156,7 @@ public class BombThrowCtrl : MonoBehaviour
         }
 
         eCharaType extType = ( _attacker._type == eCharaType.PLAYER )? eCharaType.ENEMY:eCharaType.PLAYER;
-        var set        = manager.GetMemberList( extType, true, false, true, false );	// mended: onlyInGround was missing
+        var set        = manager.GetMemberList( extType, true, false, true, false );
 
         // Once armed, contact is no longer checked; only the timer sets it off.
         if( _bBombReq ){

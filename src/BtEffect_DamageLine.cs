@@ -228,7 +228,7 @@ public class BtEffect_DamageLine : MonoBehaviour
                 CharaStatus.TimePowerUpData addSup = new CharaStatus.TimePowerUpData();
                 addSup._attack  = _TargetAtkRate;
                 addSup._defense = _TargetDefRate;
-                item._charaStatus.setSupport2( _attacker, null, 0, ABILITY_TYPE.NONE, SKILL_TYPE.DAMAGE_AREA, addSup, 1f, true );	// mended: supportTime and bMultiCheck were missing; the 1 s buff is renewed in place each second
+                item._charaStatus.setSupport2( _attacker, null, 0, ABILITY_TYPE.NONE, SKILL_TYPE.DAMAGE_AREA, addSup, 1f, true );	// a 1 s buff, renewed in place each second
             }
         }
     }

@@ -3493,7 +3493,7 @@ public class CharaBehavior : MonoBehaviour {
 	}
 	
 	// HP回復
-	public void Heal(int healValue, long attackFlag, bool isSpecial = false, CharaBehavior healer = null ) {	// mended: CharaStatus's regeneration heals omitted isSpecial and healer
+	public void Heal(int healValue, long attackFlag, bool isSpecial = false, CharaBehavior healer = null ) {
 		if( IsAlive() == false ) {
 			return;
 		}
@@ -3739,7 +3739,7 @@ public class CharaBehavior : MonoBehaviour {
 	public void setJump( float all_time, float max_height, ref Vector3 pos, float pass_time ) {
 		_jumpWork._bJump = true;
 		_jumpWork._bSetjumpTarget = true;
-		_jumpWork._fJumpAllTime = all_time > 0.0f ? all_time : 0.1f;	// mended: a time of 0 (HIGHJUMP: a 0.5 s motion less 0.5) gave a NaN rate and a jump that never ends; the check below comes after the rate
+		_jumpWork._fJumpAllTime = all_time > 0.0f ? all_time : 0.1f;	// a time of 0 (HIGHJUMP's) takes 0.1 s
 		_jumpWork._fJumpPassTime = pass_time;
 		_jumpWork._fJumpMaxHeight = max_height;
 		// Starting part-way through is allowed. The rate is clamped to [0, 1] and applied at once,

@@ -1436,8 +1436,7 @@ public class DataAccessor : MonoBehaviour
             {
                 dispatchServerData(result);
                 // The result of the entry parse replaces the API result, so a missing battleInfo
-                // turns an OK into ERR_BATTLE_ENTRY_FAILURE. Mended: the steps below no longer run
-                // then; they started the battle on the old enemy sets.
+                // turns an OK into ERR_BATTLE_ENTRY_FAILURE, and the entry ends there.
                 ret = processBattleEntry(result);
                 if (ret != DP_RESULT.OK) { resultCallBack(ret); return; }
 
@@ -1490,8 +1489,7 @@ public class DataAccessor : MonoBehaviour
             if (ret == DP_RESULT.OK)
             {
                 dispatchServerData(result);
-                // Mended: the parse result is passed on as in questEntry; raid entry reported OK for a
-                // reply without a usable battleInfo and started the battle on the old enemy sets.
+                // As in questEntry, a reply without a usable battleInfo fails the entry.
                 ret = processBattleEntry(result);
                 if (ret != DP_RESULT.OK) { resultCallBack(ret); return; }
 
@@ -1778,8 +1776,8 @@ public class DataAccessor : MonoBehaviour
         int nowexp = DataManager.user.player.disp_exp;
         int nownx = DataManager.user.player.next_exp;
         // A next_exp of 0 is treated as 1 to avoid dividing by zero, and the ratios are capped at
-        // 1. Example: exp 150 with next 100 shows 1.0; exp 30 with next 0 shows 1.0. Mended:
-        // expToNext is 0 when next_exp is 0 (top level); it went negative.
+        // 1. Example: exp 150 with next 100 shows 1.0; exp 30 with next 0 shows 1.0.
+        // expToNext is 0 when next_exp is 0 (the top level).
         if (nownx == 0)
             nownx = 1;
         if (pn == 0)

@@ -128,7 +128,7 @@ public class CharaResultInfo
         if(now.expRate > 1f){
             now.expRate = 1f;
         }
-        // Mended: the exp of this level (disp_exp, as the rate uses); the total exp made it negative.
+        // The exp left in this level (disp_exp, as the rate uses).
         expToNext       = cardNow.next_exp - cardNow.disp_exp;
         if(cardNow.skillid != null && cardNow.skillid.Length == 3){
             now.smeltSkillId = cardNow.skillid[2];

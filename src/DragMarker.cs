@@ -200,9 +200,8 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
             }
         }
 		if (_targetCharaSub != null) {
-			// This checks the main target, not the sub target, and it throws if a sub target
-			// exists while _targetChara is null.
-			if (!_targetCharaSub.IsAlive()) {	// mended: read _targetChara (null once the dragged one fell: a throw each frame)
+			// A sub target that has fallen is let go.
+			if (!_targetCharaSub.IsAlive()) {
 				UnselectCharacterSub();
 			}
 		}

@@ -72,7 +72,6 @@ public class PanelBattleGUI : MonoBehaviour {
 	private readonly float		_superPilicaWaitTime = 13.0f;	//!< スーパーソウル時のヘルプ待ち時間
 
 	private GameObject _pauseSelectPlayerCharaPanel;	//!< @brief ポーズ画面から出す味方選択パネル
-	private bool _bSelectPlayerChara;					//!< @brief パネルが表示しているかどうかだとか。
 
 	/// <summary>
 	/// Slide-in duration of the selection panel in milliseconds, measured against wall-clock
@@ -359,13 +358,12 @@ public class PanelBattleGUI : MonoBehaviour {
 				true
 			);
 		} else {
-			// Restores the touch and SP-button state saved at pause. The last flag stays off while
-			// a character selection is being applied.
+			// Restores the touch and SP-button state saved at pause.
 			_interfaceManager.EnableInput (
 				_preTouchFlag,
 				true,
 				_preSPButtonFlag,
-				_bSelectPlayerChara == false
+				true
 			);
 		}
 	}
@@ -667,7 +665,6 @@ public class PanelBattleGUI : MonoBehaviour {
 				++index;
 			});
 
-			_bSelectPlayerChara = false;
 			//	パネルは加算式でアニメーションしていく。tweenを使ってないのは自前の仕様があるから。
 			if (com != DragMarker.eFaceFlickCommand.kDoubleClick) {
 				_bPauseSelect_AnimStart = true;
@@ -703,9 +700,6 @@ public class PanelBattleGUI : MonoBehaviour {
 			_interfaceManager._dragMarker.SelectPlayerCharacter(sel);
 		}
 		_interfaceManager._dragMarker.ResetDoubleTap ();
-		// Set before the unpause so that PauseGame(false) keeps the last input flag off.
-		// mended: nothing turned that flag (the portrait's flick) back on, so it stayed off after a pick; dropped
-		//_bSelectPlayerChara = true;
 
 		PauseGame( false );
 
@@ -720,7 +714,6 @@ public class PanelBattleGUI : MonoBehaviour {
 			}
 			GameObject.Destroy (_pauseSelectPlayerCharaPanel);
 			_pauseSelectPlayerCharaPanel = null;
-			_bSelectPlayerChara = false;
 		}
 		// Stops the slide, so update_CharaSelect never touches the destroyed panel.
 		_bPauseSelect_AnimStart = false;

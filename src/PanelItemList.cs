@@ -141,7 +141,7 @@ public class PanelItemList : MonoBehaviour {
                         else
                             effectInfo += Localization.instance.Get("ID_DESC_GUTS_01");
                         // Usable items go to the confirm-use dialog. Unusable ones get an info
-                        // dialog that shows the gauge as it is (now/max). Mended: it showed max/max.
+                        // dialog that shows the gauge as it is (now/max).
                         if (item.IsUseable()) {
                             this.UseRecoverItem(item, effectInfo);
                         }
@@ -470,7 +470,7 @@ public class PanelItemList : MonoBehaviour {
             else {
                 string ret = Localization.instance.Get("ID_MSG_ONE_MORE_SELECT");
                 if (res == DP_RESULT.ERR_ITEM_FEVER_FINISHED) {
-                    ret = Localization.instance.Get("ID_MSG_END_OF_FEVER_TIME"); // mended: was the default key
+                    ret = Localization.instance.Get("ID_MSG_END_OF_FEVER_TIME");
                 }
                 SequenceManager.SetErrorWindow((isOK) => {
                     DebugUtils.Assert(this != null, Localization.instance.Get("ID_DEBUG_LABMDA"));

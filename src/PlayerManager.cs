@@ -81,7 +81,7 @@ public class PlayerManager : MonoBehaviour {
 					// then walks to the slot the outgoing character was returning to.
 					_charaBack.transform.position = GroundManager.GetPos( GroundManager.groundWidth, 1 );
 					_charaBack._returnTarget = _charaFront._returnTarget;
-					_charaBack.RequestMoveTarget( _charaFront._returnTarget, false, false );	// mended: force and jump were missing (a plain walk, as bhWait returns)
+					_charaBack.RequestMoveTarget( _charaFront._returnTarget, false, false );
 					_switchFlag = true;
 				}
 
@@ -210,7 +210,7 @@ public class PlayerManager : MonoBehaviour {
 
 		// Normal fields hold 5 formation slots per role list. Other field types hold 7, because
 		// supporters join the formation there.
-		int charaMax = ( fieldType == BattleManager.eBattleFieldType.kNormal ) ? 5 : 7;	// mended: the enum member is kNormal
+		int charaMax = ( fieldType == BattleManager.eBattleFieldType.kNormal ) ? 5 : 7;
 
 		int groundWidth = GroundManager.groundWidth;
 		int groundDepth = GroundManager.groundDepth;
@@ -427,7 +427,7 @@ public class PlayerManager : MonoBehaviour {
 		if( supports != null ) {
 
 			// ダビクラで生成する場合は隊列に組み込む
-			bool isDavi = ( fieldType != BattleManager.eBattleFieldType.kNormal );	// mended: the enum member is kNormal
+			bool isDavi = ( fieldType != BattleManager.eBattleFieldType.kNormal );
 
 			for( int i = 0; i < supports.Length; i++ ) {
 				// A negative index marks the end of the supporter list. Supporters after it are
@@ -943,10 +943,10 @@ public class PlayerManager : MonoBehaviour {
 		// indices and names begin again from 0.
 		List<CharaBehavior> charaList = _battleManager.GetMemberList( eCharaType.PLAYER, false, false, false, false );
 		charaList.ForEach( ( cb ) => {
-			_battleManager.deleteCharaBehavior( cb, true );	// mended: forceDelete was missing; every player is removed, so forced
+			_battleManager.deleteCharaBehavior( cb, true );
 		} );
 		_idx = 0;
-		_skillChain.Clear( );	// mended: the old chain's indices matched the new members for up to 15 s
+		_skillChain.Clear( );
 		GenerateParty( true );
 	}
 

@@ -638,7 +638,7 @@ public class bhSkillUtil
 		
 		if( _attacker != null && _attacker.IsAlive() == true ) {
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -691,7 +691,7 @@ public class bhSkillUtil
 		
 		if( _attacker != null && _attacker.IsAlive() == true ) {
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -754,7 +754,7 @@ public class bhSkillUtil
 				zrate = 1.0f;
 			}
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			List<Pair<CharaBehavior, float>>	enemyList = null;
 			if( Mathf.Abs( xrate - 1.0f ) <= float.Epsilon && Mathf.Abs( zrate - 1.0f ) <= float.Epsilon ) {
 				enemyList = BattleManager.Get().FindNearPosition( _attacker, target_type, attack_pos, _skillparam2 );
@@ -926,14 +926,14 @@ public class bhSkillUtil
 				int iSkTime = 15;
 				iSkTime = (int)( ((float)iSkTime) * fDefaultRate );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// forced, as CharaStatus's own curse
 			}
 			else {
 				// The tick count covers the animation plus one second in 4.2 s steps, with a
 				// minimum of one. For example, (3.2 + 1) / 4.2 gives 1.
 				int iSkTime = (int)( (ad_time + 1.0f) / 4.2f );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing (true as CharaStatus's own curse), and the interval was ad_time, not the 4.2 s the count assumes
+				charaStatus.SetPoison( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// forced, as CharaStatus's own curse; ticks of 4.2 s, as counted
 			}
 		}
 		if( Constants.GetAttackFlag( chara_skill_flag, ATTACK_FLAG.CRACKUP ) ) {
@@ -941,12 +941,12 @@ public class bhSkillUtil
 				int iSkTime = 15;
 				iSkTime = (int)( ((float)iSkTime) * fDefaultRate );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// forced, as CharaStatus's own curse
 			}
 			else {
 				int iSkTime = (int)( (ad_time + 1.0f) / 4.2f );
 				if( iSkTime <= 0 ) { iSkTime = 1; }
-				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// mended: forceEffect was missing (true as CharaStatus's own curse), and the interval was ad_time, not the 4.2 s the count assumes
+				charaStatus.SetCrackup( _attacker, iSkTime, 0.05f, 4.2f, regist_duration, true );	// forced, as CharaStatus's own curse; ticks of 4.2 s, as counted
 			}
 		}
 		if( Constants.GetAttackFlag( chara_skill_flag, ATTACK_FLAG.SLOW ) ) {
@@ -983,10 +983,10 @@ public class bhSkillUtil
 			if( bDefaultTime ) {
 				float fSkTime = 30.0f;
 				fSkTime = ( ((float)fSkTime) * fDefaultRate );
-				charaStatus.SetSilent( _attacker, fSkTime, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetSilent( _attacker, fSkTime, regist_duration, true );	// forced, as CharaStatus's own curse
 			}
 			else {
-				charaStatus.SetSilent( _attacker, ad_time + 1.0f, regist_duration, true );	// mended: forceEffect was missing; true as CharaStatus's own curse
+				charaStatus.SetSilent( _attacker, ad_time + 1.0f, regist_duration, true );	// forced, as CharaStatus's own curse
 			}
 		}
 		if( Constants.GetAttackFlag( chara_skill_flag, ATTACK_FLAG.MINIMUM ) ) {
@@ -1184,7 +1184,7 @@ public class bhSkillUtil
 		if( motionEnd || _bAttackReq ) {
 			_attacker._isLastNormalAttack = true;
 			
-		    eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+		    eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -1213,7 +1213,7 @@ public class bhSkillUtil
 		if( motionEnd || _bAttackReq ) {
 			_attacker._isLastNormalAttack = true;
 			
-		    eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+		    eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -1288,7 +1288,7 @@ public class bhSkillUtil
 			long skill_flag = Constants.AddAttackFlag( skillflag, ATTACK_FLAG.ISAIRSTRIKE );
 			skill_flag = AttackSkill_AttackFlag( _attacker, skill_flag | weaponTypeAttackFlag, false );
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			bool dirL = _type == eCharaType.ENEMY ? true : false;
 			bool dirR = _type == eCharaType.PLAYER ? true : false;
@@ -1334,7 +1334,7 @@ public class bhSkillUtil
 					_attacker._isLastNormalAttack = true;
 				}
 				
-				eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+				eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 				float skill_atk = getBasicSkillAttack( true );
 				int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
 				
@@ -1538,7 +1538,7 @@ public class bhSkillUtil
 							CharaBehavior newEnemy = EnemyManager.Get().GenerateSummonEnemy( enemyID1 );
 							if( newEnemy != null ) {
 								newEnemy._transform.position = posNow;
-								newEnemy.RequestMoveTarget( posNow, false, false );	// mended: the jump argument was missing (no jump)
+								newEnemy.RequestMoveTarget( posNow, false, false );
 							}
 						}
 						if( !_initFlag ) {
@@ -1562,7 +1562,7 @@ public class bhSkillUtil
 							CharaBehavior newEnemy = EnemyManager.Get().GenerateSummonEnemy( enemyID2 );
 							if( newEnemy != null ) {
 								newEnemy._transform.position = posNow;
-								newEnemy.RequestMoveTarget( posNow, false, false );	// mended: the jump argument was missing (no jump)
+								newEnemy.RequestMoveTarget( posNow, false, false );
 							}
 						}
 						if( !_initFlag ) {
@@ -1585,7 +1585,7 @@ public class bhSkillUtil
 							CharaBehavior newEnemy = EnemyManager.Get().GenerateSummonEnemy( enemyID3 );
 							if( newEnemy != null ) {
 								newEnemy._transform.position = posNow;
-								newEnemy.RequestMoveTarget( posNow, false, false );	// mended: the jump argument was missing (no jump)
+								newEnemy.RequestMoveTarget( posNow, false, false );
 							}
 						}
 						if( !_initFlag ) {
@@ -1612,7 +1612,7 @@ public class bhSkillUtil
 		if( motionEnd || _bAttackReq ) {
 			_attacker._isLastNormalAttack = true;
 			
-			eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType  target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			int hp_max = _attacker._param.hpMax;
 			float skill_atk = getBasicSkillAttack( false );
@@ -1712,7 +1712,7 @@ public class bhSkillUtil
 			
 	    	float dir = (int)_type == 0 ? -1.0f : 1.0f;
 			
-			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -1788,7 +1788,7 @@ public class bhSkillUtil
 			
 			_bAttackReq = false;
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			List<CharaBehavior> attackList = BattleManager.Get().GetMemberList( target_type, true, false, true, false );
 			
 			foreach( CharaBehavior chr in attackList ) {
@@ -2013,7 +2013,7 @@ public class bhSkillUtil
 			
 			float dir = (int)_type == 0 ? -1.0f : 1.0f;
 			
-			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -2090,7 +2090,7 @@ public class bhSkillUtil
 			
 			float dir = (int)_type == 0 ? -1.0f : 1.0f;
 			
-			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
@@ -2351,8 +2351,7 @@ public class bhSkillUtil
 				float bitDist = _skillparam4;
 				float bitRadSpeed = _skillparam5;
 
-				// mended: 4 of the 5 arguments were given; bitRadSpeed is the spin (deltaRotValue), and the
-				// thrown ring keeps its radius (throwRotRadius = bitDist).
+				// bitRadSpeed is the spin (deltaRotValue); the thrown ring keeps its radius (throwRotRadius = bitDist).
 				bitCtrl.initialize( _attacker, new Vector2( _skillparam3 * dir, 0.0f ), bitDist, bitDist, bitRadSpeed );
 				
 				ctrlObj.transform.parent = BattleManager.Get().Group_Bullet;
@@ -2563,7 +2562,7 @@ public class bhSkillUtil
 					}
 					
 					float dir = (int)_type == 0 ? -1.0f : 1.0f;
-					eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+					eCharaType	target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 					List<CharaBehavior> tgtList = BattleManager.Get().GetMemberList( target_type, true, false, true, false );
 					
 					// 攻撃判定
@@ -3235,12 +3234,12 @@ public class bhSkillUtil
 					break;
 				case 30: // ターゲットリスト生成
 					{
-						eCharaType	target = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+						eCharaType	target = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 						if( param3 == 1 ) {
 							target = eCharaType.ALL;
 						}
 						else if( param3 == 2 ) {
-							target = (int)target == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: 2 = the own side, the flip of the mended opponent above
+							target = (int)target == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// 2: the own side
 						}
 						
 						TARGET_TYPE type = (TARGET_TYPE)param2;
@@ -3264,7 +3263,7 @@ public class bhSkillUtil
 							paramwork._bForceFinish = true;
 							if( paramwork._bSavePos ) { // 対象がいない場合にセーブ位置に戻る処理がある場合
 								bExecPart = true;
-								paramwork._endPos = paramwork._savePos;	// mended: this went to _startPos
+								paramwork._endPos = paramwork._savePos;
 							}
 						}
 						else {
@@ -3633,7 +3632,7 @@ public class bhSkillUtil
 			_bAttack = true;
 			_bAttackReq = false;
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			TARGET_TYPE type = (TARGET_TYPE)(int)skillparam1;
 			bool bUseSubject;
 			List<CharaBehavior> tmpAttackList = BattleManager.Get().GetMemberList( target_type, type, _attacker, null, out bUseSubject );
@@ -3667,7 +3666,7 @@ public class bhSkillUtil
 		if( _bAttackReq ) {
 			_bAttackReq = false;
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			TARGET_TYPE type = (TARGET_TYPE)(int)skillparam1;
 			bool bUseSubject;
 			List<CharaBehavior> tmpAttackList = BattleManager.Get().GetMemberList( target_type, type, _attacker, null, out bUseSubject );
@@ -3707,7 +3706,7 @@ public class bhSkillUtil
 			_bAttackReq = false;
 			_bAttack = true;
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			float skill_atk = getBasicSkillAttack( true );
 			int atkVal = (int)Mathf.FloorToInt( skill_atk * _skillparam1 );
 			
@@ -3779,7 +3778,7 @@ public class bhSkillUtil
 		public void MagnetUpdate() {
 			if( !_bStart ) { return; }
 			
-			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// mended: this took the own side (PLAYER is 0), not the opponent
+			eCharaType target_type = (int)_type == 0 ? eCharaType.ENEMY : eCharaType.PLAYER;	// the other side (PLAYER is 0)
 			List<CharaBehavior> targetList = BattleManager.Get().GetMemberList( target_type, true, false, true, false );
 			checkJobFlag( ref targetList, _iparam0 );
 			
