@@ -18,6 +18,7 @@ public static class CasinoScene
 		EngineDriver.RegisterScene("CasinoRoot", () => new GameObject("SeqCasino").AddComponent<SeqCasino>());
 		EngineDriver.RegisterScene("Roulette", Roulette);
 		Town();
+		Button(Prefab("2D/Prefab/Map/Panel_GetItem").AddComponent<PanelGetItem>()._btnOk, "Btn_GetItemOK", null, null);
 	}
 
 	static void Roulette()

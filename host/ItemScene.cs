@@ -26,5 +26,7 @@ public static class ItemScene
 		rs._tweenWindow.to = Vector3.one;
 		window.gameObject.SetActive(false);
 		ScreenButton(Child(window, "Btn_RecoverClose"), null, sel, "OnTapClose");
+		// the web dialog, opened by the item list, the home and the casino
+		Button(Prefab("2D/Prefab/Common/Panel_Web").AddComponent<PanelWebDialog>()._btnClose, "Btn_Close", null, null);
 	}
 }

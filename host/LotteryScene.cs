@@ -12,6 +12,8 @@ public static class LotteryScene
 		// the tutorial's own draw button (SeqLottery sets its target)
 		GameObject tutorialGacha = Prefab("2D/Prefab/Lottery/Null_tut_gacha");
 		ScreenButton(Child(tutorialGacha.transform, "Button"), "Btn_TutorialGacha", null, null).AddComponent<UIButtonMessage>();
+		Button(Prefab("2D/Prefab/Shop/Null_CoinShop").AddComponent<PanelCoinShop>()._btnClose, "Btn_ShopClose", null, null);
+		Button(Prefab("2D/Prefab/Tutorial/Panel_Tutorial").AddComponent<PanelTutorialDialog>()._window, "Tutorial_Window", null, null);
 	}
 
 	static void Build()
@@ -53,6 +55,7 @@ public static class LotteryScene
 		seq._panelEvent.gameObject.SetActive(false);
 		seq._panelSelectBar = Replace(seq._panelSelectBar);
 		seq._panelSelectBar.name = "Panel_SelectBar";
+		Button(seq._panelSelectBar._btnBack, "Btn_CloseBar", null, null);
 		root.SetActive(true);
 	}
 }

@@ -20,6 +20,7 @@ public static class PartyScene
 		seq._partyTutorial = Replace(seq._partyTutorial);
 		seq._partyTutorial.gameObject.SetActive(false);
 		seq._panelPartyList = Replace(seq._panelPartyList);
+		Button(seq._panelPartyList._btnSetMain, "Btn_SetMainParty", null, null);
 
 		PanelCardList list = seq._panelCardList = Replace(seq._panelCardList);
 		Nest(list.gameObject, "_tweenChara", "_listPanel", "_noCardInfo", "_nullScrollBar", "_listTag");
@@ -105,6 +106,9 @@ public static class PartyScene
 		Nest(detail.gameObject, "_nullAbility", "_labelAbilityName", "_labelAbilityExplaination", "_labelAbiActiveState", "_abiActiveIconBase", "_jobIcon");
 		Tween(detail._tweener, detail.gameObject, "TweenEnd");
 		info._supportAbility = Replace(info._supportAbility);
+		Button(info._btnExit, "Btn_Exit", null, null);
+		Button(info._btnMap, "Btn_InfoMap", null, null);
+		Button(Prefab("2D/Prefab/Scenario/PanelDramaViewer").AddComponent<PanelDrama>()._btnNext, "Btn_Next", null, null);
 
 		// The party check before a quest (opened by the map sequence).
 		GameObject check = Prefab("2D/Prefab/Map/Panel_PartyCheck");

@@ -13,9 +13,9 @@ public static class Scenes
 		// sequences whose screens are not in the first commit
 		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", typeof(SeqCompose)));
 		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", typeof(SeqReward)));
-		EngineDriver.RegisterScene("Event", () => UIRoot(typeof(SeqEvent)));
+		EngineDriver.RegisterScene("Event", () => SceneKit.Button(UIRoot(typeof(SeqEvent)).GetComponent<SeqEvent>()._btnNext, "Btn_Next", null, null));
 		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
-		EngineDriver.RegisterScene("Option", () => UIRoot(typeof(SeqOption)));
+		EngineDriver.RegisterScene("Option", () => SceneKit.Button(UIRoot(typeof(SeqOption)).GetComponent<SeqOption>()._btnBack, "Btn_Back", null, null));
 		HomeScene.Register();
 		PartyScene.Register();
 		LotteryScene.Register();

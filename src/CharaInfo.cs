@@ -32,8 +32,6 @@ public class CharaInfo : MonoBehaviour
 	{
 		_seqObj = seqObj;
 		_menuType = menuType;
-		_btnExit.name = "Btn_Exit";
-		_btnMap.name = "Btn_InfoMap";
 		UIEventListener.Get(_btnExit.gameObject).onClick = go => Exit();
 		UIEventListener.Get(_btnMap.gameObject).onClick = go => _seqObj.SendMessage("OnClickMap");
 	}

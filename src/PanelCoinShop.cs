@@ -16,7 +16,6 @@ public class PanelCoinShop : MonoBehaviour
 
 	void Awake()
 	{
-		_btnClose.name = "Btn_ShopClose";
 		UIEventListener.Get(_btnClose.gameObject).onClick += go => Close();
 	}
 

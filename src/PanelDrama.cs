@@ -14,7 +14,6 @@ public class PanelDrama : MonoBehaviour
 
 	void Awake()
 	{
-		_btnNext.name = "Btn_Next";
 		UIEventListener.Get(_btnNext.gameObject).onClick = go => Next();
 	}
 

@@ -14,8 +14,6 @@ public class PanelGetItem : MonoBehaviour
 
 	void Awake()
 	{
-		_btnOk.name = "Btn_GetItemOK";
-		if (_btnOk.GetComponents<Collider>().Length == 0) NGUITools.AddWidgetCollider(_btnOk.gameObject);
 		UIEventListener.Get(_btnOk.gameObject).onClick += OnClickOk;
 	}
 

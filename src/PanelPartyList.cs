@@ -20,7 +20,6 @@ public class PanelPartyList : MonoBehaviour
 
 	void Awake()
 	{
-		_btnSetMain.name = "Btn_SetMainParty";
 		UIEventListener.Get(_btnSetMain.gameObject).onClick += go => SetMainParty();
 	}
 

@@ -17,7 +17,6 @@ public class PanelSelectBar : MonoBehaviour
 
 	void Awake()
 	{
-		_btnBack.name = "Btn_CloseBar";
 		UIEventListener.Get(_btnBack.gameObject).onClick += go => _target.SendMessage("OnClickBack");
 	}
 

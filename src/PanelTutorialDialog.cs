@@ -20,7 +20,6 @@ public class PanelTutorialDialog : MonoBehaviour
 
 	void Awake()
 	{
-		_window.name = "Tutorial_Window";
 		UIEventListener.Get(_window).onClick += go => Next();
 		_window.SetActive(false);
 		_pointer.SetActive(false);

@@ -16,8 +16,6 @@ public class PanelWebDialog : MonoBehaviour
 
 	void Awake()
 	{
-		_btnClose.name = "Btn_Close";
-		if (_btnClose.GetComponents<Collider>().Length == 0) NGUITools.AddWidgetCollider(_btnClose.gameObject);
 		UIEventListener.Get(_btnClose.gameObject).onClick += OnClickClose;
 	}
 

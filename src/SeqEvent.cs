@@ -34,8 +34,6 @@ public class SeqEvent : MonoBehaviour
 
 	void Start()
 	{
-		_btnNext.name = "Btn_Next";
-		if (_btnNext.GetComponents<Collider>().Length == 0) NGUITools.AddWidgetCollider(_btnNext.gameObject);
 		UIEventListener.Get(_btnNext.gameObject).onClick += go => Next();
 
 		_lines = _drama == null ? null : _isEnding ? _drama.ending : _drama.opening;

@@ -11,8 +11,6 @@ public class SeqOption : MonoBehaviour
 		GameObject go = NGUITools.AddChild(gameObject, Resources.Load("2D/Prefab/Option/Panel_ItemList") as GameObject);
 		go.name = "Panel_ItemList";
 		go.GetComponent<PanelItemList>().InitItemList();
-		_btnBack.name = "Btn_Back";
-		if (_btnBack.GetComponents<Collider>().Length == 0) NGUITools.AddWidgetCollider(_btnBack.gameObject);
 		UIEventListener.Get(_btnBack.gameObject).onClick += OnClickBack;
 	}
 
