@@ -387,7 +387,7 @@ public class PanelCardList : MonoBehaviour
 			filterType = PartyManager.FilterType.None;
 		}
 		string filterTxt = PartyManager._filterTypeTxt[(int)filterType];
-		filterTxt = filterTxt.Replace("表示", string.Empty);
+		filterTxt = filterTxt.Replace("显示", string.Empty);
 		_txtFilterType.text = filterTxt;
 
 		int sortIdxTxt = sortIdx;
@@ -1596,7 +1596,7 @@ public class PanelCardList : MonoBehaviour
 			SetCardTex();
 
 			string filterTxt = PartyManager._filterTypeTxt[(int)filter];
-			filterTxt = filterTxt.Replace("表示", string.Empty);
+			filterTxt = filterTxt.Replace("显示", string.Empty);
 			_txtFilterType.text = filterTxt;
 
 			string sortTxt = selectedItem.GetText();
