@@ -34,7 +34,7 @@ public class CardInfo
 
 	public CardInfo saveData;			// the card as it was before the last server update
 
-	public CardInfo() {}
+	public CardInfo() {}				// for Json.ToObject (CARD_LIST), so that the defaults above are set
 	public CardInfo(int id, global::CardType cardType)
 	{
 		ID = id;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 // The cover laid over the screen while a sequence changes: it fades out, runs the action while covered,
-// then fades back in (for FadeWait only after Finish). Nothing is drawn; alpha is the cover's opacity.
+// then fades back in (for FadeWait only after Finish). Nothing is drawn; _alpha is the cover's opacity.
 public class LoadingTransition : MonoBehaviour
 {
 	public enum TransitionState
@@ -22,7 +22,6 @@ public class LoadingTransition : MonoBehaviour
 	float _alpha;
 
 	public TransitionState state { get { return _state; } }
-	public float alpha { get { return _alpha; } }
 
 	// A transition started while one runs fades on from the current cover; both actions run once covered.
 	public void Begin(TransitionType type, Action onCovered)

@@ -4,7 +4,6 @@ namespace MemShuffle
 	public class ParamS_float
 	{
 		public float Value;
-		public ParamS_float() {}
 		public ParamS_float(float value) { Value = value; }
 	}
 }

@@ -4,7 +4,6 @@ namespace MemShuffle
 	public class ParamS_int
 	{
 		public int Value;
-		public ParamS_int() {}
 		public ParamS_int(int value) { Value = value; }
 	}
 }

@@ -95,12 +95,6 @@ public class SequenceManager : MonoBehaviour
 		Inst.ShowErrorDialog();
 	}
 
-	// The open error window, or null.
-	public static ErrorWindow GetErrorWindow()
-	{
-		return Inst._errors.Count > 0 ? Inst._errors.Peek() : null;
-	}
-
 	// Answers the open error window (true: OK, false: cancel): closes its dialog, runs its callback, shows the next.
 	public static void CloseErrorWindow(bool isOK)
 	{

@@ -16,8 +16,6 @@ public class daQuest
 	public bool isQuestUpdated;
 	public bool hasCampaignPresent;
 
-	public int[] newCampaignQuests { get { return _newCampaign.ToArray(); } }
-
 	// ---- master
 	public void clear() { lock (_digests) _digests.Clear(); }
 

@@ -61,7 +61,7 @@ public class CasinoListTests
 		CasinoScreen.Open(run);
 		HomeScreen.Tap("Casino_5");
 		HomeScreen.Tap("Btn_PartyStart");
-		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null), "no error shown");
+		Assert.True(GameRun.Frames(() => Commands.Find("Panel_Error") != null), "no error shown");
 		Assert.Null(run.Server.User.Battle);
 		Assert.Equal(20, GameServer.UserState.Int(run.Server.User.Player["staminaNow"]));
 		HomeScreen.Tap("Btn_OK");

@@ -67,7 +67,7 @@ public class HomeBannerTests
 		Assert.True(GameRun.Frames(() => Banners().Contains("banner_travel_event_01")));
 
 		HomeScreen.Tap(BannerNamed("banner_travel_event_01"));
-		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null), "no error shown");
+		Assert.True(GameRun.Frames(() => Commands.Find("Panel_Error") != null), "no error shown");
 		HomeScreen.Tap("Btn_OK");
 		Assert.Equal(PanelHome.HomeState.Update, HomeScreen.Home.GetCurrentState());
 		DataManager.user.player.presentCnt = 7;

@@ -20,7 +20,6 @@ public class HomeDialogTests
 
 		Directory.Delete(uuid);
 		Assert.Equal("tapped Btn_OK", Commands.Run("tap Btn_OK"));
-		Assert.Null(SequenceManager.GetErrorWindow());
 		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Map"), "the retry did not go on");
 		Assert.NotNull(DataManager.GetUUID());
 		Assert.Null(Commands.Find("Panel_Error"));

@@ -89,8 +89,8 @@ public class ItemListTests
 		DataManager.cover.feverMode = FeverType.Fever;	// a fever as the last battle left it
 		Tap("ItemListItem_004");
 		Tap("Btn_OK");
-		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null));
-		Assert.Equal("ID_MSG_END_OF_FEVER_TIME", SequenceManager.GetErrorWindow().message);
+		Assert.True(GameRun.Frames(() => Commands.Find("Panel_Error") != null));
+		Assert.Equal("ID_MSG_END_OF_FEVER_TIME", Commands.Find("Panel_Error").GetComponent<PanelCommonDialog>()._message.text);
 		Assert.Equal(1, run.Server.User.Item(4));
 		Assert.Equal(1, run.Server.User.Item(2));
 	}

@@ -58,7 +58,7 @@ public class LotteryDrawTests
 		Assert.StartsWith("[ff0000]礼盒已满！", LotteryScreen.Label("_message"));
 		LotteryScreen.Tap("Btn_Cancel");
 		LotteryScreen.Page("/web/gacha");
-		Assert.Null(SequenceManager.GetErrorWindow());
+		Assert.Null(Commands.Find("Panel_Error"));
 
 		LotteryScreen.Web("Stone gacha x1");
 		LotteryScreen.Tap("Btn_OK");
@@ -69,8 +69,8 @@ public class LotteryDrawTests
 	// The error window tells why; its OK brings the page back, and the box is as it was.
 	static void Refused(GameRun run, int cards)
 	{
-		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null));
-		Assert.StartsWith("ID_MSG_ERROR_UPDATE_SCENE", SequenceManager.GetErrorWindow().message);
+		Assert.True(GameRun.Frames(() => Commands.Find("Panel_Error") != null));
+		Assert.StartsWith("ID_MSG_ERROR_UPDATE_SCENE", Commands.Find("Panel_Error").GetComponent<PanelCommonDialog>()._message.text);
 		LotteryScreen.Tap("Btn_OK");
 		LotteryScreen.Page("/web/gacha");
 		Assert.Equal(cards, run.Server.User.Cards.Count);
