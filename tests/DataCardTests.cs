@@ -1,10 +1,10 @@
 using System;
 using Xunit;
+using static GameRun;
 
 // Cards, parties and the gacha through DataAccessor against the server stand-in.
 public class DataCardTests
 {
-	static DP_RESULT Call(Action<Action<DP_RESULT>> call) => GameRun.Wait(call);
 
 	[Fact]
 	public void APartySaveComesBackFromTheServer()

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Xunit;
+using static GameRun;
 
 // Friends through DataAccessor against the server stand-in (user 1001 with friend 2001; 2002 and 2003 offered friendship).
 public class DataFriendTests
 {
-	static DP_RESULT Call(Action<Action<DP_RESULT>> call) => GameRun.Wait(call);
 	static int[] Uids(FriendInfo[] l) => Array.ConvertAll(l, f => f.uid);
 
 	[Fact]

@@ -1,10 +1,10 @@
 using System;
 using Xunit;
+using static GameRun;
 
 // The present box through DataAccessor against the server stand-in.
 public class DataPresentTests
 {
-	static DP_RESULT Call(Action<Action<DP_RESULT>> call) => GameRun.Wait(call);
 	static long[] Idx() => Array.ConvertAll(DataManager.user.player.presentList, p => p.idx);
 
 	[Fact]

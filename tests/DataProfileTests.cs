@@ -1,10 +1,10 @@
 using System;
 using Xunit;
+using static GameRun;
 
 // Profile, tutorial, events, account transfer, world list, ad status and debug calls through DataAccessor against the server stand-in.
 public class DataProfileTests
 {
-	static DP_RESULT Call(Action<Action<DP_RESULT>> call) => GameRun.Wait(call);
 
 	[Fact]
 	public void FlagsNamesTutorialAgeAndIncentive()

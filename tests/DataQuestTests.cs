@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using Xunit;
+using static GameRun;
 
 // Quests, raids and missions through DataAccessor against the server stand-in.
 public class DataQuestTests
 {
-	static DP_RESULT Call(System.Action<System.Action<DP_RESULT>> call) => GameRun.Wait(call);
 
 	static (DP_RESULT res, daBattleEarning earn) Result(System.Action<System.Action<DP_RESULT, daBattleEarning>> call) =>
 		GameRun.Wait<(DP_RESULT, daBattleEarning)>(cb => call((r, e) => cb((r, e))));

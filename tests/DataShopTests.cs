@@ -1,9 +1,9 @@
 using Xunit;
+using static GameRun;
 
 // Shop and stones through DataAccessor against the server stand-in.
 public class DataShopTests
 {
-	static DP_RESULT Call(System.Action<System.Action<DP_RESULT>> call) => GameRun.Wait(call);
 
 	[Fact]
 	public void GoodsListIsCachedAndBuyingSpendsStones()

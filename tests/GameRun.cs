@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -54,6 +55,16 @@ public sealed class GameRun : IDisposable
 		call(r => { res = r; got = true; });
 		Assert.True(Frames(() => got), "no answer");
 		return res;
+	}
+
+	public static DP_RESULT Call(Action<Action<DP_RESULT>> call) => Wait(call);
+
+	// A dictionary of the server stand-in's data from keys and values in turn.
+	public static Dictionary<string, object> D(params object[] kv)
+	{
+		var d = new Dictionary<string, object>();
+		for (int i = 0; i < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
+		return d;
 	}
 
 	// Asserts that a DataAccessor call is answered at once from its cache: nothing is sent.

@@ -2,17 +2,11 @@ using System.Collections.Generic;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // banners: the server's banner list becomes the top banners; a tap goes where the banner says.
 public class HomeBannerTests
 {
-	static Dictionary<string, object> D(params object[] kv)
-	{
-		var d = new Dictionary<string, object>();
-		for (int i = 0; i < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
-		return d;
-	}
-
 	// The banners' picture names, top down.
 	static List<string> Banners()
 	{

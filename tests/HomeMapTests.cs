@@ -1,17 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 // home map: choosing a world and an area; the last world is saved and chosen again at the next start.
 public class HomeMapTests
 {
-	static Dictionary<string, object> D(params object[] kv)
-	{
-		var d = new Dictionary<string, object>();
-		for (int i = 0; i < kv.Length; i += 2) d[(string)kv[i]] = kv[i + 1];
-		return d;
-	}
-
 	// A second world with an open area and one above the player's rank.
 	static void AddWorld(GameRun run)
 	{
