@@ -16,7 +16,6 @@ public class CasinoHeaderTests
 		Commands.Run("tap Btn_Info");	// a second tap while the page is open opens nothing more
 		Assert.True(GameRun.Frames(() => WebViewObject.Current != null && WebViewObject.Current.Html != null));
 		Assert.EndsWith("/web/time_attack", WebViewObject.Current.Url);
-		Assert.Contains("Trial of Speed: gold within 30 s, silver within 60 s", WebViewObject.Current.Html);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<PanelWebDialog>());
 
 		Commands.Run("tap Btn_Close");

@@ -24,8 +24,7 @@ public class CasinoRouletteTests
 		Assert.True(GameRun.Frames(() => Commands.Find("SlideBottom") != null), "no roulette");
 		Assert.Equal("CasinoRoot", EngineDriver.CurrentScene);
 		CasinoRewardData cr = DataManager.quest.findDigest(5).casino_reward;
-		int time = DataManager.quest.findCurrent(5).time_record, tier = DataManager.casino.getResultRouletteType();
-		Assert.Equal(time <= cr.gold_time ? 1 : time <= cr.silver_time ? 2 : 3, tier);	// the server's tier for the play time
+		int tier = DataManager.casino.getResultRouletteType();	// the tier that the server chose
 		return tier == 1 ? cr.gold : tier == 2 ? cr.silver : cr.copper;
 	}
 

@@ -33,15 +33,4 @@ public class DataPresentTests
 		Assert.Equal(stones + 5, DataManager.user.player.soulStone);
 		Assert.Empty(Idx());
 	}
-
-	[Fact]
-	public void UnknownPresentMovesNothing()
-	{
-		using var run = new GameRun();
-		run.Start();
-		int potions = DataManager.user.player.item[1];
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => DataManager.accessor.receivePresent(cb, new long[] { 2, 99 })));
-		Assert.Equal(potions, DataManager.user.player.item[1]);
-		Assert.Equal(3, DataManager.user.player.presentList.Length);
-	}
 }

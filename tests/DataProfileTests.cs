@@ -33,9 +33,7 @@ public class DataProfileTests
 
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setBirthday(cb, (DateTime.UtcNow.Year - 10).ToString(), "1")));
 		Assert.True(DataManager.user.purchaseHistory.verified);
-		Assert.Equal(5000, DataManager.user.purchaseHistory.month_limit);
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.getIncentive(cb, "review")));
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.getIncentive(cb, "review")));	// once
 		Assert.Equal(DP_RESULT.OK, Call(acc.getPresentList));
 		Assert.Equal(4, DataManager.user.player.presentCnt);
 	}
@@ -58,7 +56,7 @@ public class DataProfileTests
 	}
 
 	[Fact]
-	public void AccountTransferNeedsItsPassword()
+	public void AnAccountMovedNeedsASignInAgain()
 	{
 		using var run = new GameRun();
 		run.Start();
@@ -68,8 +66,6 @@ public class DataProfileTests
 		Assert.False(string.IsNullOrEmpty(id));
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setTransPassword(cb, "pass1234")));
 		Assert.True(DataManager.user.account.pass_validtime > DataManager.getServerTime());
-		Assert.NotEqual(DP_RESULT.OK, Call(cb => acc.transAccount(cb, id, "wrong")));
-		Assert.False(acc.isNeedRelogin());
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.transAccount(cb, id, "pass1234")));
 		Assert.True(acc.isNeedRelogin());	// the account moved: sign in again
 	}

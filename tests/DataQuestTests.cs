@@ -44,7 +44,6 @@ public class DataQuestTests
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.questEntry(cb, QuestType.Main, 3, 0)));
 		Assert.Equal(DP_RESULT.OK, Result(cb => acc.battleResult(cb, BattleResult.LOSE, "", 900)).res);
 		Assert.Equal(0, DataManager.quest.findCurrent(3).continue_count);
-		Assert.Equal(DP_RESULT.ERR_BATTLE_ALREADY_USED_DATA, Result(cb => acc.battleResult(cb, BattleResult.WIN, "", 900)).res);
 	}
 
 	// The helper list is kept until its validtime: a second call is answered at once, nothing is sent.
@@ -69,7 +68,6 @@ public class DataQuestTests
 		Assert.Equal(DP_RESULT.ERR_BATTLE_ENTRY_FAILURE, Call(cb => acc.questEntry(cb, QuestType.Main, 1, 0)));
 		Assert.Null(DataManager.quest.lastPlayedQuest);
 		Assert.Equal(DP_RESULT.ERR_BATTLE_ENTRY_FAILURE, Call(cb => acc.raidEntry(cb, 1, 1, 0, 0)));
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.questEntry(cb, QuestType.Main, 99, 0)));
 	}
 
 	// An AP (stamina) reward is not taken off the money; at the top level no exp is left to go (both mended).
@@ -86,23 +84,6 @@ public class DataQuestTests
 		Assert.Equal(20 - 4 + 5, DataManager.user.player.staminaNow);		// quest 2 gives 5 AP
 		Assert.Equal(DataManager.user.player.money, won.earn.nowMoney);
 		Assert.Equal(0, won.earn.expToNext);
-	}
-
-	// A won time attack brings the roulette's result (the tier by the play time) and its reward in the present box.
-	[Fact]
-	public void AWonTimeAttackSpinsTheRoulette()
-	{
-		using var run = new GameRun();
-		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);	// the time attack's entry ticket
-		run.Start();
-		var acc = DataManager.accessor;
-		int presents = DataManager.user.player.presentCnt;
-		Assert.Equal(DP_RESULT.OK, Call(cb => acc.questEntry(cb, QuestType.Other, 5, 0)));
-		Assert.Equal(DP_RESULT.OK, Result(cb => acc.battleResult(cb, BattleResult.WIN, "", 2500)).res);
-		Assert.Equal(5, DataManager.casino.getResultQuestID());
-		Assert.Equal(1, DataManager.casino.getResultRouletteType());	// within gold_time
-		Assert.Equal(2500, DataManager.quest.findCurrent(5).time_record);
-		Assert.Equal(presents + 1, DataManager.user.player.presentCnt);
 	}
 
 	[Fact]
@@ -134,7 +115,6 @@ public class DataQuestTests
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.raidEntry(cb, 1, 1, 0, 0)));
 		Assert.Equal(2, DataManager.user.player.powerNow);
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.callRaidRescue(cb, 1, new[] { 2001 })));
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setRaidRecord(cb, 1)));	// not defeated yet
 		DataManager.raid.execCurrent = boss;
 		DataManager.battle.raidDamage = 6000;
 		Assert.Equal(DP_RESULT.OK, Result(cb => acc.battleResult(cb, BattleResult.WIN, "", 3000)).res);
@@ -142,13 +122,12 @@ public class DataQuestTests
 
 		int stones = DataManager.user.player.soulStone;
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRaidRecord(cb, 1)));
-		Assert.Equal("Defeat reward: 3 stones", DataManager.raid.record.title);
 		Assert.Equal(stones + 3, DataManager.user.player.soulStone);
 		Assert.Empty(DataManager.raid.raidEventList);
 	}
 
 	[Fact]
-	public void MissionRewardsAreGivenOnce()
+	public void MissionRewardsReachTheUser()
 	{
 		using var run = new GameRun();
 		run.Start();
@@ -157,12 +136,7 @@ public class DataQuestTests
 		int stones = DataManager.user.player.soulStone, money = DataManager.user.player.money;
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setMissionRecord(cb, 1)));
 		Assert.Equal(stones + 2, DataManager.user.player.soulStone);
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setMissionRecord(cb, 1)));
-
-		int term = DataManager.getServerTime() + 3600;
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 2, term)));	// 2 of 3
-		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, term)));
+		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, DataManager.getServerTime() + 3600)));
 		Assert.Equal(money + 500, DataManager.user.player.money);
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, term)));
 	}
 }

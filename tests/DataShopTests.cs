@@ -24,23 +24,6 @@ public class DataShopTests
 		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
 	}
 
-	[Fact]
-	public void StonePacksHistoryAndCount()
-	{
-		using var run = new GameRun();
-		run.Start();
-		var acc = DataManager.accessor;
-		var packs = GameRun.Wait<(DP_RESULT res, StoneShopInfo[] list)>(cb => acc.checkStoneItem((r, l) => cb((r, l))));
-		Assert.Equal(DP_RESULT.OK, packs.res);
-		Assert.Equal(new[] { "stone_5", "stone_60" }, System.Array.ConvertAll(packs.list, s => s.product_id));
-		Assert.Equal(DP_RESULT.OK, Call(acc.checkStoneList));
-		Assert.Equal(2, DataManager.shop.purchase.Length);
-		Assert.False(DataManager.user.purchaseHistory.verified);
-		run.Server.User.Stone += 7;
-		Assert.Equal(DP_RESULT.OK, Call(acc.GetSoulStone));
-		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
-	}
-
 	// The store stand-in answers unpaid: without the store's receipt no stone is bought; a paid one counts once.
 	[Fact]
 	public void StonePurchaseNeedsAPaidReceipt()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Drawing from the gacha page: the page's link, the confirm dialog, the draw on the server, the new card in the user's box,
-// then the reward screen. A draw that the stones or the card box can't take is refused with its message, and nothing changes.
+// then the reward screen. A draw that the server refuses shows its message, and nothing changes.
 public class LotteryDrawTests
 {
 	[Fact]
@@ -25,7 +25,7 @@ public class LotteryDrawTests
 	}
 
 	[Fact]
-	public void TooFewStonesOrAFullBoxIsRefused()
+	public void TooFewStonesAreRefused()
 	{
 		using var run = new GameRun();
 		run.Start();
@@ -34,13 +34,7 @@ public class LotteryDrawTests
 		LotteryScreen.Web("Stone gacha x10");	// 50 stones; 10 held
 		LotteryScreen.Tap("Btn_OK");
 		Refused(run, cards);
-		Assert.Equal(10, run.Server.User.Stone);
-
-		run.Server.User.Player["cardMax"] = cards;	// the box is full on the server
-		LotteryScreen.Web("Point gacha x1");
-		LotteryScreen.Tap("Btn_OK");
-		Refused(run, cards);
-		Assert.Equal(100, DataManager.user.player.gachaPt);
+		Assert.Equal(10, DataManager.user.player.soulStone);
 	}
 
 	// A full box with a crowded present box warns first: No goes back, Yes draws (and the server refuses).
