@@ -20,11 +20,21 @@ public class PartyCardListTests
 		return items.OrderBy(c => c.name).Select(c => c.GetCardInfo().idx).ToArray();
 	}
 
-	static long[] Expected(PartyManager.SortType sort, PartyManager.FilterType filter)
-	{
-		List<PartyManager.MemberData> l = new PartyManager().GetOtherMember(0, sort, filter);
-		return l == null ? new long[0] : l.Take(13).Select(m => m._cardInfo.idx).ToArray();
-	}
+	static string Ids() => string.Join(" ", Shown());
+
+	// The cards shown for each filter with the default sort (the reinforce card 5 passes every class filter; the voice
+	// actor and illustrator filters show the first name's cards), then for each sort unfiltered (ties by level, then name).
+	static readonly string[] ByFilter = { "5 100 101 102 103 104 105 106 107 108 109", "100 101 102 103 104 105 106 107 108 109",
+		"5 101 104 109", "5 107", "5 103 105 106", "5", "5 100 102 108", "", "5", "", "", "",
+		"100 101 102 103 104 105 106 107 108 109", "", "", "", "", "", "", "", "",	// all carry swords
+		"107", "103", "100 102 108", "5 101 109", "104 105 106", "", "100 108 105 107 103", "101 109 105 103" };
+	static readonly string[] BySort = { "5 100 101 102 103 104 105 106 107 108 109", "109 108 107 106 105 104 103 102 101 100 5",
+		"107 103 102 108 100 109 101 5 106 105 104", "104 105 106 5 101 109 100 108 102 103 107",
+		"103 102 108 100 109 101 107 106 105 104 5", "5 104 105 106 107 101 109 100 108 102 103",
+		"107 106 105 104 103 102 109 101 108 100 5", "100 5 108 101 109 102 103 104 105 106 107",
+		"107 106 105 104 103 102 109 101 108 100 5", "109 108 107 106 105 104 103 102 101 100 5",
+		"106 100 108 101 109 105 102 107 103 104 5", "100 108 101 109 106 105 102 107 103 104 5",
+		"106 100 108 101 109 105 102 107 103 104 5", "106 100 108 101 109 105 102 107 103 104 5" };	// no sale prices: by name
 
 	[Fact]
 	public void EachDrumChoiceSortsOrFiltersTheListAndIsKept()
@@ -40,13 +50,13 @@ public class PartyCardListTests
 		for (int f = 0; f < (int)PartyManager.FilterType.Max; f++)
 		{
 			PartyScreen.Choose("DrumRoot01", f);
-			Assert.Equal(Expected(0, (PartyManager.FilterType)f), Shown());
+			Assert.Equal(ByFilter[f], Ids());
 		}
 		PartyScreen.Choose("DrumRoot01", 0);
 		for (int s = 0; s < (int)PartyManager.SortType.Max; s++)
 		{
 			PartyScreen.Choose("DrumRoot02", s);
-			Assert.Equal(Expected((PartyManager.SortType)s, 0), Shown());
+			Assert.Equal(BySort[s], Ids());
 			Assert.Equal(PartyManager._sortTypeTxt[s], PartyScreen.Label("_txtSortType"));
 		}
 
@@ -60,13 +70,12 @@ public class PartyCardListTests
 		for (int v = 0; v < PartyManager.sortVoiceActorList.Length; v++)
 		{
 			PartyScreen.Choose("DrumRoot03", v);
-			Assert.Equal(Expected((PartyManager.SortType)v, PartyManager.FilterType.VoiceActor), Shown());
+			Assert.Equal(new[] { "100 108 105 107 103", "106 101 109", "102 104" }[v], Ids());
 			Assert.Equal(PartyManager.sortVoiceActorList[v], PartyScreen.Label("_txtSortType"));
 		}
 		PartyScreen.Choose("DrumRoot01", (int)PartyManager.FilterType.GraphicDesigner);
 		PartyScreen.Choose("DrumRoot04", 1);
-		long[] byIllustrator = Expected((PartyManager.SortType)1, PartyManager.FilterType.GraphicDesigner);
-		Assert.Equal(byIllustrator, Shown());
+		Assert.Equal("106 100 108 102 107 104", Ids());
 
 		PartyScreen.Choose("DrumRoot01", (int)PartyManager.FilterType.Rarity_1);
 		PartyScreen.Choose("DrumRoot02", (int)PartyManager.SortType.Lv_High);

@@ -26,14 +26,11 @@ public class PartySupporterTests
 			.OrderBy(i => i.name).Select(i => i.GetCardInfo().idx).ToArray();
 	}
 
-	// The candidates as the party model lists them (a new model forgets the member being served: it is given back).
-	static long[] Expected(PartyManager.SupportSortType sort, PartyManager.SupportFilterType filter)
-	{
-		PartyManager.MemberData target = PartyManager.GetSupporterTarget();
-		PartyManager model = new PartyManager();
-		PartyManager.SetSupportTarget(target);
-		return model.GetSupporterList(sort, filter, 0).Select(m => m._cardInfo.idx).ToArray();
-	}
+	// The candidates for each filter (by level), then for each sort: the cards outside the parties first. The Hero's job
+	// is Slime's and Garo's, his home Ren's and Fina's; the four outside fit the cost left.
+	static readonly string[] ByFilter = { "101 100 103 102 2 3 4", "102 3", "100 2", "", "101 100 103 102" };
+	static readonly string[] BySort = { "101 100 103 102 2 3 4", "101 100 103 102 2 3 4", "103 102 100 101 2 3 4",
+		"101 100 103 102 2 4 3", "100 101 103 102 2 3 4", "100 101 103 102 2 3 4" };
 
 	[Fact]
 	public void ASupporterIsChosenRemovedAndSavedFromTheSortedAndFilteredList()
@@ -50,14 +47,14 @@ public class PartySupporterTests
 		for (int f = 0; f < (int)PartyManager.SupportFilterType.Max; f++)
 		{
 			PartyScreen.Choose("DrumRoot01", f);
-			Assert.Equal(Expected(0, (PartyManager.SupportFilterType)f), Shown());
+			Assert.Equal(ByFilter[f], string.Join(" ", Shown()));
 			Assert.Equal(PartyManager._supFilterTxt[f], PartyScreen.Label("_txtFilterType"));
 		}
 		PartyScreen.Choose("DrumRoot01", 0);
 		for (int s = 0; s < (int)PartyManager.SupportSortType.Max; s++)
 		{
 			PartyScreen.Choose("DrumRoot02", s);
-			Assert.Equal(Expected((PartyManager.SupportSortType)s, 0), Shown());
+			Assert.Equal(BySort[s], string.Join(" ", Shown()));
 		}
 
 		Assert.True(Select(100));
