@@ -38,9 +38,20 @@ public class SkillSupportTests
 		Assert.True(pl._charaStatus.GetSupportAttack() >= 3 * other && SkillBattle.Player(0)._charaStatus.GetSupportAttack() == other);
 		Assert.True(b.Fire(pl, SKILL_TYPE.SUPPORT_ALL, 10000, 0, 1.5f, 1, 10));
 		Assert.True(SkillBattle.Foes(eCharaType.PLAYER).All(c => c._charaStatus.GetSupportAttack() > 1f) && Atk(eCharaType.ENEMY) == 1f);
-		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_SUPPORT, 10000, 0, 1.5f, 1, 2));
+		// the locked support raises the others' attack while it runs, not the caster's; the addition gives the own side's
+		// hits its flag; the damaged support raises the caster's attack for a poison on itself
+		float mid = SkillBattle.Player(0)._charaStatus.GetSupportAttack(), own = pl._charaStatus.GetSupportAttack();
+		bool up = false;
+		SkillBattle.OnFrame = () => up |= SkillBattle.Player(0)._charaStatus.GetSupportAttack() > mid;
+		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_SUPPORT, 10000, 0, 3, 1, 2));
+		Assert.True(up && pl._charaStatus.GetSupportAttack() == own);
+		b.Flag = (long)ATTACK_FLAG.POISON;
 		Assert.True(b.Fire(pl, SKILL_TYPE.ADDITION_ALL, 10000, 0, 1.5f, 1, 10));
-		Assert.True(b.Fire(pl, SKILL_TYPE.DAMAGED_SUPPORT, 10000, 0, 1.5f, 0, 10));
+		Assert.All(SkillBattle.Foes(eCharaType.PLAYER), c => Assert.Equal((long)ATTACK_FLAG.POISON, c._charaStatus.GetSupportFlag()));
+		Assert.All(SkillBattle.Foes(eCharaType.ENEMY), c => Assert.Equal(0, c._charaStatus.GetSupportFlag()));
+		own = pl._charaStatus.GetSupportAttack();
+		Assert.True(b.Fire(pl, SKILL_TYPE.DAMAGED_SUPPORT, 10000, 0, 3, 0, 10));
+		Assert.True(pl._charaStatus.GetSupportAttack() > own && pl._charaStatus.isPoison() && !SkillBattle.Player(0)._charaStatus.isPoison());
 		pl._param.normalAtk = 100;
 		Assert.True(b.Fire(pl, SKILL_TYPE.SHIELD_OWN, 10000, 0, 0.5f, 3));
 		Assert.True(pl._charaStatus.GetSupportGuard() > 0);
@@ -61,7 +72,7 @@ public class SkillSupportTests
 		SkillBattle.OnFrame = () => { if (es.isPoison() && es.isCrackup()) { t1 = SkillBattle.Bm.GetBattleTime(); if (t0 < 0) t0 = t1; } };
 		b.Flag = (long)ATTACK_FLAG.POISON | (long)ATTACK_FLAG.CRACKUP;
 		Assert.True(b.Fire(pl, SKILL_TYPE.LOCKED_CURSE, 10000, 0, 1, 0, 2));
-		Assert.True(SkillBattle.Foes(eCharaType.ENEMY).All(c => c._charaStatus.isPoison()) || SkillBattle.Foes(eCharaType.ENEMY).Any(c => c._charaStatus.isPoison()));
+		Assert.All(SkillBattle.Foes(eCharaType.ENEMY), c => Assert.True(c._charaStatus.isPoison()));	// every enemy on the field
 		Assert.DoesNotContain(SkillBattle.Foes(eCharaType.PLAYER), c => c._charaStatus.isPoison());
 		// the animation (0.5 s) + 1 s makes at least one tick of 4.2 s, not one of the animation's length
 		SkillBattle.Step(() => !es.isPoison() && !es.isCrackup(), 400);
