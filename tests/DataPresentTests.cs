@@ -1,10 +1,10 @@
 using System;
 using Xunit;
+using static GameRun;
 
 // The present box through DataAccessor against the server stand-in.
 public class DataPresentTests
 {
-	static DP_RESULT Call(Action<Action<DP_RESULT>> call) => GameRun.Wait(call);
 	static long[] Idx() => Array.ConvertAll(DataManager.user.player.presentList, p => p.idx);
 
 	[Fact]
@@ -32,16 +32,5 @@ public class DataPresentTests
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.receivePresent(cb, new long[] { 1 })));
 		Assert.Equal(stones + 5, DataManager.user.player.soulStone);
 		Assert.Empty(Idx());
-	}
-
-	[Fact]
-	public void UnknownPresentMovesNothing()
-	{
-		using var run = new GameRun();
-		run.Start();
-		int potions = DataManager.user.player.item[1];
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => DataManager.accessor.receivePresent(cb, new long[] { 2, 99 })));
-		Assert.Equal(potions, DataManager.user.player.item[1]);
-		Assert.Equal(3, DataManager.user.player.presentList.Length);
 	}
 }

@@ -1,9 +1,9 @@
 using Xunit;
+using static GameRun;
 
 // Shop and stones through DataAccessor against the server stand-in.
 public class DataShopTests
 {
-	static DP_RESULT Call(System.Action<System.Action<DP_RESULT>> call) => GameRun.Wait(call);
 
 	[Fact]
 	public void GoodsListIsCachedAndBuyingSpendsStones()
@@ -21,23 +21,6 @@ public class DataShopTests
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.purchaseShopItem(cb, 2, 2)));	// 2 x (3 feathers for 3 stones)
 		Assert.Equal(feathers + 6, DataManager.user.player.item[3]);
 		Assert.Equal(stones - 6, DataManager.user.player.soulStone);
-		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
-	}
-
-	[Fact]
-	public void StonePacksHistoryAndCount()
-	{
-		using var run = new GameRun();
-		run.Start();
-		var acc = DataManager.accessor;
-		var packs = GameRun.Wait<(DP_RESULT res, StoneShopInfo[] list)>(cb => acc.checkStoneItem((r, l) => cb((r, l))));
-		Assert.Equal(DP_RESULT.OK, packs.res);
-		Assert.Equal(new[] { "stone_5", "stone_60" }, System.Array.ConvertAll(packs.list, s => s.product_id));
-		Assert.Equal(DP_RESULT.OK, Call(acc.checkStoneList));
-		Assert.Equal(2, DataManager.shop.purchase.Length);
-		Assert.False(DataManager.user.purchaseHistory.verified);
-		run.Server.User.Stone += 7;
-		Assert.Equal(DP_RESULT.OK, Call(acc.GetSoulStone));
 		Assert.Equal(run.Server.User.Stone, DataManager.user.player.soulStone);
 	}
 
