@@ -1,6 +1,7 @@
 // The prefabs of the home ("Map") panels as they are saved: the home with its map and present icon, the main menu,
-// quick info with its mission lists and player data, and a place's quest list; their parts nested where the code
-// shows and hides them together, nested panels wired, and the buttons, spring and tween sending their messages.
+// quick info with its mission lists and player data, a place's quest list and the helper select; their parts nested
+// where the code shows and hides them together, nested panels wired, and the buttons, spring and tween sending their
+// messages.
 using UnityEngine;
 using static SceneKit;
 
@@ -12,6 +13,7 @@ public static class HomeScene
 		MainMenu();
 		QuickInfo();
 		QuestDigest();
+		HelperSelect();
 	}
 
 	static void Home()
@@ -103,6 +105,14 @@ public static class HomeScene
 		qd._listGrid.sorted = true;
 		Button(Child(qd._nullPanel, 1), "Btn_CloseQuests", "Close", go, "Close");
 		qd._nullPanel.SetActive(false);
+	}
+
+	static void HelperSelect()
+	{
+		GameObject go = Prefab("2D/Prefab/Map/Panel_HelperSelect");
+		go.AddComponent<PanelHelperSelect>();
+		Button(Child(go, 1), "Btn_NoHelper", "No helper", go, "OnClickNoHelper");
+		Button(Child(go, 2), "Btn_HelperBack", "Back", go, "OnClickBack");
 	}
 
 	// A new object under parent, in a column of rows.

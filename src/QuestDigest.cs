@@ -23,6 +23,7 @@ public class QuestDigest
 	public QuestType type;
 	public QuestKind kind;
 	public int difficulty;
+	public int stamina;					// the AP its entry takes
 	public int area_id;
 	public int place_id;
 	public int from;					// route quests: the places of the route

@@ -3,8 +3,8 @@ using UnityEngine;
 
 // The home sequence ("Map"), on the scene's UI root: the world map (PanelHome with its map and world list), the main
 // menu, quick info and the status header; an area's places, each with its quest list (PanelQuestDigest), whose time
-// attacks open the casino town (PanelTown). It acts on the home's state, opens the party check for a chosen quest,
-// enters the quest ("Battle") when the party is decided, and answers the recovery panel.
+// attacks open the casino town (PanelTown). It acts on the home's state, opens the helper select and the party check
+// for a chosen quest, enters the quest ("Battle") when the party is decided, and answers the recovery panel.
 public class SeqMap : MonoBehaviour
 {
 	public enum MapType { World, Area }
@@ -38,6 +38,7 @@ public class SeqMap : MonoBehaviour
 			_currentWorldID = PlayerPrefs.GetInt("WorldId" + TalrorixPlugin.PlayerPref, 1);
 			_currentMapType = MapType.World;
 			_selectedQuestId = -1;
+			PanelHelperSelect._isHelperSelected = false;
 		}
 		SoundManager.GetBgmPlayer().Play("BGM_HOME");
 		_texManager = new MapTextureManager();
@@ -194,11 +195,17 @@ public class SeqMap : MonoBehaviour
 		_town = null;
 	}
 
+	// The helper select first (its choice comes back here), then the party check.
 	void OpenPartyCheck(QuestDigest quest)
 	{
 		_selectedQuestId = quest.quest_id;
 		_questDigest.Dismiss();
 		if (_town != null) _town.gameObject.SetActive(false);
+		if (!PanelHelperSelect._isHelperSelected)
+		{
+			Panel<PanelHelperSelect>("Panel_HelperSelect").Initialize(gameObject, quest);
+			return;
+		}
 		_partyCheck = Panel<PanelPartyCheck>("Panel_PartyCheck");
 		_partyCheck.Initialize(_texManager, gameObject, quest, null);
 		_partyCheck.BringIn();
@@ -209,13 +216,13 @@ public class SeqMap : MonoBehaviour
 	{
 		QuestDigest quest = DataManager.quest.findDigest(_selectedQuestId);
 		if (quest == null) return;
-		_partyIdx = partyIdx;
+		DataManager.battle.partyIdx = _partyIdx = partyIdx;
 		FriendInfo helper = DataManager.battle.selectedHelper;
 		SequenceManager.ShowProgressIcon(true);
 		DataManager.accessor.questEntry(res => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null) return;
-			if (res == DP_RESULT.ERR_DATA_MISMATCH && DataManager.user.player.staminaNow < DataManager.user.player.staminaMax)
+			if (res == DP_RESULT.ERR_DATA_MISMATCH && DataManager.user.player.staminaNow < quest.stamina)
 			{
 				// the server can't take the quest's AP: the recovery select, then the entry again
 				OpenRecoverSelect(PanelRecoverSelect.ItemUseType.Normal);
@@ -228,14 +235,16 @@ public class SeqMap : MonoBehaviour
 				return;
 			}
 			_selectedQuestId = -1;
+			PanelHelperSelect._isHelperSelected = false;
 			SequenceManager.ChangeSequence("Battle");
 		}, quest.type, quest.quest_id, helper == null ? 0 : helper.uid, partyIdx);
 	}
 
-	// Back from the party check (or the recovery panel) to the place's quests (or casino town).
+	// Back from the helper select, the party check (or the recovery panel) to the place's quests (or casino town).
 	void OnClickPartyCancel()
 	{
 		_selectedQuestId = -1;
+		PanelHelperSelect._isHelperSelected = false;
 		if (_partyCheck != null) _partyCheck.Dismiss();
 		_partyCheck = null;
 		if (_town != null) _town.gameObject.SetActive(true);

@@ -1,13 +1,14 @@
 using UnityEngine;
 using Xunit;
 
-// A quest's battle as a user reaches it in the tests: map, the quest's place, the quest, party check, "Battle".
+// A quest's battle as a user reaches it in the tests: map, the quest's place, the quest, helper, party check, "Battle".
 public static class BattleScreen
 {
 	public static BattleManager Manager => BattleManager.Get();
 
-	// Starts the game, enters quest questId (its area and place must be open) and returns once the countdown is over.
-	public static void Enter(GameRun run, int questId = 1)
+	// Starts the game, enters quest questId (its area and place must be open) with the helper row named and returns once
+	// the countdown is over.
+	public static void Enter(GameRun run, int questId = 1, string helper = "Btn_NoHelper")
 	{
 		HomeScreen.Start(run);
 		QuestDigest quest = DataManager.quest.findDigest(questId);
@@ -19,6 +20,8 @@ public static class BattleScreen
 			if (Commands.Find(string.Format("{0:D2}_QuestIcon_{1:D4}", p, i)) != null) icon = string.Format("{0:D2}_QuestIcon_{1:D4}", p, i);
 		Assert.NotNull(icon);
 		HomeScreen.Tap(icon);
+		Assert.True(GameRun.Frames(() => Commands.Find(helper) != null), "no helper " + helper);
+		HomeScreen.Tap(helper);
 		HomeScreen.Tap("Btn_PartyStart");
 		HomeScreen.Reaches("Battle");
 		Assert.True(GameRun.Frames(() => Manager != null && Manager.GetBattleSequence() == BattleManager.eBattleSeq.Battle), "the battle did not start");

@@ -30,6 +30,7 @@ public class CasinoListTests
 		Assert.Equal("com_Logo_IkaGentei_01", Commands.Find("_limitedCompare").GetComponent<UISprite>().spriteName);
 
 		Assert.Equal("tapped Casino_5", Commands.Run("tap Casino_5"));
+		HomeScreen.Tap("Btn_NoHelper");
 		Assert.True(GameRun.Frames(() => Commands.Find("Btn_PartyStart") != null));
 		CasinoScreen.Has("label _txtQuestName: Trial of Speed");
 		Commands.Run("tap Btn_PartyStart");
@@ -53,17 +54,20 @@ public class CasinoListTests
 		Assert.Equal("com_Logo_Fuka_01", Commands.Find("_limitedCompare").GetComponent<UISprite>().spriteName);
 	}
 
-	// Without a casino ticket the server refuses the entry (the stamina is kept); the error leads back to the casino town.
+	// Without a casino ticket the server refuses the entry (the stamina is kept); with AP enough for the quest, though below
+	// its maximum, the error (not the AP recovery) leads back to the casino town.
 	[Fact]
 	public void AnEntryWithoutATicketIsRefused()
 	{
 		using var run = new GameRun();
+		run.Server.User.Player["staminaNow"] = 10;
 		CasinoScreen.Open(run);
 		HomeScreen.Tap("Casino_5");
+		HomeScreen.Tap("Btn_NoHelper");
 		HomeScreen.Tap("Btn_PartyStart");
 		Assert.True(GameRun.Frames(() => SequenceManager.GetErrorWindow() != null), "no error shown");
 		Assert.Null(run.Server.User.Battle);
-		Assert.Equal(20, GameServer.UserState.Int(run.Server.User.Player["staminaNow"]));
+		Assert.Equal(10, GameServer.UserState.Int(run.Server.User.Player["staminaNow"]));
 		HomeScreen.Tap("Btn_OK");
 		Assert.True(GameRun.Frames(() => Commands.Find("Casino_5") != null && Commands.Find("Btn_PartyStart") == null));
 		Assert.Equal("Map", EngineDriver.CurrentScene);

@@ -12,6 +12,7 @@ public class CasinoRouletteTests
 		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);
 		CasinoScreen.Open(run);
 		HomeScreen.Tap("Casino_5");
+		HomeScreen.Tap("Btn_NoHelper");
 		HomeScreen.Tap("Btn_PartyStart");
 		HomeScreen.Reaches("Battle");
 		Assert.True(GameRun.Frames(() => BattleManager.Get() != null && BattleManager.Get().GetBattleSequence() == BattleManager.eBattleSeq.Battle));

@@ -23,11 +23,13 @@ public class HomeQuestDigestTests
 
 		HomeScreen.Tap("00_QuestIcon_0001");
 		Assert.Null(Commands.Find("Btn_CloseQuests"));
+		HomeScreen.Tap("Btn_NoHelper");
 		Assert.Equal("Forest Edge", HomeScreen.Label("_txtQuestName"));
 		HomeScreen.Tap("Btn_PartyCancel");
 		Assert.NotNull(Commands.Find("Btn_CloseQuests"));
 
 		HomeScreen.Tap("00_QuestIcon_0001");
+		HomeScreen.Tap("Btn_NoHelper");
 		HomeScreen.Tap("Btn_PartyStart");
 		HomeScreen.Reaches("Battle");
 		Assert.Equal(2, DataManager.quest.lastPlayedQuest.quest_id);

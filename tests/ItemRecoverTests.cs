@@ -24,6 +24,7 @@ public class ItemRecoverTests
 	static void StartQuest()
 	{
 		Tap("00_QuestIcon_0000");
+		Tap("Btn_NoHelper");
 		Tap("Btn_PartyStart");
 		Assert.True(GameRun.Frames(() => Commands.Find("RecoverItem_0") != null && UICamera.IsTouchable(Commands.Find("Btn_RecoverClose"))));
 		EngineDriver.Step(10);

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The party check before a quest: it opens at the party made main in the party screen, a flick picks another,
-// the warning names the cost, job or rarity limit that blocks a party, and the choice reaches the map sequence.
+// the warning names the cost, job or rarity limit that blocks a party, and the party chosen fights the battle.
 public class PartyCheckTests
 {
 	// The first quest (after a cancel the place's quests are shown again).
@@ -16,6 +16,7 @@ public class PartyCheckTests
 			PartyScreen.Tap("Place_0001");
 		}
 		PartyScreen.Tap("00_QuestIcon_0000");
+		PartyScreen.Tap("Btn_NoHelper");
 		Assert.NotNull(Commands.Find("Btn_PartyStart"));
 	}
 
@@ -32,9 +33,14 @@ public class PartyCheckTests
 	static string Warning() => Commands.Find("_txtTitle") == null ? null : PartyScreen.Label("_txtTitle");
 
 	[Fact]
-	public void TheLimitsBlockAPartyAndThePickReachesTheMap()
+	public void TheLimitsBlockAPartyAndThePickedPartyFights()
 	{
 		using var run = new GameRun();
+		try { Pick(run); } finally { TalrorixPlugin.PlayerPref = ""; }
+	}
+
+	static void Pick(GameRun run)
+	{
 		PartyScreen.AddCard(run, 100, 6, 45);		// Ren: cost 6, job 3, rarity 4
 		var quest = (Dictionary<string, object>)((List<object>)run.Server.Master.Tables["questdigest"]["questdigest"])[0];
 		quest["entry_limited"] = new Dictionary<string, object> { ["category"] = 0, ["param"] = new Dictionary<string, object> { ["border"] = 10 } };
@@ -72,7 +78,7 @@ public class PartyCheckTests
 		Assert.Null(Warning());
 		PartyScreen.Tap("Btn_PartyStart");
 		Assert.Equal(1, PlayerPrefs.GetInt("BattlePartyIdx" + TalrorixPlugin.PlayerPref));
-		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Battle"));
-		TalrorixPlugin.PlayerPref = "";
+		Assert.True(GameRun.Frames(() => BattleScreen.Manager != null && BattleScreen.Manager.GetBattleSequence() == BattleManager.eBattleSeq.Battle));
+		Assert.Equal(new[] { 6 }, BattleScreen.Manager.GetMemberList(eCharaType.PLAYER).ConvertAll(c => c._param.cid));	// Ren alone
 	}
 }
