@@ -12,7 +12,7 @@ public static class Scenes
 		EngineDriver.RegisterScene("Map", () => UIRoot(typeof(SeqMap)));
 		// sequences whose screens are not in the first commit
 		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", typeof(SeqCompose)));
-		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", typeof(SeqReward)));
+		EngineDriver.RegisterScene("Reward", () => UIRoot(typeof(SeqReward)));
 		EngineDriver.RegisterScene("Event", () => UIRoot(typeof(SeqEvent)));
 		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		EngineDriver.RegisterScene("Option", () => UIRoot(typeof(SeqOption)));

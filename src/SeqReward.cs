@@ -1,12 +1,17 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// The reward sequence ("Reward"): for now the list of newly got cards that the gacha, presents and battles gather for it.
+// The reward sequence ("Reward"): the newly got cards that the gacha, presents and battles gather for it, each with its
+// name, rarity and NEW when it was not had before. Btn_Next goes on to the tutorial's next step while the tutorial
+// leads, else back to the lottery after a draw, else to the map.
 public class SeqReward : MonoBehaviour
 {
 	public static bool _isLottery;			// the cards come from a gacha draw
 
 	static List<CardInfo> _newCardList;
+
+	public GameObject _cardList;
+	public UIButton _btnNext;
 
 	public static void CreateNewCardList()
 	{
@@ -27,5 +32,31 @@ public class SeqReward : MonoBehaviour
 	public static int GetCardListNum()
 	{
 		return _newCardList == null ? 0 : _newCardList.Count;
+	}
+
+	void Start()
+	{
+		for (int i = 0; i < GetCardListNum(); i++)
+		{
+			CardInfo card = _newCardList[i];
+			charaParameter chara = card.type == CardType.Chara ? DataManager.chara.get(card.ID) : null;
+			UILabel label = NGUITools.AddChild(_cardList).AddComponent<UILabel>();
+			label.name = "Card_" + i;
+			label.text = (chara == null ? card.type + " " + card.ID : chara.name) + " " + new string('★', card.rarity) + (card.is_new ? " NEW" : string.Empty);
+			label.transform.localPosition = new Vector3(0f, -60f * i, 0f);
+		}
+		_btnNext.name = "Btn_Next";
+		NGUITools.AddWidgetCollider(_btnNext.gameObject);
+		UIEventListener.Get(_btnNext.gameObject).onClick += go => Next();
+	}
+
+	void Next()
+	{
+		if (!_btnNext.isEnabled) return;
+		_btnNext.isEnabled = false;
+		string next = _isLottery ? "Lottery" : "Map";
+		_isLottery = false;
+		if (TutorialManager.IsTutorialSequence()) TutorialManager.NextTutorialSequence(true);
+		else SequenceManager.ChangeSequence(next);
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Drawing from the gacha page: the page's link, the confirm dialog, the draw on the server, the new card in the user's box,
-// then the reward screen. A draw that the stones or the card box can't take is refused with its message, and nothing changes.
+// then the reward screen and back to the lottery with the stones left. A draw that the stones or the card box can't take is refused with its message, and nothing changes.
 public class LotteryDrawTests
 {
 	[Fact]
@@ -22,6 +22,10 @@ public class LotteryDrawTests
 		Assert.Equal(stones - 5, DataManager.user.player.soulStone);
 		Assert.Equal(1, SeqReward.GetCardListNum());
 		Assert.True(SeqReward._isLottery);
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Next") != null));
+		LotteryScreen.Tap("Btn_Next");
+		LotteryScreen.Page("/web/gacha");
+		Assert.Equal(stones - 5 + "ID_UI_COUNT", LotteryScreen.Label("SoulStone"));
 	}
 
 	[Fact]

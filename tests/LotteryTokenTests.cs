@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// The fortune-ring exchange page: an item comes with a notice and the page stays; a card is drawn through "token" and shown
-// on the reward screen.
+// The fortune-ring exchange page: an item comes with a notice and the page stays; a card is drawn through "token", shown
+// on the reward screen (its name, rarity, NEW), then the map.
 public class LotteryTokenTests
 {
 	[Fact]
@@ -33,5 +33,9 @@ public class LotteryTokenTests
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
 		Assert.Equal(1, SeqReward.GetCardListNum());
 		Assert.False(SeqReward._isLottery);
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Next") != null));
+		Assert.Equal("Ren ★★★★ NEW", LotteryScreen.Label("Card_0"));
+		LotteryScreen.Tap("Btn_Next");
+		HomeScreen.Reaches("Map");
 	}
 }
