@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The reward sequence ("Reward"): the newly got cards that the gacha, presents and battles gather for it, each with its
-// name, rarity and NEW when it was not had before. Btn_Next goes on to the tutorial's next step while the tutorial
-// leads, else back to the lottery after a draw, else to the map.
+// name, rarity and NEW when it was not had before. Btn_Next goes back to the lottery after a draw, on to the tutorial's
+// next step while the tutorial leads, else to the map.
 public class SeqReward : MonoBehaviour
 {
 	public static bool _isLottery;			// the cards come from a gacha draw
@@ -54,9 +54,10 @@ public class SeqReward : MonoBehaviour
 	{
 		if (!_btnNext.isEnabled) return;
 		_btnNext.isEnabled = false;
-		string next = _isLottery ? "Lottery" : "Map";
+		bool lottery = _isLottery;
 		_isLottery = false;
-		if (TutorialManager.IsTutorialSequence()) TutorialManager.NextTutorialSequence(true);
-		else SequenceManager.ChangeSequence(next);
+		if (lottery) SequenceManager.ChangeSequence("Lottery");
+		else if (TutorialManager.IsTutorialSequence()) TutorialManager.NextTutorialSequence(true);
+		else SequenceManager.ChangeSequence("Map");
 	}
 }
