@@ -21,9 +21,8 @@ public class PanelHelperSelect : MonoBehaviour
 		DataManager.accessor.getHelperList(res => {
 			SequenceManager.ShowProgressIcon(false);
 			if (this == null || DataManager.battle.helper == null) return;
-			foreach (FriendInfo helper in DataManager.battle.helper)
+			foreach (FriendInfo h in DataManager.battle.helper)
 			{
-				FriendInfo h = helper;
 				charaParameter chara = DataManager.chara.get(h.card.ID);
 				UILabel label = NGUITools.AddChild(_listGrid.gameObject).AddComponent<UILabel>();
 				label.name = "Helper_" + h.uid;
