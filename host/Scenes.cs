@@ -12,7 +12,7 @@ public static class Scenes
 		EngineDriver.RegisterScene("Map", () => UIRoot(typeof(SeqMap)));
 		// sequences whose screens are not in the first commit
 		EngineDriver.RegisterScene("Compose", () => Root("SeqCompose", typeof(SeqCompose)));
-		EngineDriver.RegisterScene("Reward", () => Root("SeqReward", typeof(SeqReward)));
+		EngineDriver.RegisterScene("Reward", () => SceneKit.Button(UIRoot(typeof(SeqReward)).GetComponent<SeqReward>()._btnNext, "Btn_Next", null, null));
 		EngineDriver.RegisterScene("Event", () => SceneKit.Button(UIRoot(typeof(SeqEvent)).GetComponent<SeqEvent>()._btnNext, "Btn_Next", null, null));
 		foreach (string name in new[] { "Shop", "Present", "Friend" }) EngineDriver.RegisterScene(name, () => Root("Seq" + name));
 		EngineDriver.RegisterScene("Option", () => SceneKit.Button(UIRoot(typeof(SeqOption)).GetComponent<SeqOption>()._btnBack, "Btn_Back", null, null));
