@@ -37,7 +37,7 @@ public class HomeBannerTests
 		run.Server.Master.Game["raid"] = D("event_start", Server.Now - 7200, "event_end", Server.Now - 3600);
 		HomeScreen.Start(run);
 		Assert.True(GameRun.Frames(() => Banners().Count > 0));
-		Assert.Equal(new[] { "banner_info_01", "banner_gacha_01", "banner_SpecialQuest_01" }, Banners());
+		Assert.Equal(new[] { "banner_info_01", "banner_gacha_01", "Serpent's Tide", "banner_SpecialQuest_01" }, Banners());
 
 		HomeScreen.Tap(BannerNamed("banner_info_01"));
 		Assert.Equal("【Information】", HomeScreen.Label("_header"));
@@ -51,7 +51,7 @@ public class HomeBannerTests
 		Assert.Equal("Forest", HomeScreen.Label("_placeName"));
 
 		HomeScreen.Tap("Btn_Back");
-		Assert.True(GameRun.Frames(() => HomeScreen.Home.GetCurrentState() == PanelHome.HomeState.Update && Banners().Count == 3));
+		Assert.True(GameRun.Frames(() => HomeScreen.Home.GetCurrentState() == PanelHome.HomeState.Update && Banners().Count == 4));
 		HomeScreen.Tap(BannerNamed("banner_gacha_01"));
 		HomeScreen.Reaches("Lottery");
 	}
