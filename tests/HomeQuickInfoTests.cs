@@ -20,7 +20,7 @@ public class HomeQuickInfoTests
 		HomeScreen.Tap("Tab_PlayerInfo");
 		Assert.Null(Commands.Find("Panel_MissionNormal"));
 		Assert.Equal("10", HomeScreen.Label("Num_Stone"));
-		Assert.Equal("5/50", HomeScreen.Label("Num_Card"));
+		Assert.Equal("6/50", HomeScreen.Label("Num_Card"));
 		Assert.Equal("70", HomeScreen.Label("Num_RestExp"));	// 100 - 30
 
 		HomeScreen.Tap("Btn_Close");

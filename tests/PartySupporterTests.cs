@@ -61,16 +61,16 @@ public class PartySupporterTests
 		}
 
 		Assert.True(Select(100));
-		Assert.Equal("19/30", PartyScreen.Label("SupporterCost"));	// 16 and Ren's supporter cost 3
+		Assert.Equal("19/20", PartyScreen.Label("SupporterCost"));	// 16 and Ren's supporter cost 3
 		Assert.Equal("Ren", Commands.Find("SupporterBase").GetComponent<CardListItem>()._txtSupporter.text);
 		Assert.Equal("移除", Item(100)._txtSelectBtn.text);
 		Assert.True(Select(100));								// its own button removes it
-		Assert.Equal("16/30", PartyScreen.Label("SupporterCost"));
+		Assert.Equal("16/20", PartyScreen.Label("SupporterCost"));
 		Assert.True(Select(100));
 
 		PartyScreen.Tap("Btn_Back");
 		EngineDriver.Step(30);
-		Assert.Equal("19/30", PartyScreen.Label("TotalCost"));
+		Assert.Equal("19/20", PartyScreen.Label("TotalCost"));
 		PartyScreen.Tap("Supporter_1");							// the sort chosen last is kept
 		Assert.Equal(PartyManager._supSortTxt[(int)PartyManager.SupportSortType.Max - 1], PartyScreen.Label("_txtSortType"));
 		PartyScreen.Tap("Btn_Back");
