@@ -1,5 +1,5 @@
 // The short example that does the Unity player's part: it registers the scenes, loads the first one,
-// runs the frame loop, turns typed commands into touches and prints the screen as text.
+// runs the frame loop, turns typed commands into touches, prints the screen as text and, on quit, leaves as the player does.
 using System;
 using System.IO;
 using UnityEngine;
@@ -21,6 +21,7 @@ public static class Program
 			if (line == "quit") break;
 			Console.WriteLine(Commands.Run(line));
 		}
+		EngineDriver.Quit();
 		return 0;
 	}
 }

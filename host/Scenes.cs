@@ -38,7 +38,9 @@ public static class Scenes
 		var go = Root("UI Root");
 		var cam = new GameObject("Camera");
 		cam.transform.parent = go.transform;
-		cam.AddComponent<Camera>();
+		Camera c = cam.AddComponent<Camera>();
+		c.orthographic = true;	// as NGUI's UI root: one UI unit a screen pixel
+		c.orthographicSize = Screen.height / 2f;
 		cam.AddComponent<UICamera>();
 		new GameObject("Null_CommonDialog").transform.parent = go.transform;
 		go.AddComponent(sequence);

@@ -58,6 +58,14 @@ namespace UnityEngine
 			return done();
 		}
 
+		// The player leaving: OnApplicationPause(true) and OnApplicationQuit to the scene's objects, then each disabled and destroyed.
+		public static void Quit()
+		{
+			foreach (var go in RootObjects) go.BroadcastMessage("OnApplicationPause", true, SendMessageOptions.DontRequireReceiver);
+			foreach (var go in RootObjects) go.BroadcastMessage("OnApplicationQuit", null, SendMessageOptions.DontRequireReceiver);
+			Reset();
+		}
+
 		public static void Reset()
 		{
 			foreach (var go in _objects.ToArray()) if (!go._destroyed && go._transform._parent is null) DestroyGameObject(go);
