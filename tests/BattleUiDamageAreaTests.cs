@@ -19,7 +19,7 @@ public class BattleUiDamageAreaTests
 		BattleScreen.Tap("Btn_Auto");
 
 		BtEffect_DamageLine zone = null;
-		Assert.True(GameRun.Frames(() => (zone = Object.FindObjectOfType<BtEffect_DamageLine>()) != null, 9000), "no zone");
+		Assert.True(GameRun.Frames(() => (zone = Object.FindObjectsOfType<BtEffect_DamageLine>().FirstOrDefault()) != null, 9000), "no zone");
 		Assert.StartsWith("Enemy_", zone.transform.parent.name);
 		Assert.Equal(new Vector3(1.5f, -0.3f, 0f), zone.transform.localPosition);
 		Assert.True(zone.transform.localScale.x < 0.1f);

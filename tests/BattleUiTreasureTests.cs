@@ -14,7 +14,7 @@ public class BattleUiTreasureTests
 		BattleScreen.Tap("Btn_Auto");
 		BattleScreen.Tap("Btn_Fast");
 		TreasureIcon icon = null;
-		Assert.True(GameRun.Frames(() => (icon = Object.FindObjectOfType<TreasureIcon>()) != null), "no drop");
+		Assert.True(GameRun.Frames(() => (icon = Object.FindObjectsOfType<TreasureIcon>().FirstOrDefault()) != null), "no drop");
 		Vector3 fell = icon.transform.localPosition;
 		Vector3 slot = InterfaceManager.Get().GetBattleGUI()._treasurePos[0].localPosition;
 		Assert.NotEqual(slot, fell);
@@ -24,11 +24,11 @@ public class BattleUiTreasureTests
 		// the result: a tap on it opens the boxes one by one, the gold first
 		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 6000), "no result");
 		BattleScreen.Tap("Btn_ResultNext");
-		ItemTreasureBox box = Object.FindObjectOfType<ItemTreasureBox>();
+		ItemTreasureBox box = Object.FindObjectsOfType<ItemTreasureBox>().FirstOrDefault();
 		Assert.Equal(TreasureKind.gold, box.GetTreasureItem().type);
 		Assert.False(string.IsNullOrEmpty(box._itemSprite.spriteName));
 		Assert.False(box.IsAnimationEnd());
 		Assert.True(GameRun.Frames(() => box == null));
-		Assert.NotNull(Object.FindObjectOfType<ItemTreasureBox>());
+		Assert.NotNull(Object.FindObjectsOfType<ItemTreasureBox>().FirstOrDefault());
 	}
 }

@@ -52,7 +52,7 @@ public class CasinoRouletteTests
 		Transform wheel = Commands.Find("_RouletteRoot").transform;
 		Assert.Equal("dragged SlideBottom to SlideLeft", Commands.Run("drag SlideBottom SlideLeft"));
 		Commands.Run("frames 3");
-		Assert.NotEqual(0f, wheel.localEulerAngles.z);		// turning long before the 5 s that start it alone
+		Assert.NotEqual(0f, wheel.localRotation.eulerAngles.z);		// turning long before the 5 s that start it alone
 		Assert.Null(Commands.Find("SlideBottom"));
 		RewardShows(tier);
 	}

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -39,7 +40,7 @@ public class HomeQuickInfoTests
 	{
 		using var run = new GameRun();
 		HomeScreen.Start(run);
-		PanelQuickInfo quickInfo = Object.FindObjectOfType<PanelQuickInfo>();
+		PanelQuickInfo quickInfo = Object.FindObjectsOfType<PanelQuickInfo>().FirstOrDefault();
 		quickInfo.BringIn();
 		quickInfo.Dismiss();
 		Assert.True(GameRun.Frames(() => Commands.Find("Tab_PlayerInfo") == null));

@@ -1,10 +1,11 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // The home screen as a user works it in the tests.
 public static class HomeScreen
 {
-	public static PanelHome Home => Object.FindObjectOfType<PanelHome>();
+	public static PanelHome Home => Object.FindObjectsOfType<PanelHome>().FirstOrDefault();
 
 	// Starts the game and waits until the world map is up.
 	public static void Start(GameRun run)

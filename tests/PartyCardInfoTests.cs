@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,12 +17,12 @@ public class PartyCardInfoTests
 		PartyScreen.Open();
 
 		PartyScreen.Tap("Info_1");
-		var info = Object.FindObjectOfType<SupporterInfoController>();
+		var info = Object.FindObjectsOfType<SupporterInfoController>().FirstOrDefault();
 		Assert.Equal("Ren", info._txtCharaName.text);
 		Assert.Equal("Lv. 45", info._txtLv.text);
 		Assert.Equal("未发动同职业加成", info._nonActiveAbiInfo.text);	// its job ability needs the Hero's job
 		PartyScreen.Tap("Btn_SupporterDetail");
-		var detail = Object.FindObjectOfType<SupporterDetailController>();
+		var detail = Object.FindObjectsOfType<SupporterDetailController>().FirstOrDefault();
 		Assert.True(detail.IsWindowOpen());
 		Assert.Equal("Capital", detail._labelHome.text);
 		Assert.Equal("所属BONUS发动中", detail._labelHomeBonus.text);
@@ -36,7 +37,7 @@ public class PartyCardInfoTests
 		PartyScreen.Tap("Supporter_1");				// the supporter screen's member: its own ability as a supporter
 		PartyScreen.Tap("Info_1");
 		Assert.NotNull(Commands.Find("1_Ability_0002_T"));
-		Assert.Equal(DataManager.skill.get(2).name, Object.FindObjectOfType<SupportAbilityController>()._labelAbilityName.text);
+		Assert.Equal(DataManager.skill.get(2).name, Object.FindObjectsOfType<SupportAbilityController>().FirstOrDefault()._labelAbilityName.text);
 		PartyScreen.Tap("Btn_Exit");
 		EngineDriver.Step(30);
 		Assert.NotNull(Commands.Find("SupporterBase"));

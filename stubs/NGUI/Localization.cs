@@ -18,13 +18,6 @@ public class Localization : MonoBehaviour
 		}
 	}
 
-	// The loaded language; setting it loads the text table of that name from Resources.
-	public string currentLanguage
-	{
-		get => mLanguage;
-		set { if (mLanguage != value && Resources.Load(value, typeof(TextAsset)) is TextAsset asset) Load(asset); }
-	}
-
 	void Awake() { if (mInst == null) { mInst = this; DontDestroyOnLoad(gameObject); } else Destroy(this); }
 	void OnDestroy() { if (mInst == this) mInst = null; }
 
@@ -47,6 +40,4 @@ public class Localization : MonoBehaviour
 		string val;
 		return key != null && mDictionary.TryGetValue(key, out val) ? val : key;
 	}
-
-	public static string Localize(string key) => instance != null ? instance.Get(key) : key;
 }

@@ -59,8 +59,6 @@ public static class NGUIMath
 		int ms = Mathf.RoundToInt(deltaTime * 1000f);
 		return 1f - Mathf.Pow(1f - Mathf.Clamp01(0.001f * strength), ms);
 	}
-	public static float SpringLerp(float from, float to, float strength, float deltaTime) => Mathf.Lerp(from, to, SpringLerp(strength, deltaTime));
-	public static Vector2 SpringLerp(Vector2 from, Vector2 to, float strength, float deltaTime) => Vector2.Lerp(from, to, SpringLerp(strength, deltaTime));
 	public static Vector3 SpringLerp(Vector3 from, Vector3 to, float strength, float deltaTime) => Vector3.Lerp(from, to, SpringLerp(strength, deltaTime));
 
 	// Dampens the velocity over deltaTime and returns the distance travelled meanwhile.

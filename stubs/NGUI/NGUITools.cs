@@ -1,61 +1,10 @@
-// Stand-in for NGUI 2.x's NGUITools: children from prefabs, activation, destruction, sounds, colour codes and widget helpers.
+// Stand-in for NGUI 2.x's NGUITools: children from prefabs, activation, destruction, colour codes and widget helpers.
 using System.Collections.Generic;
-using System.Text;
 using UnityEngine;
 
 public static class NGUITools
 {
-	static AudioListener mListener;
-	static bool mLoaded;
-	static float mGlobalVolume = 1f;
-
-	public static float soundVolume
-	{
-		get { if (!mLoaded) { mLoaded = true; mGlobalVolume = PlayerPrefs.GetFloat("Sound", 1f); } return mGlobalVolume; }
-		set { if (mGlobalVolume != value) { mLoaded = true; mGlobalVolume = value; PlayerPrefs.SetFloat("Sound", value); } }
-	}
-
-	public static Vector2 screenSize => new Vector2(Screen.width, Screen.height);
-
-	public static AudioSource PlaySound(AudioClip clip) => PlaySound(clip, 1f, 1f);
-	public static AudioSource PlaySound(AudioClip clip, float volume) => PlaySound(clip, volume, 1f);
-	// Plays the clip on an AudioSource beside the scene's AudioListener (one is made when the scene has none).
-	public static AudioSource PlaySound(AudioClip clip, float volume, float pitch)
-	{
-		volume *= soundVolume;
-		if (clip == null || volume <= 0.01f) return null;
-		if (mListener == null)
-		{
-			mListener = Object.FindObjectOfType(typeof(AudioListener)) as AudioListener;
-			if (mListener == null) { GameObject go = new GameObject("_AudioListener"); Object.DontDestroyOnLoad(go); mListener = go.AddComponent<AudioListener>(); }
-		}
-		if (!mListener.enabled || !GetActive(mListener.gameObject)) return null;
-		AudioSource source = Get<AudioSource>(mListener.gameObject) ?? mListener.gameObject.AddComponent<AudioSource>();
-		source.pitch = pitch;
-		source.PlayOneShot(clip, volume);
-		return source;
-	}
-
 	// Colour codes: "[rrggbb]" sets a colour, "[-]" goes back to the previous one.
-	public static int ParseHex(char ch)
-	{
-		if (ch >= '0' && ch <= '9') return ch - '0';
-		if (ch >= 'a' && ch <= 'f') return ch - 'a' + 10;
-		if (ch >= 'A' && ch <= 'F') return ch - 'A' + 10;
-		return 0xF;
-	}
-	public static Color ParseColor(string text, int offset)
-	{
-		int r = (ParseHex(text[offset]) << 4) | ParseHex(text[offset + 1]);
-		int g = (ParseHex(text[offset + 2]) << 4) | ParseHex(text[offset + 3]);
-		int b = (ParseHex(text[offset + 4]) << 4) | ParseHex(text[offset + 5]);
-		return new Color(r / 255f, g / 255f, b / 255f);
-	}
-	public static string EncodeColor(Color c)
-	{
-		int C(float v) => Mathf.RoundToInt(Mathf.Clamp01(v) * 255f);
-		return C(c.r).ToString("X2") + C(c.g).ToString("X2") + C(c.b).ToString("X2");
-	}
 	// Length of the colour code at index (0 when there is none).
 	internal static int SymbolLength(string text, int index)
 	{
@@ -67,13 +16,6 @@ public static class NGUITools
 			return 8;
 		}
 		return 0;
-	}
-	public static string StripSymbols(string text)
-	{
-		if (text == null) return null;
-		StringBuilder sb = new StringBuilder(text.Length);
-		for (int i = 0; i < text.Length; i++) { int n = SymbolLength(text, i); if (n > 0) i += n - 1; else sb.Append(text[i]); }
-		return sb.ToString();
 	}
 
 	public static GameObject AddChild(GameObject parent)
@@ -122,18 +64,6 @@ public static class NGUITools
 		return box;
 	}
 
-	public static void MarkParentAsChanged(GameObject go)
-	{
-		foreach (UIWidget w in Components<UIWidget>(go, true)) w.MarkAsChanged();
-	}
-
-	public static GameObject GetRoot(GameObject go)
-	{
-		Transform t = go.transform;
-		while (t.parent != null) t = t.parent;
-		return t.gameObject;
-	}
-
 	public static T FindInParents<T>(GameObject go) where T : Component
 	{
 		if (go == null) return null;
@@ -145,13 +75,6 @@ public static class NGUITools
 		return null;
 	}
 
-	public static bool IsChild(Transform parent, Transform child)
-	{
-		if (parent == null || child == null) return false;
-		for (; child != null; child = child.parent) if (child == parent) return true;
-		return false;
-	}
-
 	// Unparents a GameObject at once, so that grids and tables no longer count it, then destroys it at the end of the frame.
 	public static void Destroy(Object obj)
 	{
@@ -159,22 +82,8 @@ public static class NGUITools
 		if (obj is GameObject go) go.transform.parent = null;
 		Object.Destroy(obj);
 	}
-	public static void DestroyImmediate(Object obj) { if (obj != null) Object.DestroyImmediate(obj); }
-
-	public static void Broadcast(string funcName) => Broadcast(funcName, null);
-	public static void Broadcast(string funcName, object param)
-	{
-		foreach (GameObject go in Object.FindObjectsOfType<GameObject>()) go.SendMessage(funcName, param, SendMessageOptions.DontRequireReceiver);
-	}
 
 	public static bool GetActive(GameObject go) => go && go.activeInHierarchy;
-	public static void SetActive(GameObject go, bool state) { if (go != null) go.SetActive(state); }
-	public static void SetActiveSelf(GameObject go, bool state) { if (go != null) go.SetActive(state); }
-	public static void SetActiveChildren(GameObject go, bool state)
-	{
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; i++) SetActive(t.GetChild(i).gameObject, state);
-	}
 
 	// Lookups that never add a component (a placeholder object would add what GetComponent asks of it);
 	// activeOnly skips the subtrees switched off below go, so an inactive grid still measures its items.

@@ -32,14 +32,4 @@ public class SpringPosition : MonoBehaviour
 		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished)) eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		enabled = false;
 	}
-
-	public static SpringPosition Begin(GameObject go, Vector3 pos, float strength)
-	{
-		SpringPosition sp = NGUITools.Get<SpringPosition>(go) ?? go.AddComponent<SpringPosition>();
-		sp.target = pos;
-		sp.strength = strength;
-		sp.onFinished = null;
-		if (!sp.enabled) { sp.mThreshold = 0f; sp.enabled = true; }
-		return sp;
-	}
 }

@@ -24,14 +24,4 @@ public class TweenTransform : UITweener
 		mTrans.rotation = Quaternion.Slerp(rot, to.rotation, factor);
 		if (parentWhenFinished && isFinished) mTrans.parent = to;
 	}
-
-	public static TweenTransform Begin(GameObject go, float duration, Transform to) => Begin(go, duration, null, to);
-	public static TweenTransform Begin(GameObject go, float duration, Transform from, Transform to)
-	{
-		TweenTransform comp = Begin<TweenTransform>(go, duration);
-		comp.from = from;
-		comp.to = to;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2.x's UIButton (with UIButtonColor's part): tints its target on hover and press, and isEnabled switches its collider and disabled colour.
+// Stand-in for NGUI 2.x's UIButton (with UIButtonColor's part): tints its target on press, and isEnabled switches its collider and disabled colour.
 using System;
 using UnityEngine;
 
@@ -49,13 +49,6 @@ public class UIButton : MonoBehaviour
 		if (!mStarted || tweenTarget == null) return;
 		TweenColor tc = NGUITools.Get<TweenColor>(tweenTarget);
 		if (tc != null) { tc.color = mColor; tc.enabled = false; }
-	}
-
-	void OnHover(bool isOver)
-	{
-		if (!enabled || !isEnabled) return;
-		if (!mStarted) Init();
-		TweenColor.Begin(tweenTarget, duration, isOver ? hover : mColor);
 	}
 
 	void OnPress(bool isPressed)

@@ -4,17 +4,15 @@ using UnityEngine;
 
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease }
 
 	[NonSerialized] public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
 	public bool includeChildren;
 
-	void OnHover(bool isOver) { if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send(); }
 	void OnPress(bool isPressed) { if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send(); }
 	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
-	void OnDoubleClick() { if (enabled && trigger == Trigger.OnDoubleClick) Send(); }
 
 	void Send()
 	{

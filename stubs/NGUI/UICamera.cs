@@ -6,8 +6,8 @@ public class UICamera : MonoBehaviour
 {
 	public class MouseOrTouch
 	{
-		public Vector2 pos, delta, totalDelta;
-		public GameObject current, pressed, dragged;
+		public Vector2 pos;
+		public GameObject current, pressed;
 		public float clickTime;
 	}
 
@@ -21,9 +21,7 @@ public class UICamera : MonoBehaviour
 	public static Camera currentCamera;
 	public static GameObject hoveredObject;
 	public static GameObject genericEventHandler;
-	public static GameObject fallThrough;
 	public static bool inputHasFocus;
-	public static bool isDragging;
 
 	public Camera cachedCamera => NGUITools.Get<Camera>(gameObject);
 
@@ -115,12 +113,8 @@ public class UICamera : MonoBehaviour
 		SetHit(go);
 		currentTouch.pressed = go;
 		Notify(go, "OnPress", true);
-		isDragging = true;
-		currentTouch.delta = currentTouch.totalDelta = delta;
 		currentTouch.pos += delta;
-		currentTouch.dragged = go;
 		Notify(go, "OnDrag", delta);
-		isDragging = false;
 		hoveredObject = null;
 		Notify(go, "OnPress", false);
 		currentTouch.pressed = null;

@@ -25,11 +25,6 @@ public class UIDraggablePanel : MonoBehaviour
 	// The contents' widget bounds in the panel's local space.
 	public Bounds bounds => NGUIMath.CalculateRelativeWidgetBounds(transform, transform);
 
-	public Vector3 currentMomentum { get => mMomentum; set { mMomentum = value; mShouldMove = true; } }
-
-	public bool shouldMoveHorizontally { get { float size = bounds.size.x; if (panel.clipping == UIDrawCall.Clipping.SoftClip) size += panel.clipSoftness.x * 2f; return size > panel.clipRange.z; } }
-	public bool shouldMoveVertically { get { float size = bounds.size.y; if (panel.clipping == UIDrawCall.Clipping.SoftClip) size += panel.clipSoftness.y * 2f; return size > panel.clipRange.w; } }
-
 	// Whether a drag may move the contents: always, unless disableDragIfFits and they fit in the clip area.
 	bool shouldMove
 	{
@@ -99,12 +94,6 @@ public class UIDraggablePanel : MonoBehaviour
 		cr.x -= relative.x;
 		cr.y -= relative.y;
 		panel.clipRange = cr;
-	}
-
-	public void MoveAbsolute(Vector3 absolute)
-	{
-		Vector3 a = transform.InverseTransformPoint(absolute), b = transform.InverseTransformPoint(Vector3.zero);
-		MoveRelative(a - b);
 	}
 
 	// A finger down on the contents stops the motion; lifting it springs them back inside and calls onDragFinished.

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { None }
 
 	static UIFont mDefault;
 	Material mMat;
@@ -24,9 +24,6 @@ public class UIFont : MonoBehaviour
 
 	// Width and height of the printed text in font units (one unit is one line high); the label's scale makes it pixels.
 	public Vector2 CalculatePrintedSize(string text, bool encoding, SymbolStyle symbolStyle) => PrintedSize(text, encoding);
-
-	public string WrapText(string text, float maxWidth, int maxLineCount, bool encoding, SymbolStyle symbolStyle) => Wrap(text, maxWidth, maxLineCount, encoding);
-	public string WrapText(string text, float maxWidth, int maxLineCount) => Wrap(text, maxWidth, maxLineCount, false);
 
 	internal static float GlyphWidth(char c) => c < 0x1100 || (c >= 0xFF61 && c <= 0xFF9F) ? 0.5f : 1f;
 

@@ -3,15 +3,10 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-	public enum Effect { None, Shadow, Outline }
-
 	UIFont mFont;
 	string mText = "";
 	int mMaxLineWidth, mMaxLineCount;
 	bool mEncoding = true, mMultiline = true, mPassword;
-	UIFont.SymbolStyle mSymbols = UIFont.SymbolStyle.Uncolored;
-	Effect mEffectStyle = Effect.None;
-	Color mEffectColor = Color.black;
 	string mProcessedText = "";
 	Vector3 mLastScale;
 	Vector2 mSize = Vector2.one;
@@ -19,13 +14,7 @@ public class UILabel : UIWidget
 	public string text { get => mText; set { if (value == null) value = ""; if (mText != value) { mText = value; mChanged = true; } } }
 	public UIFont font { get => mFont ?? (mFont = UIFont.defaultFont); set { if (mFont != value) { mFont = value; mChanged = true; } } }
 	public int lineWidth { get => mMaxLineWidth; set { if (mMaxLineWidth != value) { mMaxLineWidth = value; mChanged = true; } } }
-	public int maxLineCount { get => mMaxLineCount; set { if (mMaxLineCount != value) { mMaxLineCount = value; mChanged = true; } } }
 	public bool multiLine { get => mMultiline; set { if (mMultiline != value) { mMultiline = value; mChanged = true; } } }
-	public bool supportEncoding { get => mEncoding; set { if (mEncoding != value) { mEncoding = value; mChanged = true; } } }
-	public bool password { get => mPassword; set { if (mPassword != value) { mPassword = value; mChanged = true; } } }
-	public UIFont.SymbolStyle symbolStyle { get => mSymbols; set { if (mSymbols != value) { mSymbols = value; mChanged = true; } } }
-	public Effect effectStyle { get => mEffectStyle; set { if (mEffectStyle != value) { mEffectStyle = value; mChanged = true; } } }
-	public Color effectColor { get => mEffectColor; set { if (mEffectColor != value) { mEffectColor = value; mChanged = true; } } }
 	public override Material material { get => mMat != null ? mMat : font.material; set => base.material = value; }
 
 	// The text as shown: "\n" escapes turned into line breaks, masked when a password, wrapped at lineWidth pixels

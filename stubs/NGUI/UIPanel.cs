@@ -1,5 +1,4 @@
 // Stand-in for NGUI 2.x's UIPanel (alpha, clipping and its clip range) and UIDrawCall's clipping modes.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIPanel : MonoBehaviour
@@ -14,19 +13,6 @@ public class UIPanel : MonoBehaviour
 	// Centre x, y and size z (width), w (height) of the clipped area in the panel's local space.
 	public Vector4 clipRange { get => mClipRange; set => mClipRange = value; }
 	public Vector2 clipSoftness { get => mClipSoftness; set => mClipSoftness = value; }
-
-	// The active widgets this panel draws (those with no nearer panel).
-	public List<UIWidget> widgets
-	{
-		get
-		{
-			List<UIWidget> list = new List<UIWidget>();
-			foreach (UIWidget w in NGUITools.Components<UIWidget>(gameObject, true)) if (w.panel == this) list.Add(w);
-			return list;
-		}
-	}
-
-	public void Refresh() { foreach (UIWidget w in widgets) w.MarkAsChanged(); }
 
 	// Offset that brings the min..max rectangle inside the clip area (less the soft edge).
 	public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max)

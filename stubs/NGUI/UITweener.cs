@@ -15,7 +15,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public float duration = 1f;
 	public bool steeperCurves;
-	public int tweenGroup;
 	// Gets callWhenFinished(this) by SendMessage when a Once tween ends.
 	[NonSerialized] public GameObject eventReceiver;
 	public string callWhenFinished;
@@ -33,7 +32,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-	public float tweenFactor => mFactor;
 	public Direction direction => amountPerDelta < 0f ? Direction.Reverse : Direction.Forward;
 
 	void Start() { Update(); }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public abstract class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom }
 
 	protected Color mColor = Color.white;
 	protected Pivot mPivot = Pivot.Center;
@@ -12,19 +12,14 @@ public abstract class UIWidget : MonoBehaviour
 	protected Texture mTex;
 	// Set by every change; a label re-processes its text when it is set.
 	protected bool mChanged = true;
-	UIPanel mPanel;
 	Transform mTrans;
 
 	public Color color { get => mColor; set { if (mColor != value) { mColor = value; mChanged = true; } } }
 	public float alpha { get => mColor.a; set { Color c = mColor; c.a = value; color = c; } }
-	public float finalAlpha { get { UIPanel p = panel; return p != null ? mColor.a * p.alpha : mColor.a; } }
-	public Pivot pivot { get => mPivot; set { if (mPivot != value) { mPivot = value; mChanged = true; } } }
 	public int depth { get => mDepth; set { if (mDepth != value) { mDepth = value; mChanged = true; } } }
 	public Vector2 pivotOffset => NGUIMath.GetPivotOffset(mPivot);
 	public Transform cachedTransform => mTrans ?? (mTrans = transform);
 	public GameObject cachedGameObject => gameObject;
-	// The nearest panel above the widget (looked up again while none is set, as the widget may be reparented).
-	public UIPanel panel { get => mPanel != null ? mPanel : NGUITools.FindInParents<UIPanel>(gameObject); set => mPanel = value; }
 	public virtual Material material { get => mMat; set { if (mMat != value) { mMat = value; mChanged = true; } } }
 	public virtual Texture mainTexture
 	{
@@ -33,9 +28,7 @@ public abstract class UIWidget : MonoBehaviour
 	}
 	// Size in the widget's own units; the transform's scale turns it into pixels (NGUI 2.x).
 	public virtual Vector2 relativeSize => Vector2.one;
-	public Vector2 localSize { get { Vector2 s = relativeSize; Vector3 sc = cachedTransform.localScale; return new Vector2(s.x * sc.x, s.y * sc.y); } }
 
-	public virtual void MarkAsChanged() { mChanged = true; }
 	public void MarkAsChangedLite() { mChanged = true; }
 
 	// Whole-pixel scale and position (the half pixel of an odd size on a centred axis as NGUI keeps it).

@@ -52,11 +52,6 @@ public class WebViewObject : MonoBehaviour
 		if (Url != null) LoadURL(Url);
 	}
 
-	public void EvaluateJS(string js)
-	{
-		// no script engine: pages are plain HTML whose links are followed with Follow
-	}
-
 	public void SetMargins(int left, int top, int right, int bottom)
 	{
 		MarginLeft = left; MarginTop = top; MarginRight = right; MarginBottom = bottom;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
@@ -167,13 +167,6 @@ namespace UnityEngine
 			float c = Sync();
 			foreach (AnimationState s in _states.Values) s.Halt(c);
 			_queue.Clear();
-		}
-
-		public void Stop(string name)
-		{
-			float c = Sync();
-			if (_states.TryGetValue(name, out AnimationState s)) s.Halt(c);
-			_queue.RemoveAll(q => q.state.name == name);
 		}
 
 		// Applies the states at their current times: with blank clips there is nothing to pose, so it only brings them up to date.

@@ -34,17 +34,12 @@ namespace UnityEngine
 
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
-		public bool HasProperty(string name) => _props.ContainsKey(name);
 		T Get<T>(string key, T fallback) => _props.TryGetValue(key, out object v) ? (T)v : fallback;
 
 		public void SetColor(string name, Color value) { _props[name] = value; }
 		public Color GetColor(string name) => Get(name, Color.white);
 		public void SetVector(string name, Vector4 value) { _props[name] = value; }
-		public void SetFloat(string name, float value) { _props[name] = value; }
-		public float GetFloat(string name) => Get(name, 0f);
 		public void SetTexture(string name, Texture value) { _props[name] = value; }
 		public Texture GetTexture(string name) => Get<Texture>(name, null);
 		public void SetTextureOffset(string name, Vector2 value) { _props[name + "_Offset"] = value; }

@@ -37,7 +37,6 @@ namespace UnityEngine
 		// Resumes a paused system; otherwise starts from the beginning unless already playing.
 		public void Play(bool withChildren = true) => Each(withChildren, p => { p.Sync(); if (!p._on) p._t = 0f; p._on = true; p._paused = false; });
 		public void Pause(bool withChildren = true) => Each(withChildren, p => { p.Sync(); if (p._on) p._paused = true; });
-		public void Stop(bool withChildren = true) => Each(withChildren, p => { p.Sync(); p._on = p._paused = false; });
 
 		// Fast-forwards by t seconds and leaves the system paused, as in Unity.
 		public void Simulate(float t, bool withChildren = true, bool restart = true) =>

@@ -12,9 +12,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool castShadows { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
-		public bool isVisible => enabled && gameObject != null && gameObject.activeInHierarchy;
-
-		public Material sharedMaterial { get => _shared.Length > 0 ? _shared[0] : null; set { _shared = new[] { value }; _own = false; } }
 
 		// As in Unity, the first read makes copies of the shared materials for this renderer (a blank one where there is none).
 		public Material material { get => materials[0]; set { _shared = new[] { value }; _own = true; } }

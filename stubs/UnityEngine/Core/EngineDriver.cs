@@ -21,28 +21,21 @@ namespace UnityEngine
 		public static bool LogToConsole = true;
 		public static string CurrentScene { get; private set; }
 
-		internal sealed class Invocation { internal MonoBehaviour owner; internal string method; internal float due, rate; internal bool dead; }
 		sealed class Load { internal string name; internal bool additive; internal AsyncOperation op; }
 
 		internal static readonly List<GameObject> _objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		internal static readonly List<ScriptableObject> _scriptables = new List<ScriptableObject>();
 		internal static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> _invokes = new List<Invocation>();
 		static readonly List<Load> _loads = new List<Load>();
 		static readonly List<Object> _destroyQueue = new List<Object>();
 		static readonly List<(Object obj, double due)> _delayed = new List<(Object, double)>();
 		static readonly Dictionary<string, Action> _scenes = new Dictionary<string, Action>();
-		static readonly List<string> _sceneOrder = new List<string>();
 		internal static int _pass, _callbackDepth;
 		static int _building, _filling;
 		static string _docs;
 
-		public static void RegisterScene(string name, Action builder)
-		{
-			if (!_scenes.ContainsKey(name)) _sceneOrder.Add(name);
-			_scenes[name] = builder;
-		}
+		public static void RegisterScene(string name, Action builder) => _scenes[name] = builder;
 		public static void LoadScene(string name) => Application.LoadLevel(name);
 		public static IEnumerable<GameObject> RootObjects => _objects.Where(o => !o._destroyed && !o._prefab && o._transform._parent is null).ToArray();
 		public static string DocumentsPath
@@ -52,11 +45,6 @@ namespace UnityEngine
 		}
 
 		public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) Frame(); }
-		public static bool StepUntil(Func<bool> done, int maxFrames)
-		{
-			for (int i = 0; i < maxFrames; i++) { if (done()) return true; Frame(); }
-			return done();
-		}
 
 		// The player leaving: OnApplicationPause(true) and OnApplicationQuit to the scene's objects, then each disabled and destroyed.
 		public static void Quit()
@@ -70,7 +58,7 @@ namespace UnityEngine
 		{
 			foreach (var go in _objects.ToArray()) if (!go._destroyed && go._transform._parent is null) DestroyGameObject(go);
 			foreach (var so in _scriptables.ToArray()) DestroyNow(so);
-			_objects.Clear(); _behaviours.Clear(); _scriptables.Clear(); _coroutines.Clear(); _invokes.Clear();
+			_objects.Clear(); _behaviours.Clear(); _scriptables.Clear(); _coroutines.Clear();
 			_loads.Clear(); _destroyQueue.Clear(); _delayed.Clear();
 			_building = _filling = _callbackDepth = 0;
 			CurrentScene = null;
@@ -94,7 +82,6 @@ namespace UnityEngine
 			}
 			RunStarts();
 			RunAll(i => i.Update);
-			RunInvokes();
 			RunCoroutines(0);
 			RunAll(i => i.LateUpdate);
 			RunCoroutines(2);
@@ -122,18 +109,6 @@ namespace UnityEngine
 				if (m != null) CallScript(m, mb);
 			}
 		}
-		static void RunInvokes()
-		{
-			foreach (var inv in _invokes.ToArray())
-			{
-				if (inv.dead || Time._time < inv.due) continue;
-				if (inv.owner._destroyed) { inv.dead = true; continue; }
-				if (inv.rate > 0f) inv.due += inv.rate; else inv.dead = true;
-				var m = FindMethod(inv.owner.GetType(), inv.method, null);
-				if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
-				else CallMessage(m, inv.owner);
-			}
-		}
 		static void RunCoroutines(int phase)
 		{
 			_pass++;
@@ -159,14 +134,10 @@ namespace UnityEngine
 			_objects.RemoveAll(o => o._destroyed);
 			_behaviours.RemoveAll(b => b._destroyed);
 			_coroutines.RemoveAll(c => c._done);
-			_invokes.RemoveAll(i => i.dead);
 		}
 
 		// Scenes
 		internal static void QueueLoad(string name, bool additive, AsyncOperation op) => _loads.Add(new Load { name = name, additive = additive, op = op });
-		internal static bool IsLoading => _loads.Count > 0;
-		internal static string SceneName(int index) => index >= 0 && index < _sceneOrder.Count ? _sceneOrder[index] : "#" + index;
-		internal static int SceneIndex(string name) => name == null ? -1 : _sceneOrder.IndexOf(name);
 		static void DoLoad(Load l)
 		{
 			if (!_scenes.TryGetValue(l.name, out var builder))
@@ -251,7 +222,7 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); return null; }
 			finally { _callbackDepth--; }
 		}
-		// A message or Invoke that names a coroutine method starts it, as in Unity.
+		// A message that names a coroutine method starts it, as in Unity.
 		internal static void CallMessage(MethodInfo m, MonoBehaviour mb, object[] args = null)
 		{
 			if (CallScript(m, mb, args) is IEnumerator e) StartCoroutine(mb, e, m.Name);

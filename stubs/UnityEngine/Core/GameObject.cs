@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { _active = true; }
-		public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 		internal GameObject(string name, bool prefab)
 		{
 			this.name = name;
@@ -30,9 +29,7 @@ namespace UnityEngine
 		}
 
 		public Transform transform => _transform;
-		public GameObject gameObject => this;
 		public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
-		public bool CompareTag(string tag) => _tag == tag;
 		public bool activeSelf => _activeSelf;
 		public bool activeInHierarchy => _active;
 		public void SetActive(bool value) { if (_activeSelf == value) return; _activeSelf = value; RefreshActive(); }
@@ -73,15 +70,7 @@ namespace UnityEngine
 		}
 		public Component GetComponent(Type type) => Find(type) ?? AutoAdd(type);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type)
-		{
-			foreach (var c in _components) if (c.GetType().Name == type) return c;
-			var t = _placeholder ? EngineDriver.FindType(type) : null;
-			return t != null ? AutoAdd(t) : null;
-		}
-		public Component[] GetComponents(Type type) => Collect(type, false, false).ToArray();
 		public T[] GetComponents<T>() => Cast<T>(Collect(typeof(T), false, false));
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			var c = FindInChildren(type, includeInactive);
@@ -89,14 +78,7 @@ namespace UnityEngine
 		}
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => ChildrenOrAdd(type, includeInactive).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Cast<T>(ChildrenOrAdd(typeof(T), includeInactive));
-		public Component GetComponentInParent(Type type)
-		{
-			for (var t = _transform; t is not null; t = t._parent) if (t._go._active) { var c = t._go.Find(type); if (c is not null) return c; }
-			return null;
-		}
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
 		Component FindInChildren(Type type, bool inc)
 		{
@@ -180,14 +162,12 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Check(Deliver(methodName, value), methodName, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Check(Broadcast(methodName, parameter), methodName, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool any = false;
 			for (var t = _transform; t is not null; t = t._parent) any |= t._go.Deliver(methodName, value);
 			Check(any, methodName, options);
 		}
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
 
 		// Finding
 		public static GameObject Find(string name)
@@ -206,7 +186,5 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineDriver._objects.FindAll(go => go._active && go._tag == tag).ToArray();
-		public static GameObject FindGameObjectWithTag(string tag) => EngineDriver._objects.Find(go => go._active && go._tag == tag);
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's MonoBehaviour: the script base class with its lifecycle flags, coroutines and Invoke.
+// Stand-in for UnityEngine's MonoBehaviour: the script base class with its lifecycle flags and coroutines.
 using System.Collections;
 
 namespace UnityEngine
@@ -33,8 +33,6 @@ namespace UnityEngine
 			else if (!_enabled && _onEnableCalled) { _onEnableCalled = false; EngineDriver.CallScript(_info.OnDisable, this); }
 		}
 
-		public static void print(object message) => Debug.Log(message);
-
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineDriver.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -43,16 +41,7 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return EngineDriver.CallScript(m, this, EngineDriver.Args(m, value)) is IEnumerator e ? EngineDriver.StartCoroutine(this, e, methodName) : null;
 		}
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineDriver._coroutines) if (ReferenceEquals(c._owner, this) && c._root == routine) c._done = true; }
-		public void StopCoroutine(Coroutine routine) { if (routine is not null && ReferenceEquals(routine._owner, this)) routine._done = true; }
 		public void StopCoroutine(string methodName) { foreach (var c in EngineDriver._coroutines) if (ReferenceEquals(c._owner, this) && c._method == methodName) c._done = true; }
 		public void StopAllCoroutines() { foreach (var c in EngineDriver._coroutines) if (ReferenceEquals(c._owner, this)) c._done = true; }
-
-		public void Invoke(string methodName, float time) => EngineDriver._invokes.Add(new EngineDriver.Invocation { owner = this, method = methodName, due = Time.time + time, rate = -1f });
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineDriver._invokes.Add(new EngineDriver.Invocation { owner = this, method = methodName, due = Time.time + time, rate = repeatRate });
-		public void CancelInvoke() => CancelInvoke(null);
-		public void CancelInvoke(string methodName) { foreach (var i in EngineDriver._invokes) if (ReferenceEquals(i.owner, this) && (methodName == null || i.method == methodName)) i.dead = true; }
-		public bool IsInvoking() => IsInvoking(null);
-		public bool IsInvoking(string methodName) => EngineDriver._invokes.Exists(i => !i.dead && ReferenceEquals(i.owner, this) && (methodName == null || i.method == methodName));
 	}
 }

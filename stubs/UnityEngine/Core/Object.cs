@@ -7,21 +7,16 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int _nextId;
 		internal int _id = Interlocked.Increment(ref _nextId);
 		internal bool _destroyed;
 		string _name = "";
-		public HideFlags hideFlags;
 
 		public string name { get => GetName(); set => SetName(value); }
 		internal virtual string GetName() => _name;
 		internal virtual void SetName(string value) { _name = value ?? ""; }
-		public int GetInstanceID() => _id;
 
 		static bool Alive(Object o) => o is not null && !o._destroyed;
 		public static bool operator ==(Object a, Object b)
@@ -44,8 +39,6 @@ namespace UnityEngine
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (Alive(go)) go.transform.root.gameObject._dontDestroy = true;
 		}
-		public static Object FindObjectOfType(Type type) { var a = FindObjectsOfType(type); return a.Length > 0 ? a[0] : null; }
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 		public static Object[] FindObjectsOfType(Type type) => EngineDriver.FindObjects(type);
 		public static T[] FindObjectsOfType<T>() where T : Object => Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
 

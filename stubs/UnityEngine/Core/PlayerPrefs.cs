@@ -32,14 +32,10 @@ namespace UnityEngine
 
 		static void Set<T>(Dictionary<string, T> into, string key, T value) { DeleteKey(key); into[key] = value; Save(); }
 		public static void SetInt(string key, int value) => Set(S.Int, key, value);
-		public static void SetFloat(string key, float value) => Set(S.Float, key, value);
-		public static void SetString(string key, string value) => Set(S.String, key, value ?? "");
 		public static int GetInt(string key, int defaultValue = 0) => S.Int.TryGetValue(key, out var v) ? v : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0f) => S.Float.TryGetValue(key, out var v) ? v : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => S.String.TryGetValue(key, out var v) ? v : defaultValue;
 		public static bool HasKey(string key) => S.Int.ContainsKey(key) || S.Float.ContainsKey(key) || S.String.ContainsKey(key);
 		public static void DeleteKey(string key) { var s = S; if (s.Int.Remove(key) | s.Float.Remove(key) | s.String.Remove(key)) Save(); }
-		public static void DeleteAll() { _store = new Store(); Save(); }
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 
 		public static Object Load(string path) => Load(path, null);
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		// A prefab (GameObject, or a component asked of it) is an inactive template with nothing in it, outside every scene;
 		// objects made from it add each component that code asks of them. Other assets are blank objects of the type asked.
 		public static Object Load(string path, Type systemTypeInstance)

@@ -11,13 +11,10 @@ namespace UnityEngine
 
 		public static float time => (float)(_inFixed ? _fixedTime : _time);
 		public static float deltaTime => _inFixed ? fixedDeltaTime : _delta;
-		public static float fixedTime => (float)_fixedTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get => _timeScale; set => _timeScale = value < 0f ? 0f : value; }
 		public static float unscaledDeltaTime => _unscaledDelta;
-		public static float unscaledTime => (float)_real;
 		public static float realtimeSinceStartup => (float)_real;
-		public static float timeSinceLevelLoad => (float)(_time - _levelLoad);
 		public static int frameCount => _frame;
 
 		internal static void BeginFrame(float frameTime)

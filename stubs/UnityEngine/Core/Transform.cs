@@ -18,7 +18,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get => _lp; set => _lp = value; }
 		public Quaternion localRotation { get => _lr; set => _lr = value; }
 		public Vector3 localScale { get => _ls; set => _ls = value; }
-		public Vector3 localEulerAngles { get => _lr.eulerAngles; set => _lr = Quaternion.Euler(value); }
 		public Vector3 position
 		{
 			get => _parent is null ? _lp : _parent.TransformPoint(_lp);
@@ -29,10 +28,8 @@ namespace UnityEngine
 			get => _parent is null ? _lr : _parent.rotation * _lr;
 			set => _lr = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => _parent is null ? _ls : Vector3.Scale(_parent.lossyScale, _ls);
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -47,33 +44,18 @@ namespace UnityEngine
 			var r = _lp + _lr * Vector3.Scale(_ls, p);
 			return _parent is null ? r : _parent.TransformPoint(r);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var q = _parent is null ? p : _parent.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(_lr) * (q - _lp), _ls);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 InverseTransformDirection(float x, float y, float z) => InverseTransformDirection(new Vector3(x, y, z));
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += relativeTo == Space.World ? translation : TransformDirection(translation);
 		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void Translate(Vector3 translation, Transform relativeTo) => position += relativeTo is null ? translation : relativeTo.TransformDirection(translation);
 		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self) => Turn(Quaternion.Euler(eulerAngles), relativeTo);
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
 		void Turn(Quaternion q, Space relativeTo) { if (relativeTo == Space.Self) _lr = _lr * q; else rotation = q * rotation; }
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
@@ -83,7 +65,6 @@ namespace UnityEngine
 
 		// Hierarchy
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public void SetParent(Transform parent) => SetParent(parent, true);
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (parent is not null && parent._destroyed) parent = null;
@@ -108,22 +89,6 @@ namespace UnityEngine
 		public int GetChildCount() => _children.Count;
 		public Transform GetChild(int index) => _children[index];
 		public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
-		public bool IsChildOf(Transform parent)
-		{
-			for (var t = this; t is not null; t = t._parent) if (ReferenceEquals(t, parent)) return true;
-			return false;
-		}
-		public void DetachChildren() { foreach (var c in _children.ToArray()) c.SetParent(null, true); }
-		public int GetSiblingIndex() => _parent is null ? 0 : _parent._children.IndexOf(this);
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent is null) return;
-			var l = _parent._children;
-			l.Remove(this);
-			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
 		// Find a direct child by name, or a descendant by a path such as "a/b".
 		public Transform Find(string name)

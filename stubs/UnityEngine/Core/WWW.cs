@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's WWW and WWWForm: real HTTP through HttpClient, completed on a pool thread and read by scripts when isDone.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
@@ -22,20 +21,11 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, (Dictionary<string, string>)null) { }
-		public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, ToDictionary(headers)) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
 			Interlocked.Increment(ref _pending);
 			_ = Run(postData, headers);
-		}
-		static Dictionary<string, string> ToDictionary(Hashtable h)
-		{
-			if (h == null) return null;
-			var d = new Dictionary<string, string>();
-			foreach (DictionaryEntry e in h) d[e.Key.ToString()] = e.Value?.ToString();
-			return d;
 		}
 
 		async Task Run(byte[] postData, Dictionary<string, string> headers)
@@ -69,16 +59,11 @@ namespace UnityEngine
 
 		public string url { get; }
 		public bool isDone => _done;
-		public float progress => _done ? 1f : 0f;
-		public float uploadProgress => _done ? 1f : 0f;
 		public string error => _done ? _error : null;
 		public byte[] bytes => _done ? _bytes : Array.Empty<byte>();
 		public string text => !_done ? "" : _text ??= Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF');
-		public Dictionary<string, string> responseHeaders => _done ? _headers : new Dictionary<string, string>();
-		public Texture2D texture => (Texture2D)EngineDriver.Blank(typeof(Texture2D), "");
 		public void Dispose() => _cts.Cancel();
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
 	}
 
 	public class WWWForm
@@ -90,12 +75,6 @@ namespace UnityEngine
 
 		public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
 		public void AddField(string fieldName, string value, Encoding e) => _fields.Add(new Field { name = fieldName, value = value ?? "", data = e.GetBytes(value ?? "") });
-		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-		{
-			_multipart = true;
-			_fields.Add(new Field { name = fieldName, data = contents ?? Array.Empty<byte>(), fileName = fileName ?? fieldName + ".dat", mimeType = mimeType ?? "application/octet-stream" });
-		}
 		public Dictionary<string, string> headers => new Dictionary<string, string>
 		{
 			["Content-Type"] = _multipart ? "multipart/form-data; boundary=\"" + _boundary + "\"" : "application/x-www-form-urlencoded",
