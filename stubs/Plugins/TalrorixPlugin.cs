@@ -1,4 +1,5 @@
-// Stand-in for the publisher's sign-in SDK (TalrorixPlugin): a local sign-in with a plain player key suffix and locally issued tickets.
+// Stand-in for the publisher's SDK (TalrorixPlugin): no sign-in; the player key suffix and the game, area and channel ids stay empty,
+// GetTicket issues a random ticket with code 0 (success) and SubmitExtendData only logs.
 using System;
 using UnityEngine;
 
