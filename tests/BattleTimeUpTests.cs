@@ -22,7 +22,7 @@ public class BattleTimeUpTests
 	static string RaidBanner()
 	{
 		for (int i = 1; Commands.Find(string.Format("{0:D3}_TopBannerItem", i)) is GameObject b; i++)
-			if (b.transform.Find("_name").GetComponent<UILabel>().text == "banner_MajinShurai_01") return b.name;
+			if (b.transform.Find("_name")?.GetComponent<UILabel>().text == "banner_MajinShurai_01") return b.name;	// a quest banner has no _name
 		return null;
 	}
 

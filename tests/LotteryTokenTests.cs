@@ -9,6 +9,8 @@ public class LotteryTokenTests
 	public void ExchangeRingsForAnItemThenACard()
 	{
 		using var run = new GameRun();
+		run.Server.User.Cards.Remove(run.Server.User.Card(6));	// Ren not yet had: NEW
+		run.Server.User.OwnedCards.RemoveAll(id => System.Convert.ToInt32(id) == 6);
 		run.Server.User.Player["clientFlag"] = (int)USER_FLAGS.READ_FORTUNE_RING;
 		run.Server.User.AddItem(13, 3);	// 6 rings: two exchanges of 3
 		int cards = run.Server.User.Cards.Count, tickets = run.Server.User.Item(7);
@@ -33,7 +35,7 @@ public class LotteryTokenTests
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);
 		Assert.Equal(1, SeqReward.GetCardListNum());
 		Assert.False(SeqReward._isLottery);
-		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Next") != null));
+		Assert.True(GameRun.Frames(() => Commands.Find("Card_0") != null));
 		Assert.Equal("Ren ★★★★ NEW", LotteryScreen.Label("Card_0"));
 		LotteryScreen.Tap("Btn_Next");
 		HomeScreen.Reaches("Map");

@@ -40,6 +40,7 @@ public class PartyCardListTests
 	public void EachDrumChoiceSortsOrFiltersTheListAndIsKept()
 	{
 		using var run = new GameRun();
+		run.Server.User.Cards.Remove(run.Server.User.Card(6));	// the orders below are of the cards without Ren's
 		AddCards(run, 10);
 		var charas = (List<object>)run.Server.Master.Tables["charainfo"]["charainfo"];
 		foreach (Dictionary<string, object> c in charas) { int cid = System.Convert.ToInt32(c["cid"]); c["voice_artist"] = "VA" + cid % 3; c["illustrator"] = "IL" + cid % 2; }

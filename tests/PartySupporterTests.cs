@@ -36,6 +36,7 @@ public class PartySupporterTests
 	public void ASupporterIsChosenRemovedAndSavedFromTheSortedAndFilteredList()
 	{
 		using var run = new GameRun();
+		run.Server.User.Cards.Remove(run.Server.User.Card(6));	// the orders below are of the cards without Ren's
 		PartyScreen.AddCard(run, 100, 6, 45);		// Ren, same home as the Hero
 		PartyScreen.AddCard(run, 101, 201, 50);		// Red Dragon
 		PartyScreen.AddCard(run, 102, 101, 40);		// Slime, same job
