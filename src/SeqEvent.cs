@@ -54,9 +54,10 @@ public class SeqEvent : MonoBehaviour
 			_text.text = _lines[_line];
 			return;
 		}
-		// the drama is over
+		// the drama is over; after the tutorial's battle the tutorial goes on
 		_btnNext.isEnabled = false;
 		_drama = null;
-		SequenceManager.ChangeSequence(_nextSequence);
+		if (_isEnding && TutorialManager.IsTutorialBattle()) TutorialManager.NextTutorialSequence(true);
+		else SequenceManager.ChangeSequence(_nextSequence);
 	}
 }

@@ -39,6 +39,8 @@ public class SeqMap : MonoBehaviour
 			_currentMapType = MapType.World;
 			_selectedQuestId = -1;
 		}
+		// back on the map after the tutorial's last step: the tutorial ends and the map opens again without it
+		if (TutorialManager.IsRunning() && !TutorialManager.IsTutorialSequence()) TutorialManager.NextTutorialSequence(true);
 		SoundManager.GetBgmPlayer().Play("BGM_HOME");
 		_texManager = new MapTextureManager();
 		NGUITools.AddChild(gameObject).AddComponent<PanelUserInfo>().name = "Panel_UserInfo";

@@ -9,10 +9,12 @@ using Xunit;
 // (documents folder). The engine is one per process, so the tests run one at a time.
 public sealed class GameRun : IDisposable
 {
-	public readonly GameServer.Server Server = new GameServer.Server();
+	public readonly GameServer.Server Server;
 
-	public GameRun()
+	// newUser: the server's user has not played the tutorial.
+	public GameRun(bool newUser = false)
 	{
+		Server = new GameServer.Server(newUser: newUser);
 		int port = GameServer.Server.FreePort();
 		Server.Start(port);
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));

@@ -9,7 +9,7 @@ namespace GameServer
 		void AddProfile(string dir)
 		{
 			Social ??= LoadData(dir, "social.json");
-			Add("/tutorial", r => TutorialDraw(r) ?? SetPlayer(r, ("tid", "tutorial", true), ("name", "name", false), ("hero", "heroName", false)));
+			Add("/tutorial", r => TutorialStep(r) ?? SetPlayer(r, ("tid", "tutorial", true), ("name", "name", false), ("hero", "heroName", false)));
 			Add("/dev/debug_user/skip_tutorial", r => SetPlayer(r, ("step", "tutorial", true)));
 			Add("/user/set_flag", r => SetPlayer(r, ("flag", "clientFlag", true)));
 			Add("/user/set_option", r => SetPlayer(r, ("flag", "optionFlag", true)));
@@ -32,15 +32,27 @@ namespace GameServer
 			return Reply(Codes.OK, Record(Codes.USER_DATA, Codes.OVERRIDE, changed));
 		}
 
-		// The tutorial's free draw: its gacha asks for the step it is at (the Lottery step, 1) and gets one card of the
-		// stone gacha's pool, and the step goes on to the fortune teller's comment. Other steps only set the step.
-		object TutorialDraw(Request req)
+		const int TutorialChara = 6;	// the character of the tutorial's draw, one that a new user hasn't had
+
+		// The step the user is at, sent again, is that step's own call, and the step goes on: the Lottery step's (1) free draw
+		// gives TutorialChara, then the fortune teller's comment (2); the PartyEdit step's (3) party, the new card in the main
+		// party's first empty slot as the client put it, then the map (TUTORIAL_FINISHED, 100). Other calls only set the step.
+		object TutorialStep(Request req)
 		{
-			if (QueryInt(req, "tid") != 1 || Num(User.Player, "tutorial") != 1 || req.Get("name") != null) return null;
-			var reply = CardsDrawn(new List<int> { DrawChara() });
-			User.Player["tutorial"] = 2;
-			((List<object>)((Dictionary<string, object>)reply)["body"]).Add(Record(Codes.USER_DATA, Codes.OVERRIDE, new Dictionary<string, object> { ["tutorial"] = 2 }));
-			return reply;
+			int step = Num(User.Player, "tutorial");
+			if (QueryInt(req, "tid") != step || step != 1 && step != 3 || req.Get("name") != null) return null;
+			User.Player["tutorial"] = step == 1 ? 2 : 100;
+			var next = Record(Codes.USER_DATA, Codes.OVERRIDE, new Dictionary<string, object> { ["tutorial"] = User.Player["tutorial"] });
+			if (step == 1)
+			{
+				var reply = (Dictionary<string, object>)CardsDrawn(new List<int> { TutorialChara });
+				((List<object>)reply["body"]).Add(next);
+				return reply;
+			}
+			var main = (List<object>)User.Deck["mainForm0"];
+			int free = main.FindIndex(x => UserState.Int(x) < 0);
+			if (free >= 0) main[free] = ((Dictionary<string, object>)User.Cards[^1])["idx"];
+			return Reply(Codes.OK, next);
 		}
 
 		// ?birth_year=&birth_month=: the monthly purchase limit of the user's age (shop.json "age_limits").

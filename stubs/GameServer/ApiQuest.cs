@@ -11,6 +11,7 @@ namespace GameServer
 		const int StaminaSeconds = 300;		// seconds a point of stamina takes to refill
 		const int ApId = 100;				// the reward id that stands for stamina (ITEMLIST.AP)
 		const int CasinoTicket = 9;			// the item a time attack's entry takes (casino_reward ticket_num of them)
+		const int TutorialQuest = 1;		// the quest that /tutorial/entry enters
 		readonly Random _rng = new Random();
 
 		void AddQuest()
@@ -18,6 +19,7 @@ namespace GameServer
 			Add("/user/help", Helpers);
 			Add("/quest/treasure", QuestTreasure);
 			Add("/quest/entry", QuestEntry);
+			Add("/tutorial/entry", QuestEntry);
 			Add("/quest/ready", r => Reply(User.Battle != null ? Codes.OK : Codes.ERR_BATTLE_ALREADY_USED_DATA));
 			Add("/user/continue", Continue);
 			Add("/quest/result", QuestResult);
@@ -84,10 +86,10 @@ namespace GameServer
 		}
 
 		// ?type=&qid=&fid=helper&pt=party[&oc=1]: an open quest with a party pays its stamina (a time attack its casino tickets too);
-		// the battle is built from battles.json.
+		// the battle is built from battles.json. /tutorial/entry?tid=&pt= enters the tutorial's quest.
 		object QuestEntry(Request req)
 		{
-			int qid = QueryInt(req, "qid"), pt = QueryInt(req, "pt");
+			int qid = req.Path == "/tutorial/entry" ? TutorialQuest : QueryInt(req, "qid"), pt = QueryInt(req, "pt");
 			var b = QuestBattle(qid);
 			var party = PartyCards(pt);
 			var p = User.Player;

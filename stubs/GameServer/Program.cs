@@ -1,4 +1,5 @@
-// Stand-in for the game server's entry: `GameServer --port PORT` serves until killed.
+// Stand-in for the game server's entry: `GameServer --port PORT [--new-user]` serves until killed; --new-user starts
+// with a user who has not played the tutorial (data/user.json "new_user").
 using System;
 using System.Threading;
 
@@ -13,7 +14,7 @@ namespace GameServer
 			{
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
 			}
-			var server = new Server();
+			var server = new Server(newUser: Array.IndexOf(args, "--new-user") >= 0);
 			server.Start(port);
 			Console.WriteLine("GameServer listening on " + server.Url);
 			Thread.Sleep(Timeout.Infinite);

@@ -22,11 +22,11 @@ namespace GameServer
 		HttpListener _listener;
 		readonly object _lock = new object();
 
-		public Server(string dataDir = null)
+		public Server(string dataDir = null, bool newUser = false)
 		{
 			dataDir ??= Path.Combine(AppContext.BaseDirectory, "data");
 			Master = new MasterData(dataDir);
-			User = UserState.Load(Path.Combine(dataDir, "user.json"));
+			User = UserState.Load(Path.Combine(dataDir, "user.json"), newUser);
 			AddLogin();
 			AddMaster();
 			AddUser();

@@ -15,7 +15,13 @@ namespace GameServer
 			Data = data;
 			foreach (Dictionary<string, object> f in Friends) if (Int(f["lasttime"]) == 0) f["lasttime"] = Server.Now;
 		}
-		public static UserState Load(string path) => new UserState((Dictionary<string, object>)Json.Parse(File.ReadAllText(path)));
+		// A new user's state is the file's with the keys of its "new_user" put in their place.
+		public static UserState Load(string path, bool newUser = false)
+		{
+			var data = (Dictionary<string, object>)Json.Parse(File.ReadAllText(path));
+			if (newUser) foreach (var kv in (Dictionary<string, object>)data["new_user"]) data[kv.Key] = kv.Value;
+			return new UserState(data);
+		}
 
 		Dictionary<string, object> D(string key) => (Dictionary<string, object>)Data[key];
 		List<object> L(string key) => (List<object>)Data[key];
