@@ -85,9 +85,7 @@ public class DataProfileTests
 		Assert.Equal(1, GameRun.Wait<int>(acc.CheckADStatus));
 
 		var p = DataManager.user.player;
-		int stones = p.soulStone, tickets = p.item[7], presents = p.presentList.Length;
-		Assert.Equal(DP_RESULT.OK, Call(cb => acc.debugPurchase(cb, 10)));
-		Assert.Equal(stones + 10, DataManager.user.player.soulStone);
+		int tickets = p.item[7], presents = p.presentList.Length;
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.debugAddItem(cb, "/dev/debug_user/add_item?type=2&id=7&val=2")));
 		Assert.Equal(tickets + 2, DataManager.user.player.item[7]);
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.debugAddItemToPresent(cb, "/dev/debug_user/add_present?type=1&id=0&val=3")));

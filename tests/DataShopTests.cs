@@ -56,6 +56,7 @@ public class DataShopTests
 		Assert.Equal(stones, run.Server.User.Stone);
 
 		PurchasePlugin.SetPurchaseForTest("tx-paid", "{\"productId\":\"stone_5\"}", "sig");
+		run.Server.Receipts.Add("{\"productId\":\"stone_5\"}");	// the store was paid
 		Assert.Equal(DP_RESULT.OK, Buy("tx-paid"));
 		Assert.Equal(stones + 5, DataManager.user.player.soulStone);
 		Assert.Equal(120, DataManager.user.purchaseHistory.month_total);

@@ -154,7 +154,7 @@ namespace GameServer
 				deck["supMainForm" + i] = Slots(clear ? null : Longs(req, "sm" + i), 4);
 				deck["supSubForm" + i] = Slots(clear ? null : Longs(req, "ss" + i), 2);
 			}
-			var weapons = req.Form.TryGetValue("cw", out string cw) ? (List<object>)Json.Parse(cw) : new List<object>();
+			var weapons = req.Form.TryGetValue("cw", out string cw) ? (List<object>)Json.Deserialize(cw) : new List<object>();
 			var named = new List<long>(Longs(req, "lk"));
 			named.AddRange(Longs(req, "ul"));
 			foreach (Dictionary<string, object> w in weapons) named.Add(Convert.ToInt64(w["idx"]));

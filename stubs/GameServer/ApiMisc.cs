@@ -17,7 +17,7 @@ namespace GameServer
 			Add("/event/opening", r => WithKey(Reply(Codes.OK), "drama", Events["opening"]));
 			Add("/world/area_info", WorldList);
 			Add("/ad/status", r => new Dictionary<string, object> { ["code"] = 0, ["data"] = new Dictionary<string, object> { ["result"] = Events["ad_status"] } });
-			Add("/dev/debug_user/add_stone", r => { User.Stone += QueryInt(r, "add_cnt"); return Reply(Codes.OK, Record(Codes.STONE_CNT, Codes.REPLACE, User.Stone)); });
+			Add("/dev/debug_user/add_stone", r => Reply(Codes.ERR_DATA_MISMATCH));	// stones come only with a paid receipt (shop)
 			Add("/dev/debug_user/add_item", r => Reply(Codes.OK, Give(new List<object> { Gift(r) }).ToArray()));
 			Add("/dev/debug_user/add_present", DebugPresent);
 		}
@@ -54,7 +54,7 @@ namespace GameServer
 
 		static Dictionary<string, object> Gift(Request r) => new Dictionary<string, object> { ["type"] = QueryInt(r, "type"), ["id"] = QueryInt(r, "id"), ["val"] = QueryInt(r, "val") };
 
-		static Dictionary<string, object> LoadData(string dir, string name) => (Dictionary<string, object>)Json.Parse(File.ReadAllText(Path.Combine(dir, name)));
+		static Dictionary<string, object> LoadData(string dir, string name) => (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(Path.Combine(dir, name)));
 		static int QueryInt(Request r, string key) => int.TryParse(r.Get(key), out int n) ? n : 0;
 		static Dictionary<string, object> WithKey(Dictionary<string, object> d, string key, object v) { d[key] = v; return d; }
 	}

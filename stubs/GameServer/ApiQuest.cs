@@ -68,9 +68,9 @@ namespace GameServer
 		Dictionary<string, object> BattleInfo(Dictionary<string, object> battle, int id, List<object> party)
 		{
 			var info = new Dictionary<string, object>();
-			foreach (var kv in battle) if (kv.Key != "drops" && kv.Key != "drama" && kv.Key != "reward") info[kv.Key] = kv.Key == "eneset" ? Json.Write(kv.Value) : kv.Value;
+			foreach (var kv in battle) if (kv.Key != "drops" && kv.Key != "drama" && kv.Key != "reward") info[kv.Key] = kv.Key == "eneset" ? Json.Serialize(kv.Value) : kv.Value;
 			info["id"] = id;
-			info["chara"] = Json.Write(new List<object> { Record(Codes.CARD_LIST, Codes.OVERRIDE, party) });
+			info["chara"] = Json.Serialize(new List<object> { Record(Codes.CARD_LIST, Codes.OVERRIDE, party) });
 			info["timestamp"] = Now;
 			return info;
 		}

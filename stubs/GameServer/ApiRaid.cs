@@ -39,7 +39,7 @@ namespace GameServer
 			if (!KnownHelper(QueryInt(req, "fid"))) return Reply(Codes.ERR_FRIEND_NON_EXIST_REQUEST_UID);
 			if (use < 1 || Num(p, "powerNow") < use) return Reply(ERR_SHORT);
 			p["powerNow"] = Num(p, "powerNow") - use;
-			var b = (Dictionary<string, object>)Json.Parse(Json.Write(RaidBattle(boss)));
+			var b = (Dictionary<string, object>)Json.Deserialize(Json.Serialize(RaidBattle(boss)));
 			int eneid = UserState.Int(((Dictionary<string, object>)boss["boss_param"])["boss_eneid"]);
 			foreach (Dictionary<string, object> wave in b.TryGetValue("eneset", out var waves) ? (List<object>)waves : new List<object>())
 				foreach (Dictionary<string, object> e in (List<object>)wave["enemy"]) if (UserState.Int(e["eneid"]) == eneid) e["hp"] = boss["hp"];

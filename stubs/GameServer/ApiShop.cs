@@ -9,6 +9,7 @@ namespace GameServer
 		public Dictionary<string, object> Shop;		// data/shop.json: "goods", "stones" (store packs), "age_limits"
 		public readonly Dictionary<string, object> Purchases = new Dictionary<string, object> { ["verified"] = false, ["month_total"] = 0, ["month_limit"] = 0 };
 		readonly HashSet<string> _transactions = new HashSet<string>();	// store transactions already credited
+		public readonly HashSet<string> Receipts = new HashSet<string>();	// the receipts that the store has been paid for (a test registers them)
 
 		void AddShop(string dir)
 		{
@@ -36,14 +37,13 @@ namespace GameServer
 		}
 
 		// Form os, tid, receipt, signature: the stones of the pack that the receipt names ({"productId":...}, as the store writes it).
-		// The signature can't be checked here; an empty or unreadable receipt is refused, a transaction is credited once.
+		// Only a receipt in Receipts is paid; every other is refused. A transaction is credited once.
 		object StonePurchase(Request req)
 		{
 			string tid = req.Get("tid"), receipt = req.Get("receipt");
-			if (string.IsNullOrEmpty(tid) || string.IsNullOrEmpty(receipt)) return Reply(Codes.ERR_DATA_MISMATCH);
+			if (string.IsNullOrEmpty(tid) || receipt == null || !Receipts.Contains(receipt)) return Reply(Codes.ERR_DATA_MISMATCH);
 			if (_transactions.Contains(tid)) return Reply(Codes.ERR_PURCHASE_ALREADY_INSERTED);
-			object product = null;
-			try { product = (Json.Parse(receipt) as Dictionary<string, object>)?.GetValueOrDefault("productId"); } catch (Exception) { }
+			object product = (Json.Deserialize(receipt) as Dictionary<string, object>)?.GetValueOrDefault("productId");
 			var pack = (Dictionary<string, object>)((List<object>)Shop["stones"]).Find(x => Equals(((Dictionary<string, object>)x)["product_id"], product));
 			if (pack == null) return Reply(Codes.ERR_DATA_MISMATCH);
 			_transactions.Add(tid);

@@ -21,7 +21,7 @@ namespace GameServer
 			FilesDir = Path.Combine(dir, "files");
 		}
 
-		static Dictionary<string, object> Load(string path) => (Dictionary<string, object>)Json.Parse(File.ReadAllText(path));
+		static Dictionary<string, object> Load(string path) => (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
 
 		// The downloadable files by folder: {"Town":["QI_000004"], ...}; under sub only that folder.
 		public Dictionary<string, object> Files(string sub = null)

@@ -92,7 +92,7 @@ namespace GameServer
 				if (reply == null) { status = 404; reply = Reply(Codes.ERR_UNKNOWN); Console.Error.WriteLine("GameServer: nothing at " + req.Path); }
 				if (reply is byte[] b) { body = b; ctx.Response.ContentType = "application/octet-stream"; }
 				else if (reply is string s) { body = Encoding.UTF8.GetBytes(s); ctx.Response.ContentType = "text/html; charset=utf-8"; }
-				else { body = Encoding.UTF8.GetBytes(Json.Write(reply)); ctx.Response.ContentType = "application/json"; }
+				else { body = Encoding.UTF8.GetBytes(Json.Serialize(reply)); ctx.Response.ContentType = "application/json"; }
 			}
 			try
 			{

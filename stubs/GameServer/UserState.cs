@@ -18,7 +18,7 @@ namespace GameServer
 		// A new user's state is the file's with the keys of its "new_user" put in their place.
 		public static UserState Load(string path, bool newUser = false)
 		{
-			var data = (Dictionary<string, object>)Json.Parse(File.ReadAllText(path));
+			var data = (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
 			if (newUser) foreach (var kv in (Dictionary<string, object>)data["new_user"]) data[kv.Key] = kv.Value;
 			return new UserState(data);
 		}
