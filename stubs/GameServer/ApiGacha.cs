@@ -57,13 +57,7 @@ namespace GameServer
 			foreach (int cid in cids)
 			{
 				bool isNew = !User.OwnedCards.Exists(x => UserState.Int(x) == cid);
-				var m = (Dictionary<string, object>)((List<object>)Master.Tables["charainfo"]["charainfo"]).Find(c => Num((Dictionary<string, object>)c, "cid") == cid);
-				var card = GiftCard(0, cid);
-				card["rarity"] = m["rarity"];
-				card["maxlv_now"] = m["maxlv"];
-				card["next_exp"] = CardNext(1);
-				card["sellPrice"] = 100 * Num(m, "rarity");
-				got.Add(card);
+				got.Add(GiftCard(0, cid));
 				shown.Add(new Dictionary<string, object> { ["cid"] = cid, ["type"] = 0, ["is_new"] = isNew });
 			}
 			var r = Reply(Codes.OK, Record(Codes.CARD_LIST, Codes.APPEND, got), Record(Codes.GET_CARD_ID, Codes.REPLACE, User.OwnedCards), PlayerRecords());

@@ -1,4 +1,5 @@
-// Stand-in for the game server's home data and debug API: banners, the cover event, the world list, the ad status, debug gifts.
+// Stand-in for the game server's home data and debug API: banners, the cover event, the world list, the ad status, the home's
+// web pages, debug gifts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,12 @@ namespace GameServer
 			Add("/event/opening", r => WithKey(Reply(Codes.OK), "drama", Events["opening"]));
 			Add("/world/area_info", WorldList);
 			Add("/ad/status", r => new Dictionary<string, object> { ["code"] = 0, ["data"] = new Dictionary<string, object> { ["result"] = Events["ad_status"] } });
+			// the home's web pages (the web view loads them without the session)
+			foreach (var (path, title, text) in new[] {
+				("/web/info", "Information", "Welcome to the Kingdom of Aster."), ("/info/news", "News", "New quests are open in the Green Plains."),
+				("/web/cover", "Chronicle", "Clear the event's quests while it lasts."), ("/web/raid", "Raid event", "Defeat the bosses together with your friends."),
+				("/web/support/stone_info", "Soul stone history", "Soul stones are bought in the shop.") })
+				Add(path, r => Page(title, "<p>" + text + "</p>"), true);
 			Add("/dev/debug_user/add_stone", r => Reply(Codes.ERR_DATA_MISMATCH));	// stones come only with a paid receipt (shop)
 			Add("/dev/debug_user/add_item", r => Reply(Codes.OK, Give(new List<object> { Gift(r) }).ToArray()));
 			Add("/dev/debug_user/add_present", DebugPresent);

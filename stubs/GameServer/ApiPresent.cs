@@ -73,16 +73,21 @@ namespace GameServer
 			User.Presents.Add(p);
 		}
 
-		// A level-1 card of the user; a character also joins the ids the user has had.
+		// A level-1 card of the user; a character's fields come from the master, and it joins the ids the user has had.
 		Dictionary<string, object> GiftCard(int type, int id)
 		{
 			long idx = 0;
 			foreach (Dictionary<string, object> c in User.Cards) idx = Math.Max(idx, Convert.ToInt64(c["idx"]));
 			var card = new Dictionary<string, object> { ["idx"] = idx + 1, ["ID"] = id, ["type"] = type, ["lv"] = 1, ["exp"] = 0, ["supporterIdx"] = -1, ["is_new"] = true };
-			if (type == 0)
+			if (type == 0 && ((List<object>)Master.Tables["charainfo"]["charainfo"]).Find(c => Num((Dictionary<string, object>)c, "cid") == id) is Dictionary<string, object> m)
 			{
-				foreach (Dictionary<string, object> m in (List<object>)Master.Tables["charainfo"]["charainfo"])
-					if (UserState.Int(m["cid"]) == id) { card["skillid"] = m["skillid"]; card["HP"] = m.GetValueOrDefault("hp", 0); card["ATK"] = m.GetValueOrDefault("atk", 0); }
+				card["skillid"] = m["skillid"];
+				card["HP"] = m.GetValueOrDefault("hp", 0);
+				card["ATK"] = m.GetValueOrDefault("atk", 0);
+				card["rarity"] = m["rarity"];
+				card["maxlv_now"] = m["maxlv"];
+				card["next_exp"] = CardNext(1);
+				card["sellPrice"] = 100 * Num(m, "rarity");
 				if (!User.OwnedCards.Exists(x => UserState.Int(x) == id)) User.OwnedCards.Add(id);
 			}
 			User.Cards.Add(card);

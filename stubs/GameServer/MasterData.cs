@@ -43,8 +43,9 @@ namespace GameServer
 		// The bytes of "folder/name", or null when it is not a file of the list.
 		public byte[] ReadFile(string path)
 		{
-			string full = Path.Combine(FilesDir, path ?? "");
-			return File.Exists(full) ? File.ReadAllBytes(full) : null;
+			string[] p = (path ?? "").Split('/');
+			bool listed = p.Length == 2 && Files(p[0]).TryGetValue(p[0], out var names) && ((List<object>)names).Contains(p[1]);
+			return listed ? File.ReadAllBytes(Path.Combine(FilesDir, path)) : null;
 		}
 	}
 }
