@@ -2,7 +2,8 @@ using UnityEngine;
 using Xunit;
 
 // A quest's battle from the game's start: map, quest, party check, "Battle"; the fighters fight it out on auto at
-// fast speed, the win goes to the server (battleResult) and the game changes to the scene the code picks.
+// fast speed, the win goes to the server (battleResult) and the game changes to the scene the code picks; the win
+// moves a mission.
 public class BattleRunTests
 {
 	[Fact]
@@ -32,5 +33,13 @@ public class BattleRunTests
 		HomeScreen.Tap("Btn_ResultNext");
 		HomeScreen.Reaches("Event");
 		Assert.Equal(1f, Time.timeScale);
+
+		// back home, the mission list shows the battle's two treasure chests counted toward Treasure Hunter
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Next") != null));
+		HomeScreen.Tap("Btn_Next");
+		HomeScreen.Reaches("Map");
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Missions") != null));
+		HomeScreen.Tap("Btn_Missions");
+		Assert.Contains("label Name: Treasure Hunter\n  label Text: Find 4 treasure chests in quests.\n  label Progress: 2/4", Commands.Screen());
 	}
 }

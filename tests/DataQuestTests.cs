@@ -160,7 +160,7 @@ public class DataQuestTests
 		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setMissionRecord(cb, 1)));
 
 		int term = DataManager.getServerTime() + 3600;
-		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 2, term)));	// 2 of 3
+		run.Server.User.RepeatMissions["101"] = new Dictionary<string, object> { ["status"] = 2, ["crnt"] = 3, ["limit_time"] = term };
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, term)));
 		Assert.Equal(money + 500, DataManager.user.player.money);
 		Assert.Equal(DP_RESULT.ERR_NOT_FOUND, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, term)));

@@ -124,7 +124,7 @@ namespace GameServer
 		}
 
 		// ?qid=&res=&bt=play time (1/100 s)&d=&s=..., form ch, eh, ec, mission: the result of the quest entered. A win gives the
-		// battle's exp and gold, its drops and the quest reward, and counts the clear; a loss ends the run of clears.
+		// battle's exp and gold, its drops and the quest reward, and counts the clear and the missions; a loss ends the run of clears.
 		object QuestResult(Request req)
 		{
 			int qid = QueryInt(req, "qid");
@@ -145,6 +145,7 @@ namespace GameServer
 				r["quest_reward"] = digest["reward"];
 				cur["continue_count"] = UserState.Int(cur["continue_count"]) + 1;
 				if (!User.FinishedQuests.Exists(x => UserState.Int(x) == qid)) User.FinishedQuests.Add(qid);
+				records.AddRange(CountMissions(qid, req));
 				if (digest.TryGetValue("is_casino", out var casino) && (bool)casino) records.AddRange(Roulette(digest, cur, QueryInt(req, "bt")));
 			}
 			else cur["continue_count"] = 0;
