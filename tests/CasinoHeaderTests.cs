@@ -8,9 +8,8 @@ public class CasinoHeaderTests
 	public void TheHeaderShowsTheTicketsAndOpensTheTimeAttackPage()
 	{
 		using var run = new GameRun();
-		run.Server.User.AddItem((int)ItemCode.TICKET_03, 3);
 		CasinoScreen.Open(run);
-		CasinoScreen.Has("label _tickeNumLabel: 3枚");
+		CasinoScreen.Has("label _tickeNumLabel: 2枚");
 
 		Assert.Equal("tapped Btn_Info", Commands.Run("tap Btn_Info"));
 		Commands.Run("tap Btn_Info");	// a second tap while the page is open opens nothing more
@@ -30,6 +29,7 @@ public class CasinoHeaderTests
 	public void NoTicketsShowAsACount()
 	{
 		using var run = new GameRun();
+		run.Server.User.AddItem((int)ItemCode.TICKET_03, -2);	// the user's two tickets spent
 		CasinoScreen.Open(run);
 		CasinoScreen.Has("label _tickeNumLabel: 0枚");
 	}

@@ -13,7 +13,6 @@ public class CasinoListTests
 		CasinoScreen.Digest(run, 5)["entry_limited"] = new Dictionary<string, object> { ["category"] = 0, ["param"] = new Dictionary<string, object> { ["border"] = 99, ["compare"] = 2 } };
 		var cur = (Dictionary<string, object>)((List<object>)run.Server.User.Quests["other"])[0];
 		cur["time_record"] = 4307;
-		run.Server.User.AddItem((int)ItemCode.TICKET_03, 1);
 		CasinoScreen.Open(run);
 
 		Assert.Null(Commands.Find("Casino_2"));		// only the time attacks get a row
@@ -35,7 +34,7 @@ public class CasinoListTests
 		Commands.Run("tap Btn_PartyStart");
 		Assert.True(GameRun.Frames(() => EngineDriver.CurrentScene == "Battle"));
 		Assert.Equal(5, DataManager.quest.lastPlayedQuest.quest_id);
-		Assert.Equal(0, run.Server.User.Item((int)ItemCode.TICKET_03));	// the entry took the quest's ticket
+		Assert.Equal(1, run.Server.User.Item((int)ItemCode.TICKET_03));	// the entry took the quest's ticket of the two
 	}
 
 	// A quest without a best time shows none; a job limit of three jobs shows the two jobs left out, marked "not allowed".
@@ -58,6 +57,7 @@ public class CasinoListTests
 	public void AnEntryWithoutATicketIsRefused()
 	{
 		using var run = new GameRun();
+		run.Server.User.AddItem((int)ItemCode.TICKET_03, -2);	// the user's two tickets spent
 		CasinoScreen.Open(run);
 		HomeScreen.Tap("Casino_5");
 		HomeScreen.Tap("Btn_PartyStart");

@@ -40,7 +40,7 @@ public class ItemListTests
 		run.Server.User.Player["staminaNow"] = 5;
 		run.Server.User.Player["powerNow"] = 1;
 		Open(run);
-		Assert.Equal("精灵石 ×10, Stamina Potion ×3, Guts Charm ×1, Revival Feather ×2, Gacha Ticket ×1, Fortune Ring ×3, Statue of Growth ×1", Rows());
+		Assert.Equal("精灵石 ×10, Stamina Potion ×3, Guts Charm ×1, Revival Feather ×2, Gacha Ticket ×1, Casino Ticket ×2, Fortune Ring ×3, Statue of Growth ×1", Rows());
 
 		Tap("ItemListItem_001");
 		Assert.Contains("(AP 5/20)", Message());
@@ -52,7 +52,7 @@ public class ItemListTests
 		Assert.Contains("(Soul 1/3)", Message());
 		Tap("Btn_OK");
 		Assert.True(GameRun.Frames(() => DataManager.user.player.powerNow == 3 && !Rows().Contains("Guts Charm")));
-		Assert.Equal("精灵石 ×10, Stamina Potion ×2, Revival Feather ×2, Gacha Ticket ×1, Fortune Ring ×3, Statue of Growth ×1", Rows());
+		Assert.Equal("精灵石 ×10, Stamina Potion ×2, Revival Feather ×2, Gacha Ticket ×1, Casino Ticket ×2, Fortune Ring ×3, Statue of Growth ×1", Rows());
 		Assert.Equal(3, GameServer.UserState.Int(run.Server.User.Player["powerNow"]));
 
 		// back on the map, the header shows the full AP
@@ -73,7 +73,7 @@ public class ItemListTests
 		var cover = (Dictionary<string, object>)run.Server.Master.Game["cover"];
 		cover["dist_end"] = GameServer.Server.Now + 3600;	// the event is shown, its play period is over
 		Open(run);
-		Assert.Equal("精灵石 ×10, Stamina Potion ×3, Guts Charm ×1, Revival Feather ×2, Fever Potion ×1, Gacha Ticket ×1, Fortune Ring ×3, Statue of Growth ×1", Rows());
+		Assert.Equal("精灵石 ×10, Stamina Potion ×3, Guts Charm ×1, Revival Feather ×2, Fever Potion ×1, Gacha Ticket ×1, Casino Ticket ×2, Fortune Ring ×3, Statue of Growth ×1", Rows());
 
 		Tap("ItemListItem_002");
 		Assert.Contains("(Soul 3/3)", Message());
