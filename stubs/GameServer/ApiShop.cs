@@ -1,5 +1,4 @@
 // Stand-in for the game server's shop API: goods for soul stones, the store's stone packs, store purchases and the user's stones.
-using System;
 using System.Collections.Generic;
 
 namespace GameServer
