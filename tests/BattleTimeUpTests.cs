@@ -60,7 +60,7 @@ public class BattleTimeUpTests
 	{
 		using var run = new GameRun();
 		run.Server.User.Player["powerNow"] = 0;
-		var defeated = (Dictionary<string, object>)GameServer.Json.Parse(GameServer.Json.Write(Boss(run, 0)));
+		var defeated = new Dictionary<string, object>(Boss(run, 0));
 		defeated["boss_id"] = 2;
 		defeated["hp"] = 0;
 		run.Server.User.Raids.Add(defeated);

@@ -136,7 +136,9 @@ public class DataQuestTests
 		int stones = DataManager.user.player.soulStone, money = DataManager.user.player.money;
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setMissionRecord(cb, 1)));
 		Assert.Equal(stones + 2, DataManager.user.player.soulStone);
-		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, DataManager.getServerTime() + 3600)));
+		int term = DataManager.getServerTime() + 3600;
+		run.Server.User.RepeatMissions["101"] = new Dictionary<string, object> { ["status"] = 2, ["crnt"] = 3, ["limit_time"] = term };
+		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRepeatMissionRecord(cb, 101, 0, 3, term)));
 		Assert.Equal(money + 500, DataManager.user.player.money);
 	}
 }

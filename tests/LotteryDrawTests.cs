@@ -22,7 +22,7 @@ public class LotteryDrawTests
 		Assert.Equal(stones - 5, DataManager.user.player.soulStone);
 		Assert.Equal(1, SeqReward.GetCardListNum());
 		Assert.True(SeqReward._isLottery);
-		Assert.True(GameRun.Frames(() => Commands.Find("Btn_Next") != null));
+		Assert.True(GameRun.Frames(() => Commands.Find("Card_0") != null));
 		LotteryScreen.Tap("Btn_Next");
 		LotteryScreen.Page("/web/gacha");
 		Assert.Equal(stones - 5 + "ID_UI_COUNT", LotteryScreen.Label("SoulStone"));

@@ -11,6 +11,7 @@ namespace GameServer
 		const int StaminaSeconds = 300;		// seconds a point of stamina takes to refill
 		const int ApId = 100;				// the reward id that stands for stamina (ITEMLIST.AP)
 		const int CasinoTicket = 9;			// the item a time attack's entry takes (casino_reward ticket_num of them)
+		const int TutorialQuest = 1;		// the quest that /tutorial/entry enters
 		readonly Random _rng = new Random();
 
 		void AddQuest()
@@ -18,6 +19,7 @@ namespace GameServer
 			Add("/user/help", Helpers);
 			Add("/quest/treasure", QuestTreasure);
 			Add("/quest/entry", QuestEntry);
+			Add("/tutorial/entry", QuestEntry);
 			Add("/quest/ready", r => Reply(User.Battle != null ? Codes.OK : Codes.ERR_BATTLE_ALREADY_USED_DATA));
 			Add("/user/continue", Continue);
 			Add("/quest/result", QuestResult);
@@ -66,9 +68,9 @@ namespace GameServer
 		Dictionary<string, object> BattleInfo(Dictionary<string, object> battle, int id, List<object> party)
 		{
 			var info = new Dictionary<string, object>();
-			foreach (var kv in battle) if (kv.Key != "drops" && kv.Key != "drama" && kv.Key != "reward") info[kv.Key] = kv.Key == "eneset" ? Json.Write(kv.Value) : kv.Value;
+			foreach (var kv in battle) if (kv.Key != "drops" && kv.Key != "drama" && kv.Key != "reward") info[kv.Key] = kv.Key == "eneset" ? Json.Serialize(kv.Value) : kv.Value;
 			info["id"] = id;
-			info["chara"] = Json.Write(new List<object> { Record(Codes.CARD_LIST, Codes.OVERRIDE, party) });
+			info["chara"] = Json.Serialize(new List<object> { Record(Codes.CARD_LIST, Codes.OVERRIDE, party) });
 			info["timestamp"] = Now;
 			return info;
 		}
@@ -84,10 +86,10 @@ namespace GameServer
 		}
 
 		// ?type=&qid=&fid=helper&pt=party[&oc=1]: an open quest with a party pays its stamina (a time attack its casino tickets too);
-		// the battle is built from battles.json.
+		// the battle is built from battles.json. /tutorial/entry?tid=&pt= enters the tutorial's quest.
 		object QuestEntry(Request req)
 		{
-			int qid = QueryInt(req, "qid"), pt = QueryInt(req, "pt");
+			int qid = req.Path == "/tutorial/entry" ? TutorialQuest : QueryInt(req, "qid"), pt = QueryInt(req, "pt");
 			var b = QuestBattle(qid);
 			var party = PartyCards(pt);
 			var p = User.Player;
@@ -122,7 +124,7 @@ namespace GameServer
 		}
 
 		// ?qid=&res=&bt=play time (1/100 s)&d=&s=..., form ch, eh, ec, mission: the result of the quest entered. A win gives the
-		// battle's exp and gold, its drops and the quest reward, and counts the clear; a loss ends the run of clears.
+		// battle's exp and gold, its drops and the quest reward, and counts the clear and the missions; a loss ends the run of clears.
 		object QuestResult(Request req)
 		{
 			int qid = QueryInt(req, "qid");
@@ -144,6 +146,7 @@ namespace GameServer
 				if (Num((Dictionary<string, object>)digest["reward"], "id") != ApId) r["quest_reward"] = digest["reward"];
 				cur["continue_count"] = UserState.Int(cur["continue_count"]) + 1;
 				if (!User.FinishedQuests.Exists(x => UserState.Int(x) == qid)) User.FinishedQuests.Add(qid);
+				records.AddRange(CountMissions(qid, req));
 				if (digest.TryGetValue("is_casino", out var casino) && (bool)casino) records.AddRange(Roulette(digest, cur, QueryInt(req, "bt")));
 			}
 			else cur["continue_count"] = 0;

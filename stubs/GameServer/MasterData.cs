@@ -21,7 +21,7 @@ namespace GameServer
 			FilesDir = Path.Combine(dir, "files");
 		}
 
-		static Dictionary<string, object> Load(string path) => (Dictionary<string, object>)Json.Parse(File.ReadAllText(path));
+		static Dictionary<string, object> Load(string path) => (Dictionary<string, object>)Json.Deserialize(File.ReadAllText(path));
 
 		// The downloadable files by folder: {"Town":["QI_000004"], ...}; under sub only that folder.
 		public Dictionary<string, object> Files(string sub = null)
@@ -43,8 +43,9 @@ namespace GameServer
 		// The bytes of "folder/name", or null when it is not a file of the list.
 		public byte[] ReadFile(string path)
 		{
-			string full = Path.Combine(FilesDir, path ?? "");
-			return File.Exists(full) ? File.ReadAllBytes(full) : null;
+			string[] p = (path ?? "").Split('/');
+			bool listed = p.Length == 2 && Files(p[0]).TryGetValue(p[0], out var names) && ((List<object>)names).Contains(p[1]);
+			return listed ? File.ReadAllBytes(Path.Combine(FilesDir, path)) : null;
 		}
 	}
 }

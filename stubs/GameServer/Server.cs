@@ -22,11 +22,11 @@ namespace GameServer
 		HttpListener _listener;
 		readonly object _lock = new object();
 
-		public Server(string dataDir = null)
+		public Server(string dataDir = null, bool newUser = false)
 		{
 			dataDir ??= Path.Combine(AppContext.BaseDirectory, "data");
 			Master = new MasterData(dataDir);
-			User = UserState.Load(Path.Combine(dataDir, "user.json"));
+			User = UserState.Load(Path.Combine(dataDir, "user.json"), newUser);
 			AddLogin();
 			AddMaster();
 			AddUser();
@@ -92,7 +92,7 @@ namespace GameServer
 				if (reply == null) { status = 404; reply = Reply(Codes.ERR_UNKNOWN); Console.Error.WriteLine("GameServer: nothing at " + req.Path); }
 				if (reply is byte[] b) { body = b; ctx.Response.ContentType = "application/octet-stream"; }
 				else if (reply is string s) { body = Encoding.UTF8.GetBytes(s); ctx.Response.ContentType = "text/html; charset=utf-8"; }
-				else { body = Encoding.UTF8.GetBytes(Json.Write(reply)); ctx.Response.ContentType = "application/json"; }
+				else { body = Encoding.UTF8.GetBytes(Json.Serialize(reply)); ctx.Response.ContentType = "application/json"; }
 			}
 			try
 			{
