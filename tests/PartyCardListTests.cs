@@ -22,12 +22,13 @@ public class PartyCardListTests
 
 	static string Ids() => string.Join(" ", Shown());
 
-	// The cards shown for each filter with the default sort (the reinforce card 5 passes every class filter; the voice
-	// actor and illustrator filters show the first name's cards), then for each sort unfiltered (ties by level, then name).
+	// The cards shown for each filter with the default sort (the reinforce card 5 passes every class filter; only Ren's
+	// 103 lacks a skill of its character, 9; the voice actor and illustrator filters show the first name's cards), then
+	// for each sort unfiltered (ties by level, then name).
 	static readonly string[] ByFilter = { "5 100 101 102 103 104 105 106 107 108 109", "100 101 102 103 104 105 106 107 108 109",
 		"5 101 104 109", "5 107", "5 103 105 106", "5", "5 100 102 108", "", "5", "", "", "",
 		"100 101 102 103 104 105 106 107 108 109", "", "", "", "", "", "", "", "",	// all carry swords
-		"107", "103", "100 102 108", "5 101 109", "104 105 106", "", "100 108 105 107 103", "101 109 105 103" };
+		"107", "103", "100 102 108", "5 101 109", "104 105 106", "103", "100 108 105 107 103", "101 109 105 103" };
 	static readonly string[] BySort = { "5 100 101 102 103 104 105 106 107 108 109", "109 108 107 106 105 104 103 102 101 100 5",
 		"107 103 102 108 100 109 101 5 106 105 104", "104 105 106 5 101 109 100 108 102 103 107",
 		"103 102 108 100 109 101 107 106 105 104 5", "5 104 105 106 107 101 109 100 108 102 103",

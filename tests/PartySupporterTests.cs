@@ -27,8 +27,8 @@ public class PartySupporterTests
 	}
 
 	// The candidates for each filter (by level), then for each sort: the cards outside the parties first. The Hero's job
-	// is Slime's and Garo's, his home Ren's and Fina's; the four outside fit the cost left.
-	static readonly string[] ByFilter = { "101 100 103 102 2 3 4", "102 3", "100 2", "", "101 100 103 102" };
+	// is Slime's and Garo's, his home Ren's and Fina's; of the four outside all but the Red Dragon (5) fit the cost left (4).
+	static readonly string[] ByFilter = { "101 100 103 102 2 3 4", "102 3", "100 2", "", "100 103 102" };
 	static readonly string[] BySort = { "101 100 103 102 2 3 4", "101 100 103 102 2 3 4", "103 102 100 101 2 3 4",
 		"101 100 103 102 2 4 3", "100 101 103 102 2 3 4", "100 101 103 102 2 3 4" };
 
