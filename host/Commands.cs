@@ -93,6 +93,10 @@ public static class Commands
 		for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), visit);
 	}
 
+	// The battle's field objects and bullets that skills make, listed by the screen with the fighters' states.
+	static readonly string[] FieldObjects = { "ObjectTrap", "ObjectWall", "BombThrowCtrl", "FloatingBullet", "BitBullet", "BitBulletCtrl",
+		"BulletSpiralLaser", "SpreadBullet", "HomingEffect", "BtEffect_DamageLine" };
+
 	// The current scene and the active UI in hierarchy order: each label's text, each button and whether it is enabled.
 	public static string Screen()
 	{
@@ -103,6 +107,13 @@ public static class Commands
 				{
 					if (c is UILabel label && label.enabled && !string.IsNullOrEmpty(label.text)) sb.Append("\n  label ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / "));
 					if (c is UIButton button) sb.Append("\n  button ").Append(t.name).Append(button.isEnabled ? "" : " (disabled)");
+					if (Array.IndexOf(FieldObjects, c.GetType().Name) >= 0) sb.Append("\n  object ").Append(c.GetType().Name);
+					if (c is CharaBehavior chara && chara._charaStatus is CharaStatus s)
+					{
+						string states = (s.isPoison() ? " poison" : "") + (s.isSlow() ? " slow" : "") + (s.isBone() ? " bone" : "")
+							+ (s.isBlind() ? " blind" : "") + (s.isSilent() ? " silent" : "") + (s.isCrackup() ? " crackup" : "");
+						if (states != "") sb.Append("\n  state ").Append(t.name).Append(':').Append(states);
+					}
 				}
 			});
 		WebViewObject page = WebViewObject.Current;
