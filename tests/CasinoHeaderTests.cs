@@ -23,7 +23,7 @@ public class CasinoHeaderTests
 		Assert.Equal("tapped Btn_Info", Commands.Run("tap Btn_Info"));	// opens again
 	}
 
-	// No tickets read as a count too (Initialize wrote "0" and SetTicketNum(0) kept it: mended).
+	// No tickets read as a count too.
 	[Fact]
 	public void NoTicketsShowAsACount()
 	{

@@ -37,7 +37,7 @@ public class DataQuestTests
 		Assert.Equal(cards + 1, DataManager.user.player.card.Length);		// the quest reward: a card
 		Assert.Equal(6, DataManager.user.player.GetCardInfoByIndex(1).lv);
 		Assert.Equal(1, DataManager.quest.findCurrent(3).continue_count);
-		// The level's exp left to go (70 - 20), not next_exp less the total exp (mended).
+		// The level's exp left to go (70 - 20), not next_exp less the total exp.
 		Assert.Equal(50, won.earn.chara[0].expToNext);
 
 		// The short form reports a loss: the run of clears ends.
@@ -56,7 +56,7 @@ public class DataQuestTests
 		GameRun.Cached(DataManager.accessor.getHelperList);
 	}
 
-	// An entry whose reply has no enemy sets fails and starts no battle (both entries mended).
+	// An entry whose reply has no enemy sets fails and starts no battle (both entries).
 	[Fact]
 	public void AFailedEntryStartsNoBattle()
 	{
