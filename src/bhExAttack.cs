@@ -44,8 +44,9 @@ public class bhExAttack : bhCommon
 	public override bool CheckEntry() {
 		if( _onProcess || !CanAct || !_chara.IsAlive() || _battleManager.GetBattleSequence() != BattleManager.eBattleSeq.Battle
 			|| !GroundManager.isInboundX( _charaTransform.position ) ) { return false; }
+		// Only with an opponent within its reach (the patterns strike there), so the boss walks up to the party first.
 		_pattern = think_attack( _charaBattleParam );
-		return _pattern != null && NearestOpponent() != null;
+		return _pattern != null && _chara.GetNearEnemy( null, 1.0f ) != null;
 	}
 
 	public override bool Execute() {

@@ -19,4 +19,17 @@ public class BattleStallTests
 		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 3000), "the last enemy is never fought");
 		Assert.Equal("WIN", HomeScreen.Label("_txtTitle"));
 	}
+
+	// Quest 4 on auto: the dragon boss walks in and fights the party (its patterns only with an opponent within its
+	// reach, so it walks and strikes meanwhile), and the battle ends one way or the other.
+	[Fact]
+	public void TheBossBattleEndsOnAuto()
+	{
+		using var run = new GameRun();
+		BattleScreen.Enter(run, 4);
+		HomeScreen.Tap("Btn_Auto");
+		HomeScreen.Tap("Btn_Fast");
+		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null || Commands.Find("Btn_Continue") != null, 3000), "the boss battle never ends");
+		Assert.Contains(HomeScreen.Label("_txtTitle"), new[] { "WIN", "LOSE" });
+	}
 }
