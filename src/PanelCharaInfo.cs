@@ -41,7 +41,8 @@ public class PanelCharaInfo : MonoBehaviour
 		_currentChara = chara;
 		if (chara == null) return;
 		charaParameter cp = DataManager.chara.get(chara._param.cid);
-		skillParameter sp = DataManager.skill.get(chara._param.atvSkillID);
+		// The active skill: the first of the fighter's skills that gives no ability (as BattleParam takes it).
+		skillParameter sp = System.Array.Find(chara._param.getListSkill(), s => s.ability == ABILITY_TYPE.NONE);
 		_txtName.text = cp != null ? cp.name : string.Empty;
 		_txtSkill.text = sp != null ? sp.name : string.Empty;
 		CharaTexManager tex = InterfaceManager.Get().GetCharaTexManager();

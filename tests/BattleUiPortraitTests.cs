@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The portrait textures (CharaTexManager): the battle's start loads each member's face and whole-body pictures from
-// their bundles; the info panel shows the face of the member tapped.
+// their bundles; the info panel shows the face and the skill of the member tapped.
 public class BattleUiPortraitTests
 {
 	[Fact]
@@ -20,5 +20,6 @@ public class BattleUiPortraitTests
 		CharaBehavior second = Commands.Find("Chara_1").GetComponent<CharaBehavior>();
 		BattleScreen.Tap("Chara_1");
 		Assert.Same(tex.GetFaceTexture(second._param.cid), InterfaceManager.Get().GetCharaInfo()._texFace.mainTexture);
+		Assert.Equal("Healing Light", InterfaceManager.Get().GetCharaInfo()._txtSkill.text);	// Fina's own skill
 	}
 }
