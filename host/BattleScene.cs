@@ -152,6 +152,8 @@ public static class BattleScene
 			StatusMessage msg = Prefab("2D/Prefab/Battle/" + name).AddComponent<StatusMessage>();
 			msg._wigetList = new UIWidget[] { msg._baseSprite, msg._baseText, msg._iconSprite };
 		}
+		// the skill chain's count, popping up at the caster
+		Prefab("2D/Prefab/Battle/ChainInfo").AddComponent<ChainInfo>()._dispTime = 1f;
 
 		GameObject win = Prefab("2D/Prefab/Battle/Panel_ResultWin");
 		win.AddComponent<PanelResultWin>();

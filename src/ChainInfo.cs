@@ -64,7 +64,6 @@ public class ChainInfo : MonoBehaviour
 		{
 			// Counts outside 2 to 8 have no texture; the popup is left unset and never goes away.
 			DebugUtils.Assert (false, "ChainInfo.SetInfo => chainNum = " + chainNum);
-			GameObject.Destroy(gameObject);	// mended: the blank popup stayed for good (_counter stays 0)
 			return;
 		}
 

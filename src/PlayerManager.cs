@@ -986,6 +986,15 @@ public class PlayerManager : MonoBehaviour {
 			BattleManager.Get().Mission_countChain(chn);
 
 			chara.RequestSkill(timeRate);
+
+			// From the second link on, the chain count pops up at the caster.
+			if( _skillChain.Count >= 2 ) {
+				GameObject obj = NGUITools.AddChild( _interfaceManager.GetParentIndicator().gameObject, (GameObject)Resources.Load( "2D/Prefab/Battle/ChainInfo" ) );
+				Vector3 pos = CameraManager.Get().GetPositionWorldToGui( chara._transform.position );
+				pos.z = 0.0f;
+				obj.transform.position = pos;
+				obj.GetComponent<ChainInfo>().SetInfo( obj.transform.localPosition, GetSkillChainNum() );
+			}
 		}
 	}
 

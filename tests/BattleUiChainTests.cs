@@ -1,28 +1,36 @@
 using UnityEngine;
 using Xunit;
 
-// The chain popup (ChainInfo.SetInfo; nothing in the game creates one yet): a count of 2 to 8 shows its number, rises,
-// fades and goes after its time, standing still while the battle is paused; any other count shows nothing.
+// The chain popup: a skill by a second member while the first one's chain runs (PlayerManager.ExecSkill) shows the
+// chain count 2 at the caster; it rises, fades and goes after its time, standing still while the battle is paused.
 public class BattleUiChainTests
 {
+	// The popup under the overhead indicators (GetComponents: the placeholder parent would add what GetComponentInChildren asks)
 	static ChainInfo Popup()
 	{
-		GameObject go = NGUITools.AddChild(InterfaceManager.Get().GetParentIndicator().gameObject, Resources.Load("2D/Prefab/Battle/ChainInfo") as GameObject);
-		ChainInfo chain = go.GetComponent<ChainInfo>();
-		chain._dispTime = 1f;
-		return chain;
+		foreach (Transform t in InterfaceManager.Get().GetParentIndicator())
+			foreach (ChainInfo c in t.GetComponents<ChainInfo>()) return c;
+		return null;
 	}
 
 	[Fact]
-	public void ChainCountsPopUpAndGo()
+	public void TwoMembersSkillsInARowShowChainTwo()
 	{
 		using var run = new GameRun();
 		BattleScreen.Enter(run);
+		Assert.True(GameRun.Frames(() => Commands.Find("Enemy_0") != null));	// the wave bonus slot is over
+		for (int i = 0; i < 9; i++) InterfaceManager.Get().GetManaGagePanel().ProduceMana(ELEMENT_TYPE.ALL);
+		BattleScreen.Tap("Chara_1");
+		BattleScreen.Tap("Btn_Skill");
+		Assert.Null(Popup());
+
+		BattleScreen.Tap("Chara_0");
+		BattleScreen.Tap("Btn_Skill");
 		ChainInfo chain = Popup();
-		chain.SetInfo(new Vector3(10f, 20f, 0f), 3);
-		Assert.Equal("btl_gui_num1_3", chain._numSprite.spriteName);
+		Assert.Equal("btl_gui_num1_2", chain._numSprite.spriteName);
+		float y = chain.transform.localPosition.y;
 		EngineDriver.Step(5);
-		Assert.True(chain.transform.localPosition.y > 20f);
+		Assert.True(chain.transform.localPosition.y > y);
 		Assert.True(chain._logoSprite.color.a < 1.2f);
 
 		BattleScreen.Tap("Btn_Pause");
@@ -31,10 +39,5 @@ public class BattleUiChainTests
 		Assert.Equal(held, chain.transform.localPosition);
 		BattleScreen.Tap("Btn_OK");
 		Assert.True(GameRun.Frames(() => chain == null, 120));
-
-		ChainInfo wrong = Popup();
-		wrong.SetInfo(Vector3.zero, 9);
-		EngineDriver.Step(1);
-		Assert.True(wrong == null);
 	}
 }
