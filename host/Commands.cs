@@ -93,7 +93,7 @@ public static class Commands
 		for (int i = 0; i < t.childCount; i++) Walk(t.GetChild(i), visit);
 	}
 
-	// The battle's field objects and bullets that skills make, listed by the screen with the fighters' states.
+	// The battle's field objects and bullets that skills make, listed by the screen with the fighters' states and the chain popup.
 	static readonly string[] FieldObjects = { "ObjectTrap", "ObjectWall", "BombThrowCtrl", "FloatingBullet", "BitBullet", "BitBulletCtrl",
 		"BulletSpiralLaser", "SpreadBullet", "HomingEffect", "BtEffect_DamageLine" };
 
@@ -108,6 +108,7 @@ public static class Commands
 					if (c is UILabel label && label.enabled && !string.IsNullOrEmpty(label.text)) sb.Append("\n  label ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / "));
 					if (c is UIButton button) sb.Append("\n  button ").Append(t.name).Append(button.isEnabled ? "" : " (disabled)");
 					if (Array.IndexOf(FieldObjects, c.GetType().Name) >= 0) sb.Append("\n  object ").Append(c.GetType().Name);
+					if (c is ChainInfo chain) sb.Append("\n  chain ").Append(chain._numSprite.spriteName);
 					if (c is CharaBehavior chara && chara._charaStatus is CharaStatus s)
 					{
 						string states = (s.isPoison() ? " poison" : "") + (s.isSlow() ? " slow" : "") + (s.isBone() ? " bone" : "")
