@@ -32,7 +32,7 @@ public class BattleTimeUpTests
 		using var run = new GameRun();
 		((Dictionary<string, object>)((Dictionary<string, object>)run.Server.Master.Battles["raid201"])["rule"])["timelimit"] = 20;
 		OpenRaidTown(run);
-		Assert.Equal("Red Dragon Lv3 HP 6000", HomeScreen.Label("Raid_1"));
+		Assert.Equal("Red Dragon Lv3 HP 30000", HomeScreen.Label("Raid_1"));
 		HomeScreen.Tap("Raid_1");
 		HomeScreen.Tap("Btn_PartyStart");
 		HomeScreen.Reaches("Battle");
@@ -47,8 +47,8 @@ public class BattleTimeUpTests
 		Assert.True(GameRun.Frames(() => Commands.Find("Btn_ResultNext") != null, 3000), "no result");
 		Assert.Equal("TIME UP", BattleScreen.Label("_txtTitle"));
 		Assert.Null(run.Server.User.Battle);
-		int left = 6000 - DataManager.battle.raidDamage;
-		Assert.True(left < 6000, "no damage");
+		int left = 30000 - DataManager.battle.raidDamage;
+		Assert.True(left < 30000, "no damage");
 		Assert.Equal(left, System.Convert.ToInt32(Boss(run, 0)["hp"]));
 		BattleScreen.Tap("Btn_ResultNext");
 		HomeScreen.Reaches("Map");

@@ -116,9 +116,9 @@ public class DataQuestTests
 		Assert.Equal(2, DataManager.user.player.powerNow);
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.callRaidRescue(cb, 1, new[] { 2001 })));
 		DataManager.raid.execCurrent = boss;
-		DataManager.battle.raidDamage = 6000;
+		DataManager.battle.raidDamage = 30000;
 		Assert.Equal(DP_RESULT.OK, Result(cb => acc.battleResult(cb, BattleResult.WIN, "", 3000)).res);
-		Assert.Equal(6000, DataManager.raid.defeatInfo.point);
+		Assert.Equal(30000, DataManager.raid.defeatInfo.point);
 
 		int stones = DataManager.user.player.soulStone;
 		Assert.Equal(DP_RESULT.OK, Call(cb => acc.setRaidRecord(cb, 1)));
