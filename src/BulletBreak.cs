@@ -173,12 +173,15 @@ public class BulletBreak : Bullet {
 			float cosTheta = Vector2.Dot(velocity, directionV2);
 			float theta = Mathf.Acos(cosTheta);
 			float degree = theta * Mathf.Rad2Deg * (time*time);
+			if( velocity.x * directionV2.y - velocity.y * directionV2.x > 0f ){
+				degree = -degree;
+			}
 
 			Vector3 directionForRotationV3;
 			directionForRotationV3.x = _velocity.x;
 			directionForRotationV3.y = 0;
 			directionForRotationV3.z = _velocity.y;
-			// This always rotates about +Y by a positive angle, which is one turn direction. Acos
+			// This rotates about +Y, with the sign of the angle chosen to turn toward the target. Acos
 			// yields NaN when rounding pushes cosTheta past ±1, and the check below handles that.
 			Vector3 tmp = (Quaternion.AngleAxis(degree, Vector3.up ) * directionForRotationV3);
 			moveVelocity.x = tmp.x;
