@@ -376,6 +376,7 @@ public class BulletSpiralLaser : Bullet
 					this._hitList.Add(chara);
 					bullet._damage.Value = (int)((float)bullet._damage.Value * this._decRate);
 				}
+				ret = ret && flag;
 			}
 		}
 
