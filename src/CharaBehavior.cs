@@ -249,6 +249,7 @@ public class CharaBehavior : MonoBehaviour {
 					_bodyTransform.gameObject.SetActive( true );
 				}
 				checkPushWall();		// めり込んでいるかチェック
+				return;
 			}
 		}
 		_mutateWork._nCount++;
