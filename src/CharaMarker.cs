@@ -239,7 +239,9 @@ public class CharaMarker : MonoBehaviour {
 					if( skill == SKILL_TYPE.PCOMMAND ) { continue; }
 					
 					skill_util = bhSkillUtil.initializeSkillUtil( skill );
-					skill_util.initialize_ExAttack( _myBehavior, wk );
+					if( skill_util != null ) {
+						skill_util.initialize_ExAttack( _myBehavior, wk );
+					}
 
 					break;		// 最初の１個でよい
 				}
