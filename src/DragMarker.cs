@@ -139,7 +139,7 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
 
 		// The manager is read before the init check, so BattleManager.Get() must already exist in
 		// the first Update.
-		BattleManager.eBattleSeq seq = _battleManager.GetBattleSequence();
+		BattleManager.eBattleSeq seq = BattleManager.Get().GetBattleSequence();
 		if (!_bStartInit &&
 			seq == BattleManager.eBattleSeq.Battle) {
 
@@ -311,7 +311,7 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
 
 	private void DragMarker_OnFingerDown(int fingerIndex, Vector2 fingerPos) {
 
-		BattleManager.eBattleSeq seq = _battleManager.GetBattleSequence();
+		BattleManager.eBattleSeq seq = BattleManager.Get().GetBattleSequence();
 		if (!_bStartInit &&
 			seq == BattleManager.eBattleSeq.Battle) {
 			
@@ -429,7 +429,7 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
 
 		RaycastHit hit = UICamera.lastHit;
 
-		BattleManager.eBattleSeq seq = _battleManager.GetBattleSequence();
+		BattleManager.eBattleSeq seq = BattleManager.Get().GetBattleSequence();
 		if (!_bStartInit &&
 			seq == BattleManager.eBattleSeq.Battle) {
 			
@@ -553,7 +553,7 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
 	 **/
 	private void DragMarker_OnFingerMove(int fingerIndex, Vector2 fingerPos) {
 
-		BattleManager.eBattleSeq seq = _battleManager.GetBattleSequence();
+		BattleManager.eBattleSeq seq = BattleManager.Get().GetBattleSequence();
 		if (!_bStartInit &&
 			seq == BattleManager.eBattleSeq.Battle) {
 			
@@ -791,7 +791,7 @@ public class DragMarker : MonoBehaviour, IComparer<RaycastHit> {
 
 	private void DragMarker_OnFingerUp(int fingerIndex, Vector2 fingerPos, float timeHeldDown) {
 		
-		BattleManager.eBattleSeq seq = _battleManager.GetBattleSequence();
+		BattleManager.eBattleSeq seq = BattleManager.Get().GetBattleSequence();
 		if (!_bStartInit &&
 			seq == BattleManager.eBattleSeq.Battle) {
 			
