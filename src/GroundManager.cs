@@ -81,13 +81,17 @@ public class GroundManager : MonoBehaviour
 		_skillChara				= null;
 		// ↓パラメータをセット
 		_battleManager			= BattleManager.Get();
-        // The normal field keeps the static 6x3 defaults. The other field types overwrite the
-        // static sizes, and those values stay in place for later battles.
+        // The normal field restores the static 6x3 defaults. The other field types overwrite the
+        // static sizes for their own battles.
         switch( _battleManager._kBattleFieldType )
         {
         default:
         case BattleManager.eBattleFieldType.kNormal:
             {
+                _groundWidth = 6;
+                _groundDepth = 3;
+                _playerAreaWidth = 3;
+                _frontLine = _groundWidth - _playerAreaWidth;
                 Transform transform = _bgGrid.transform;
                 transform.position = new Vector3( 0, -0.01f, 0 );
                 transform.localScale = new Vector3( 1.5f, 1.0f, 1.5f );
