@@ -46,6 +46,11 @@ public class HomingEffect : MonoBehaviour
 	private float				_invMaxTime;
 
 	/// <summary>
+	/// 最後に取得したターゲット位置
+	/// </summary>
+	private Vector3				_lastTargetPos;
+
+	/// <summary>
 	/// awake ()
 	/// </summary>
 	public void Awake()
@@ -74,6 +79,7 @@ public class HomingEffect : MonoBehaviour
 
 		// ターゲットまでの距離.
 		Vector3 tPos	= target._transform.position;
+		this._lastTargetPos	= tPos;
 		float tLen		= (tPos-_StartPos).magnitude;
 		// Zero distance is replaced by 0.1 to avoid a zero travel time.
 		if( Mathf.Abs(tLen) <= Single.Epsilon )		// 0なら、とりあえず、0.1で設定
@@ -101,6 +107,7 @@ public class HomingEffect : MonoBehaviour
 		_target			= target;
 		this._StartPos	= _myTransform.position;
 		this._passTime	= 0.0f;
+		this._lastTargetPos	= target._transform.position;
 
 		// time must be non-zero; zero gives infinity and the callback fires on the first update.
 		_invMaxTime		= 1.0f / time;
@@ -121,7 +128,12 @@ public class HomingEffect : MonoBehaviour
 		float timeRate = _passTime * _invMaxTime;
 
 		// ターゲットまでのベクトル
-		Vector3 tPos	= _target._transform.position;
+		Vector3 tPos	= _lastTargetPos;
+		if( _target != null && _target._transform != null )
+		{
+			tPos			= _target._transform.position;
+			_lastTargetPos	= tPos;
+		}
 
 		// 到達時間の1.2倍を超えたとき
 		if( timeRate >= 1.2f )
