@@ -579,7 +579,7 @@ public class PanelBattleGUI : MonoBehaviour {
 			var y_chg = y_offset * num * 0.5f * -1.0f + y_offset * 0.5f;
 			// Filling starts at slot 7-num, so the members occupy the last slots of the 7-slot
 			// grid. At most 7 are shown.
-			var start_index = 7 - num;
+			var start_index = 7 - Mathf.Min (num, 7);
 			var base_pos_list = new Vector2[]{
 				new Vector2{x = 380.0f - y_offset * 1.0f, y = -230.0f + y_offset * 2.0f},
 				new Vector2{x = 380.0f - y_offset * 0.0f, y = -230.0f + y_offset * 2.0f},
