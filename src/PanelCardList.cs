@@ -737,7 +737,7 @@ public class PanelCardList : MonoBehaviour
 				else if (_partyManager.IsExistInParty(_curPartyIdx, cardInfo.ID))
 				{
 					// 주인공 변경
-					if (changeTarget.GetCharaType() == PartyManager.CharacterType.Party)
+					if (changeTarget != null && changeTarget.GetCharaType() == PartyManager.CharacterType.Party)
 					{
 						if (_listItems[idx].GetCharaType() == PartyManager.CharacterType.Sub)
 						{
