@@ -114,7 +114,9 @@ public class PanelHome : MonoBehaviour {
 		int areaId = -1;
 		if (nextStory != null) {
 			var areaInfo = DataManager.map.getAreaInfo (nextStory.area_id);
-			areaId = areaInfo.worldId;
+			if (areaInfo != null) {
+				areaId = areaInfo.worldId;
+			}
 		}
 
 		// 開くワールドマップ指定→前回起動時に保存したもの
