@@ -77,7 +77,7 @@ public class SeqParty : MonoBehaviour
 
     private readonly string _labelOther = "main_gui_icon_logo_18";
     private readonly string _labelBack = "main_gui_icon_logo_13";
-    private readonly string _labelMap = "main_Gui_icon-logo_14";
+    private readonly string _labelMap = "main_gui_icon_logo_14";
 	private readonly string _labelOK  = "main_gui_logo_ok_01";
 	
     #endregion
