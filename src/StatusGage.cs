@@ -267,6 +267,7 @@ public class StatusGage : MonoBehaviour
 		// 0.08 s when 2 s or less remain, and every 0.16 s above that.
 		if (_jemCounter > 0.0f)
 		{
+			_jemCounter -= Time.deltaTime;
 			if (_jemCounter <= 2.0f)
 			{
 				_sprJem.spriteName = (((int)(_jemCounter * 200)) & (1 << 4)) == 0 ? _jemNameEnable : _jemNameFlash;
@@ -560,7 +561,7 @@ public class StatusGage : MonoBehaviour
 
 	public void SetResultText(string txt, Color col, float scale, TxtDamage.eMoveType type, TxtDamage.eIconType icon)
 	{
-		SetResultText(txt, col, scale, TxtDamage.eMoveType.Normal, TxtDamage.eIconType.None, null);
+		SetResultText(txt, col, scale, type, icon, null);
 	}
 
 	public void SetResultText(string txt, Color col, float scale, TxtDamage.eMoveType type, TxtDamage.eIconType icon, string icon_char)
@@ -580,7 +581,7 @@ public class StatusGage : MonoBehaviour
 	
 	public void SetResultText_SystemFont(string txt, Color col, float scale, TxtDamage.eMoveType type, TxtDamage.eIconType icon)
 	{
-		SetResultText_SystemFont(txt, col, scale, TxtDamage.eMoveType.Normal, TxtDamage.eIconType.None, null);
+		SetResultText_SystemFont(txt, col, scale, type, icon, null);
 	}
 
 	/// 文字列表示系統フォントだった時、高速で「%」が表示ブロックするので無理矢理回避
