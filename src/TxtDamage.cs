@@ -80,7 +80,7 @@ public class TxtDamage : MonoBehaviour {
 				{
 					// Scale grows 10 per second up to a cap of 2. Position jitters up to 5 units
 					// around the anchor every frame.
-					float scl = _scale * Mathf.Min( _myTrans.localScale.x + 10f * dt, 2f );
+					float scl = Mathf.Min( _myTrans.localScale.x + 10f * dt, 2f );
 					_myTrans.localScale = new Vector3( scl, scl, scl );
 					float rand = 5f;
 					_myTrans.localPosition = new Vector3(
@@ -92,7 +92,7 @@ public class TxtDamage : MonoBehaviour {
 				break;
 			case eMoveType.Protect:
 				{
-					float scl = _scale * Mathf.Max( _myTrans.localScale.x - 10f * dt, 0.75f );
+					float scl = Mathf.Max( _myTrans.localScale.x - 10f * dt, 0.75f * _scale );
 					_myTrans.localScale = new Vector3( scl, scl, scl );
 					float rand = 2f;
 					_myTrans.localPosition = new Vector3(
