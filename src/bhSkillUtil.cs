@@ -2122,7 +2122,7 @@ public class bhSkillUtil
 				bool bAttack = false;
 				Vector3	tgtPos = tgt._transform.position;
 				int gx = GroundManager.GetGroundX( tgtPos.x );
-				int gz = GroundManager.GetGroundX( tgtPos.z );
+				int gz = GroundManager.GetGroundZ( tgtPos.z );
 				int hitNum = gz * GroundManager.groundWidth + gx;
 
 				// The target's grid cell index is checked against the area bit mask. Cells that
