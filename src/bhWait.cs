@@ -32,7 +32,7 @@ public class bhWait : baseBehavior
         if (_chara.GetNearEnemy() == null && !_chara._isMoveReq) {
             if (_chara._enemyTarget != null && _chara._enemyTarget.IsAlive()) {
                 return true;
-            } else if (_chara._enemyTarget == null && _chara._enemyTargetSub != null) {
+            } else if ((_chara._enemyTarget == null || !_chara._enemyTarget.IsAlive()) && _chara._enemyTargetSub != null) {
                 _chara._enemyTarget = _chara._enemyTargetSub;
                 return true;
             }
