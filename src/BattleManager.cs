@@ -1508,7 +1508,7 @@ public class BattleManager : MonoBehaviour
 	public void FindLine(List<chUtils.Pair<CharaBehavior, float>> lineList, CharaBehavior src, eCharaType charaType, Vector3 pos, float fLength, bool checkRight, bool checkLeft)
 	{
 		List<CharaBehavior> aChara = GetAllCharaList(charaType);
-		int targetYLine = GroundManager.GetGroundX(pos.z);
+		int targetYLine = GroundManager.GetGroundZ(pos.z);
 		foreach (CharaBehavior chr in aChara) {
 			if ( chr == null) {
 				continue;
