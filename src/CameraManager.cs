@@ -33,7 +33,7 @@ public class CameraManager : MonoBehaviour
 			_mgr = this;
 		}
 
-		this.m_Camera = GetComponent<Camera>();
+		this.m_Camera = GetComponent<Camera>() as Camera;
 		//16:9以下になったら激しく引く
 		float expand = 1.5f / ((float)Screen.width / (float)Screen.height);
 		this.m_Camera.fieldOfView = expand * m_Camera.fieldOfView;
@@ -43,7 +43,7 @@ public class CameraManager : MonoBehaviour
 		this.m_DefaultForward = this.m_Transform.forward;
 
 		// The GUI camera must have a parent, or this line throws.
-		this.m_RootCustom = m_GuiCamera.transform.parent.GetComponent<NGUIRootCustom>();
+		this.m_RootCustom = m_GuiCamera.transform.parent.GetComponent<NGUIRootCustom>() as NGUIRootCustom;
 	}
 
 	public static CameraManager Get()

@@ -570,8 +570,8 @@ public class PanelBattleGUI : MonoBehaviour {
 
 			_pauseSelectBG_GlobalPos = tr.FindChild ("BG").position;
 			_pauseSelectBG_trans = tr.FindChild ("BG");
-			_pauseSelectBG_trans.GetComponent<UIButtonMessage>().target = gameObject;
-			_pauseSelectBG_trans.GetComponent<UIButtonMessage>().functionName = "selectPlayerChara_BackPanel";
+			( _pauseSelectBG_trans.GetComponent<UIButtonMessage>() as UIButtonMessage ).target = gameObject;
+			( _pauseSelectBG_trans.GetComponent<UIButtonMessage>() as UIButtonMessage ).functionName = "selectPlayerChara_BackPanel";
 
 			var num = player_list.Count;
 			var index = 0;
