@@ -1089,7 +1089,7 @@ public class BattleManager : MonoBehaviour
 			float _viewLimitTime = _limitTime - _addTimeForTimeUp; // テキスト表示用時間
 			_interfaceManager.SetTimeCounter(_viewLimitTime, prevLimitTime);
 		} else if(isBattleTimeAttack) {
-			int newIntTime = getIntPlayTime(oldTime);
+			int newIntTime = getIntPlayTime(BattlePlayTime);
 			int oldIntTime = getIntPlayTime(prevTime);
 
 			int goldTime = _BattleTime_Gold;

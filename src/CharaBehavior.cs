@@ -429,9 +429,8 @@ public class CharaBehavior : MonoBehaviour {
 		to_param.cid				= from_param.cid;
 		to_param.lv					= from_param.lv;
 		to_param.hpMax				= from_param.hpMax;
-		// Restores HP to full max and not to its earlier value. The int casts drop the fractional
-		// part of max HP and the attack values.
-		to_param.hp					= (int)from_param.hpMax;
+		// Copies HP as it stands, not its max, so a fighter turned back keeps the HP that it had.
+		to_param.hp					= from_param.hp;
 		to_param.inv_hpMax			= 1.0f / to_param.hpMax;
 		to_param.normalAtk			= (int)from_param.normalAtk;
 		to_param.skillAtk			= (int)from_param.skillAtk;

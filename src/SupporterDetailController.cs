@@ -185,7 +185,7 @@ public class SupporterDetailController : MonoBehaviour
 				}
 				else {
 					// 職業が異なったら表示内容変更
-					abilityInfo = NGUIFontColorTag.red + "由于职业职业不统一\n无法发动效果[-]";
+					abilityInfo = NGUIFontColorTag.red + "由于职业不统一\n无法发动效果[-]";
 					_labelAbilityName.color = Color.gray;
 				}
 			}

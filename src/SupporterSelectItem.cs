@@ -342,7 +342,7 @@ public class SupporterSelectItem : MonoBehaviour
 			// アビリティが開いた状態ならば閉じる
 			_tweenAbility.ResetForward( false );
 			_tweenAbility.Play( false );
-			_tweenAbility.ResetForward( false );
+			_tweenAbilityInfo.ResetForward( false );
 			_tweenAbilityInfo.Play( false );
 
 			// テクスチャ設定

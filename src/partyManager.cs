@@ -309,7 +309,7 @@ public class PartyManager
     static public readonly string[] _supSortTxt_Long = { 
 		"等级由高到低",
 		"COST由高到低",
-		"COST由低到低",
+		"COST由低到高",
 		"能力由高到低",
 		"攻击力上升率由高到低",
 		"HP的上升率由高到低"

@@ -21,4 +21,21 @@ public class BattleMutateTests
 		Assert.False(en.isMutating());
 		Assert.True(en.IsAlive());
 	}
+
+	// A continue turns a transformed enemy back (EnemyManager.ContinueEnemy, as the battle calls it after a lost battle's
+	// continue) with the HP that it had when it transformed, not its max.
+	[Fact]
+	public void AContinueTurnsATransformedEnemyBackWithItsHp()
+	{
+		using var run = new GameRun();
+		using var b = new SkillBattle(run);
+		CharaBehavior en = SkillBattle.Enemy(0), pl = SkillBattle.Player(1);
+		en._param.hp = 400000;
+		en.setMutate(pl, 1f, 1f, 1f, 1f);
+		Assert.True(SkillBattle.Step(() => en.isMutated(), 30), "the enemy did not transform");
+		EnemyManager.Get().ContinueEnemy();
+		b.NoFault();
+		Assert.False(en.isMutated());
+		Assert.Equal(400000, en._param.hp);
+	}
 }
